@@ -1,0 +1,711 @@
+using System;
+using System.Data.Common;
+using System.Text;
+using System.Collections;
+using System.Collections.Generic;
+using System.Net;
+using FirebirdSql.Data.FirebirdClient;
+
+namespace ZenroTia.Entity
+{
+    public sealed class UserInfo : MemberInfo
+    {
+        public bool Online = false;
+        public DateTime dLastVisit = DateTime.Now;
+
+        public int HomeIndex = 0;
+        public int PublicIndex = 0;
+        public int PrivateIndex = 0;
+
+        public string cDepartment = "";
+
+        public UserInfo() { }
+
+        public UserInfo(MemberInfo mv)
+        {
+            id = mv.id;
+            idSystem = mv.idSystem;
+            idStyle = mv.idStyle;
+            idDepartment = mv.idDepartment;
+            cLoginName = mv.cLoginName;
+            cPassword = "";
+            cAvatar = mv.cAvatar;
+            idGender = mv.idGender;
+            cName = mv.cName;
+
+            cPhone = mv.cPhone;
+            cMobile = mv.cMobile;
+            cMail = mv.cMail;
+            cQQ = mv.cQQ;
+
+            cInterests = mv.cInterests;
+
+            iBlogs = mv.iBlogs;
+            iFocus = mv.iFocus;
+            iFans = mv.iFans;
+            iRank = mv.iRank;
+
+            dVisit = mv.dVisit;
+            dCreate = mv.dCreate;
+
+            // 计算部门名称
+            if (idDepartment > 0)
+            {
+                DepartmentInfo dInfo = XDepartments.Load(idDepartment);
+                if (dInfo.id > 0)
+                {
+                    cDepartment = dInfo.cTitle;
+                }
+            }
+        }
+
+        public Boolean IsLogin
+        {
+            get
+            {
+                if (!IndexHelper.IsUser(id))
+                {
+                    return false;
+                }
+                return Online;
+            }
+        }
+
+        public Boolean IsAdmin
+        {
+            set
+            {
+                if (value)
+                {
+                    idStyle = idStyle |= 0x80;
+                }
+                else
+                {
+                    idStyle = idStyle &= 0x7F;
+                }
+            }
+            get
+            {
+                if ((idStyle & 0x80) > 0)
+                {
+                    return true;
+                }
+                return false;
+            }
+        }
+
+        // 1000 = company leader
+        // 0100 = department leader
+        // 0010 = project leader
+        public Boolean IsCompanyLeader
+        {
+            set
+            {
+                if (value)
+                {
+                    idStyle = idStyle |= 0x08;
+                }
+                else
+                {
+                    idStyle = idStyle &= 0xF7;
+                }
+            }
+            get
+            {
+                if ((idStyle & 0x08) > 0)
+                {
+                    return true;
+                }
+                return false;
+            }
+        }
+
+        public Boolean IsDepartmentLeader
+        {
+            set
+            {
+                if (value)
+                {
+                    idStyle = idStyle |= 0x04;
+                }
+                else
+                {
+                    idStyle = idStyle &= 0xFB;
+                }
+            }
+            get
+            {
+                if ((idStyle & 0x04) > 0)
+                {
+                    return true;
+                }
+                return false;
+            }
+        }
+
+        public Boolean IsProjectLeader
+        {
+            set
+            {
+                if (value)
+                {
+                    idStyle = idStyle |= 0x02;
+                }
+                else
+                {
+                    idStyle = idStyle &= 0xFD;
+                }
+            }
+            get
+            {
+                if ((idStyle & 0x02) > 0)
+                {
+                    return true;
+                }
+                return false;
+            }
+        }
+
+        public Boolean MatchOf(string words)
+        {
+            words = words.ToLower();
+
+            if (cLoginName.ToLower().Contains(words))
+            {
+                return true;
+            }
+            if (cName.ToLower().Contains(words))
+            {
+                return true;
+            }
+            if (cPhone.ToLower().Contains(words))
+            {
+                return true;
+            }
+            if (cMobile.ToLower().Contains(words))
+            {
+                return true;
+            }
+            if (cMail.ToLower().Contains(words))
+            {
+                return true;
+            }
+            if (cQQ.ToLower().Contains(words))
+            {
+                return true;
+            }
+            return false;
+        }
+
+        public void Rebuild()
+        {
+            iRank = 0;
+            List<BlogInfo> mItems = XBlogs.Entity.Query("WHERE IDUSER="+this.id, "");
+            foreach (BlogInfo si in mItems)
+            {
+                iRank = iRank + 50 + si.iEvalute + si.iActive;
+            }
+            iBlogs = mItems.Count;
+
+            iFans = XFocus.CountOf(0, id);
+            iFocus = XFocus.CountOf(id, 0);
+
+            StringBuilder gSql = new StringBuilder();
+            gSql.Append("IBLOGS=" + iBlogs + ",");
+            gSql.Append("IFANS=" + iFans + ",");
+            gSql.Append("IFOCUS=" + iFocus + ",");
+            gSql.Append("IRANK=" + iRank + ",");
+            gSql.Append("DVISIT='" + dLastVisit.ToString(Common.F1) + "' ");
+            XMembers.Entity.UpdateByCommand(this.id, gSql.ToString());
+        }
+    }
+
+    public static class Users
+    {
+        private static List<UserInfo> Items = new List<UserInfo>();
+        private static Hashtable hash_id = new Hashtable();
+        private static Hashtable hash_name = new Hashtable();
+
+        public static void Initialize()
+        {
+            Int32 ci = 0;
+            List<MemberInfo> mItems = XMembers.Entity.Query("","");
+            foreach (MemberInfo mv in mItems)
+            {
+                UserInfo item = new UserInfo(mv);
+                Items.Add(item);
+                hash_id.Add(item.id, ci);
+
+                if (hash_name[item.cLoginName.ToLower()] == null)
+                {
+                    hash_name.Add(item.cLoginName.ToLower(), ci);
+                }
+                ci++;
+            }
+        }
+
+        public static Boolean Append(int id)
+        {
+            if (Items.Count > XConfig.GetCopyright)
+            {
+                return false;
+            }
+
+            List<MemberInfo> mItems = XMembers.Entity.Query("WHERE ID="+id,"");
+            foreach (MemberInfo mv in mItems)
+            {
+                UserInfo item = new UserInfo(mv);
+                Items.Add(item);
+                hash_id.Add(item.id, hash_id.Count);
+
+                if (hash_name[item.cLoginName.ToLower()] == null)
+                {
+                    hash_name.Add(item.cLoginName.ToLower(), hash_id.Count - 1);
+                }
+            }
+            return true;
+        }
+
+        public static UserInfo Browse
+        {
+            get
+            {
+                Members mp = new Members();
+                mp.Initialize();
+
+                if (mp.Default != null)
+                {
+                    UserInfo item = Find(mp.Default.id);
+                    item.Online = true;
+                    item.dLastVisit = System.DateTime.Now;
+
+                    if (System.DateTime.Now.Second % 60 == (item.id % 60))
+                    {
+                        // 每分钟只重建用户信息一次
+                        item.Rebuild();
+                    }
+                    return item;
+                }
+                return new UserInfo();
+            }
+        }
+        
+        // 根据ID查找用户
+        public static UserInfo Find(int id)
+        {
+            if (hash_id[id] != null)
+            {
+                int i = (int)hash_id[id];
+                UserInfo item = Items[i];
+
+                if (item.dLastVisit < DateTime.Now.AddMinutes(-10))
+                {
+                    item.dVisit = DateTime.Now;
+                    item.Online = false;
+                }
+                return item;
+            }
+            return new UserInfo();
+        }
+
+        public static UserInfo FindByName(string loginname)
+        {
+            if (hash_name[loginname.ToLower()] != null)
+            {
+                int i = (int)hash_name[loginname.ToLower()];
+                UserInfo item = Items[i];
+                return item;
+            }
+            return new UserInfo();
+        }
+
+        public static String NameOf(int id)
+        {
+            UserInfo mp = Find(id);
+            return mp.cLoginName;
+        }
+
+        public static List<UserInfo> Search(string words)
+        {
+            List<UserInfo> m_list = new List<UserInfo>();
+
+            if (words.Length > 0)
+            {
+                foreach (UserInfo mv in Items)
+                {
+                    if (mv.MatchOf(words))
+                    {
+                        m_list.Add(mv);
+                    }
+                }
+            }
+
+            return m_list;
+        }
+
+        public static int RankOf(int id)
+        {
+            int ra = 1;
+            UserInfo mp = Find(id);
+            foreach (UserInfo mv in Items)
+            {
+                if (mv.id != mp.id)
+                {
+                    if (mv.iRank > mp.iRank)
+                    {
+                        ra++;
+                    }
+                }
+            }
+            return ra;
+        }
+
+        // 按组织读出会员列表
+        public static string MemberOf(int depart)
+        {
+            StringBuilder gSql = new StringBuilder();
+            foreach (UserInfo mv in Items)
+            {
+                if (mv.idDepartment == depart)
+                {
+                    gSql.AppendLine("<div style=\"clear:both;height:50px;margin-bottom:5px;border:solid 1px #EEEEEE;-webkit-border-radius:3px;-moz-border-radius:3px;border-radius:3px;\">");
+                    // 头像
+                    gSql.AppendLine("<div style=\"float:left;width:60px;height:50px;\">");
+                    gSql.AppendLine("<img id=\"user_icon\" tips=\"" + mv.id + "\" src=\"" + WebUtility.HtmlEncode(mv.cAvatar) + "\" width=\"50\" height=\"50\" onerror=\"ShowDefaultImage(this);\">");
+                    gSql.AppendLine("</div>");
+                    // 其他
+                    gSql.Append("<div style=\"float:left;width:130px;padding-top:3px;overflow:hidden;white-space:nowrap;-o-text-overflow:ellipsis;text-overflow:ellipsis;\">");
+                    if (mv.idDepartment > 0)
+                    {
+                        gSql.AppendLine("<a href=\"/Computer/Department.aspx?id=" + mv.idDepartment + "\">" + WebUtility.HtmlEncode(mv.cDepartment) + "</a> ");
+                    }
+                    gSql.Append(UrlHelper.MemberUrl(mv.id, mv.cLoginName) + " ");
+                    gSql.AppendLine("<div>");
+                    gSql.AppendLine("<div class=\"rank\">" + RankOf(mv.id) + "</div>");
+                    gSql.AppendLine("<div class=\"rank_score\">" + mv.iRank + "</div>");
+                    gSql.AppendLine("</div>");
+                    gSql.AppendLine("</div>");
+                    gSql.AppendLine("</div>");
+                }
+            }
+
+            return gSql.ToString();
+        }
+
+        public static int CountOfMember(int depart)
+        {
+            int rs = 0;
+            foreach (UserInfo mv in Items)
+            {
+                if (mv.idDepartment == depart)
+                {
+                    rs++;
+                }
+            }
+            return rs;
+        }
+
+        // 组织领导人列表
+        public static string Leaders()
+        {
+            StringBuilder gSql = new StringBuilder();
+            foreach (UserInfo mv in Items)
+            {
+                if (mv.IsCompanyLeader)
+                {
+                    gSql.Append(mv.id + ",");
+                }
+            }
+            return XString.UnTail(gSql.ToString());
+        }
+
+        public static int Count
+        {
+            get
+            {
+                return Items.Count;
+            }
+        }
+
+        // 邀请 或 移除
+        public static string List(int browse,int prj)
+        {
+            StringBuilder gSql = new StringBuilder();
+
+            StringBuilder mSql = new StringBuilder();
+            int ci = 0;
+
+            foreach (UserInfo mv in Items)
+            {
+                if (mv.id != browse)
+                {
+                    if (XJoiners.Find(prj, mv.id))
+                    {
+                        mSql.Append("<div class=\"usl_out\" onclick=\"KickoutHe(this,"+prj+"," + mv.id + ")\">");
+                        mSql.Append(WebUtility.HtmlEncode(mv.cLoginName) + "");
+                        mSql.AppendLine("</div>");
+
+                        ci++;
+                    }
+                    else
+                    {
+                        gSql.Append("<div class=\"sel_out\" onclick=\"InviteHe(this," + prj + "," + mv.id + ")\">");
+                        gSql.Append(WebUtility.HtmlEncode(mv.cLoginName) + "");
+                        gSql.AppendLine("</div>");
+                    }
+                }
+            }
+
+            if (ci > 0)
+            {
+                gSql.Append("<div style=\"clear:both;height:20px;padding-top:10px;\">" + Z.C("点击踢出下面的成员") + "&nbsp;:&nbsp;</div>");
+                gSql.Append(mSql.ToString());
+            }
+
+            return gSql.ToString();
+        }
+
+        // 组织内成员的积分总和
+        public static int TeamRankOfDepartment(int depart)
+        {
+            int rs = 0;
+            foreach (UserInfo mv in Items)
+            {
+                if (mv.idDepartment == depart)
+                {
+                    rs += mv.iRank;
+                }
+            }
+            return rs;
+        }
+
+        // 项目内成员的积分总和
+        public static int TeamRankOfProject(int prj)
+        {
+            int rs = 0;
+            foreach (UserInfo mv in Items)
+            {
+                if (XJoiners.Find(prj, mv.id))
+                {
+                    rs += mv.iRank;
+                }
+            }
+            return rs;
+        }
+
+        public static string TopList(int num)
+        {
+            int ig = 1;
+            
+            List<MemberInfo> mItems = XMembers.Entity.Query("","ORDER BY IRANK DESC");
+
+            StringBuilder gSql = new StringBuilder();
+            gSql.AppendLine("<style>");
+            gSql.AppendLine(".list_table td { padding:5px; }");
+            gSql.AppendLine(".list_table .ttd { width:40px;text-align:center; }");
+            gSql.AppendLine(".list_table .ttr { background-color:#F0F0FF;font-weight:bold; }");
+            gSql.AppendLine("</style>");
+            gSql.AppendLine("<table class=\"list_table\" width=\"100%\" border=\"1\" bordercolor=\"#CCCCCC\" style=\"border-collapse:collapse;\">");
+            gSql.AppendLine("<tr class=\"ttr\"><td>序号</td><td>会员</td><td>积分</td></tr>");
+            
+            foreach (MemberInfo mv in mItems )
+            {
+                gSql.AppendLine("<tr>");
+                gSql.AppendLine("<td class=\"ttd\">"+ (String.Format("{0:D2}", ig)) +"</td>");
+                gSql.AppendLine("<td><a href=\""+UrlHelper.MemberUrl(mv.id)+"\">"+WebUtility.HtmlEncode(mv.cLoginName)+"</a></td>");
+                gSql.AppendLine("<td>"+mv.iRank+"</td>");
+                gSql.AppendLine("</tr>");
+
+                ig++;
+
+                if (ig > num)
+                {
+                    break;
+                }
+            }
+
+            gSql.AppendLine("<tr class=\"ttr\"><td>序号</td><td>会员</td><td>积分</td></tr>");
+            gSql.AppendLine("</table>");
+
+            return gSql.ToString();
+        }
+
+        // NewComer
+        public static string NewComer(int num)
+        {
+            int ig = 1;
+
+            List<MemberInfo> mItems = XMembers.Entity.Query("", "ORDER BY DCREATE DESC");
+
+            StringBuilder gSql = new StringBuilder();
+            gSql.AppendLine("<style>");
+            gSql.AppendLine(".list_table td { padding:5px; }");
+            gSql.AppendLine(".list_table .ttd { width:40px;text-align:center; }");
+            gSql.AppendLine(".list_table .ttr { background-color:#F0F0FF;font-weight:bold; }");
+            gSql.AppendLine("</style>");
+            gSql.AppendLine("<table class=\"list_table\" width=\"100%\" border=\"1\" bordercolor=\"#CCCCCC\" style=\"border-collapse:collapse;\">");
+            gSql.AppendLine("<tr class=\"ttr\"><td>序号</td><td>会员</td><td>积分</td></tr>");
+
+            foreach (MemberInfo mv in mItems)
+            {
+                gSql.AppendLine("<tr>");
+                gSql.AppendLine("<td class=\"ttd\">" + (String.Format("{0:D2}", ig)) + "</td>");
+                gSql.AppendLine("<td><div style=\"float:left;width:120px;\"><a href=\"" + UrlHelper.MemberUrl(mv.id) + "\">" + WebUtility.HtmlEncode(mv.cLoginName) + "</a></div> " + Common.DateFormating(mv.dCreate) + "加入</td>");
+                gSql.AppendLine("<td>" + mv.iRank + "</td>");
+                gSql.AppendLine("</tr>");
+
+                ig++;
+
+                if (ig > num)
+                {
+                    break;
+                }
+            }
+
+            gSql.AppendLine("<tr class=\"ttr\"><td>序号</td><td>会员</td><td>积分</td></tr>");
+            gSql.AppendLine("</table>");
+
+            return gSql.ToString();
+        }
+    }
+
+    public static class FormatedWeibo
+    {
+        // 判定是否是可格式化的微博
+        public static Boolean IsFormatedWeibo(string str)
+        {
+            if (str.Contains("__")) { return true; }
+            if (str.Contains("()")) { return true; }
+            if (str.Contains("[]")) { return true; }
+            return false;
+        }
+
+        public static Boolean IsFormatedAnswer(string str)
+        {
+            if (str.Contains("{_") && str.Contains("_}")) { return true; }
+            if (str.Contains("()")) { return true; }
+            if (str.Contains("(*)")) { return true; }
+            if (str.Contains("(x)")) { return true; }
+            if (str.Contains("[]")) { return true; }
+            if (str.Contains("[*]")) { return true; }
+            if (str.Contains("[x]")) { return true; }
+            return false;
+        }
+
+        // 把微博正文转换成用户表单
+        public static string WeiboToHtml(string content)
+        { 
+            if (content.Contains("___"))
+            {
+                content = System.Text.RegularExpressions.Regex.Replace(content, "___+", "__");
+            }
+
+            StringBuilder gSql = new StringBuilder();
+
+            string[] pSql = content.Split('\n');
+
+            int kg = 0; // 0=none;1=text line;2=one choose;3=multi choose;
+            int tpl = 1;
+            int vk = 0;
+
+            for (int i = 0; i < pSql.Length; i++)
+            {
+                string mtx = pSql[i];
+
+                mtx = mtx.Replace("\r", "").Trim();
+                mtx = mtx.Trim();
+
+                if (mtx.Length < 1)
+                {
+                    gSql.AppendLine("<br>");
+                    continue;
+                }
+
+                if (i > 0)
+                {
+                    gSql.AppendLine("<br><br>");
+                }
+
+                if (IsFormatedWeibo(mtx))
+                {
+                    int tpLen = mtx.Length;
+                    for (int k = 0; k < tpLen; k++)
+                    {
+                        if (k < (tpLen - 1))
+                        {
+                            string fzx = mtx.Substring(k, 2);
+                            if (fzx == "__")
+                            {
+                                gSql.AppendLine("<input type=\"text\" id=\"cContent"+tpl+"\" name=\"cContent"+tpl+"\" size=\"8\" value=\"\" class=\"formatted_input\">");
+                                tpl++;
+
+                                k++;
+                                kg = 1;
+                                continue;
+                            }
+                            else if (fzx == "()")
+                            {
+                                String fdx = "";
+                                for (int k1 = k + 2; k1 < tpLen; k1++)
+                                {
+                                    if (mtx.Substring(k1, 1) == " " || mtx.Substring(k1, 1) == "(")
+                                    {
+                                        break;
+                                    }
+                                    fdx += mtx.Substring(k1, 1);
+                                }
+                                if (fdx.Length > 0)
+                                {
+                                    gSql.AppendLine("<input type=\"radio\" id=\"cContent" + tpl + "_radio\" name=\"cContent" + tpl + "_radio\" value=\"" + WebUtility.HtmlEncode(fdx) + "\">" + WebUtility.HtmlEncode(fdx) + " ");
+                                    vk++;
+                                }
+
+                                k = k + fdx.Length + 1;
+                                kg = 2;
+                                continue;
+                            }
+                            else if (fzx == "[]")
+                            {
+                                String fdx = "";
+                                for (int k1 = k + 2; k1 < tpLen; k1++)
+                                {
+                                    if (mtx.Substring(k1, 1) == " " || mtx.Substring(k1, 1) == "[")
+                                    {
+                                        break;
+                                    }
+                                    fdx += mtx.Substring(k1, 1);
+                                }
+                                if (fdx.Length > 0)
+                                {
+                                    gSql.AppendLine("<input type=\"checkbox\" id=\"cContent" + tpl + "_checkbox\" name=\"cContent" + tpl + "_checkbox\" value=\"" + WebUtility.HtmlEncode(fdx) + "\">" + WebUtility.HtmlEncode(fdx) + " ");
+                                    vk++;
+                                }
+
+                                k = k + fdx.Length + 1;
+                                kg = 3;
+                                continue;
+                            }
+                        }
+
+                        gSql.Append(WebUtility.HtmlEncode(mtx.Substring(k, 1)));
+                    }
+
+                    if (kg > 1)
+                    {
+                        tpl++;
+                    }
+                }
+                else
+                {
+                    gSql.AppendLine(WebUtility.HtmlEncode(mtx) + "<br>");
+                    kg = 0;
+                }
+            }
+
+            gSql.AppendLine("<input type=\"hidden\" id=\"k_count\" name=\"k_count\" value=\"" + (tpl-1) + "\">");
+            gSql.AppendLine("<input type=\"hidden\" id=\"cContent\" name=\"cContent\" value=\"\">");
+
+            return gSql.ToString();
+        }
+    }
+}

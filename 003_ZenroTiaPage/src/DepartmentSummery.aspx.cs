@@ -1,0 +1,100 @@
+namespace ZenroTia.Page
+{
+    using ZenroTia.Entity;
+    using System;
+    using System.Collections.Generic;
+    using System.Text;
+    using System.Web.UI;
+
+    public class _Utility_DepartmentSummery : Page
+    {
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            Response.ContentType = "text/html;charset=UTF-8";
+            UserInfo login = Users.Browse;
+            int id = 0;
+            if (Request["id"] != null)
+            {
+                id = int.Parse(Request["id"].ToString());
+            }
+            DepartmentInfo dept = XDepartments.Load(id);
+            List<DepartmentInfo> list = new List<DepartmentInfo>();
+            list.Add(dept);
+            List<DepartmentInfo> list2 = XDepartments.Parents(dept.idRoot);
+            List<DepartmentInfo> sons = XDepartments.Sons(dept.id);
+            StringBuilder sb = new StringBuilder();
+            sb.AppendLine("<span id=\"blog_first\"></span>");
+            sb.AppendLine("<span id=\"msg_pad\"></span>");
+            sb.AppendLine("<span id=\"sound_pad\"></span>");
+            sb.AppendLine("<div id=\"blog_d_mid\" style=\"\">");
+            sb.AppendLine("<img src=\"" + dept.cAvatar + "\" style=\"margin-bottom:10px;\"><br>");
+            sb.AppendLine("<b style=\"font-size:16px;\">" + dept.cTitle + "</b><br>");
+            foreach (DepartmentInfo info2 in list2)
+            {
+                sb.Append("" + Z.C("上级") + "&nbsp;:&nbsp;" + info2.cTitle + "<br>");
+            }
+            if (sons.Count > 0)
+            {
+                foreach (DepartmentInfo info3 in sons)
+                {
+                    sb.Append("" + Z.C("下级") + "&nbsp;:&nbsp;" + info3.cTitle + "<br>");
+                }
+            }
+            if (dept.cContent.Length > 1)
+            {
+                sb.AppendLine("" + dept.cContent + "<br>");
+            }
+            sb.AppendLine("<a href=\"/Computer/DepartmentList.aspx\">" + Z.C("所有部门") + "</a>");
+            sb.AppendLine("</div>");
+            sb.AppendLine("<div id=\"blog_d_mid\">");
+            sb.AppendLine("<div style=\"clear:both;width:200px;overflow:hidden;white-space:nowrap;-o-text-overflow:ellipsis;text-overflow:ellipsis;\">");
+            if (XConfig.IsChinese)
+            {
+                sb.AppendLine("本部门的成员<br>");
+            }
+            if (XConfig.IsEnglish)
+            {
+                sb.AppendLine("Members<br>");
+            }
+            sb.AppendLine(Users.MemberOf(id));
+            sb.AppendLine("</div>");
+            sb.AppendLine("</div>");
+            sb.AppendLine("<div id=\"blog_d_mid\">");
+            sb.AppendLine("<div style=\"clear:both;width:200px;overflow:hidden;white-space:nowrap;-o-text-overflow:ellipsis;text-overflow:ellipsis;\">");
+            if (XConfig.IsChinese)
+            {
+                sb.AppendLine("本部门的项目<br>");
+            }
+            if (XConfig.IsEnglish)
+            {
+                sb.AppendLine("Projects<br>");
+            }
+            foreach (ProjectInfo info4 in XProjects.TreeNodes)
+            {
+                if (!info4.Expired && (info4.idDepartment == id))
+                {
+                    sb.Append("<div style=\"clear:both;height:50px;margin-bottom:5px;border:solid 1px #EEEEEE;-webkit-border-radius:3px;-moz-border-radius:3px;border-radius:3px;\" onclick=\"window.location='" + UrlHelper.ProjectUrl(info4.id) + "'\">");
+                    sb.Append("<div style=\"float:left;width:60px;height:50px;\"><img id=\"user_icon\" tips=\"" + info4.id + "\" src=\"" + info4.cAvatar + "\" width=\"50\" height=\"50\"></div>");
+                    sb.Append("<div style=\"float:left;width:130px;padding-top:3px;overflow:hidden;white-space:nowrap;-o-text-overflow:ellipsis;text-overflow:ellipsis;\">");
+                    if (XJoiners.Find(info4.id, login.id))
+                    {
+                        sb.Append("<a href=\"" + UrlHelper.ProjectUrl(info4.id) + "\">" + info4.cTitle + "</a>");
+                    }
+                    else
+                    {
+                        sb.Append("" + info4.cTitle + " (未加入)");
+                    }
+                    sb.Append("<br>" + info4.dEnd.ToString(Common.F4) + "");
+                    sb.Append("</div>");
+                    sb.AppendLine("</div>");
+                }
+            }
+            sb.AppendLine("</div>");
+            sb.AppendLine("<div id=\"blog_d_clear\"></div>");
+            sb.AppendLine("</div>");
+            sb.AppendLine("<span id=\"msg_pad\"></span>");
+            string content = sb.ToString();
+            Response.Write(content);
+        }
+    }
+}
