@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Text;
-using ZenroTia.Entity.XDocuments;
+using static ZenroTia.Entity.XDocuments;
 using ZenroTia.Entity;
 
 public enum UserStyle
