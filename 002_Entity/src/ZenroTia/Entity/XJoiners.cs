@@ -14,7 +14,6 @@ namespace ZenroTia.Entity
         private int _idUser;
         private int _idStyle;
 
-        public JoinerInfo() { }
         public JoinerInfo(int project, int user)
         {
             _idProject = project;
