@@ -18,7 +18,13 @@ public enum BlogStyle
     Public,
     Project,
     Private,
-    Department
+    Department,
+    // other names the pages use for the same stored IDSTYLE numbers; All (0) is "no filter"
+    Personal = Private,
+    Mine = Private,
+    DepartNotice = Department,
+    Changable = Project,
+    All = 0
 }
 public enum SystemStyle
 {

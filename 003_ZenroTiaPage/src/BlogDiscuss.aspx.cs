@@ -43,7 +43,7 @@ namespace ZenroTia.Page
             {
                 throw new Exception("ERROR BLOG DATETIME");
             }
-            if (blog.idStyle == BlogStyle.Mine && blog.idUser != browse.id)
+            if (blog.idStyle == (int)BlogStyle.Mine && blog.idUser != browse.id)
             {
                 throw new Exception("ERROR BLOG READ ACCESS");
             }

@@ -14,7 +14,6 @@ using System.Data.OleDb;
  
 using ThumbDBLib;
 
-using XEntity;
 
 using ZenroTia.Entity;
 namespace ZenroTia.Page {

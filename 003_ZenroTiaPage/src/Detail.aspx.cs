@@ -170,22 +170,22 @@ namespace ZenroTia.Page
                 iBuilder.AppendLine("</tr>");
 
                 iBuilder.AppendLine("<tr>");
-                iBuilder.AppendLine("<td align=right nowrap>" + XLanguage.Show("姓名") + "&nbsp;:&nbsp;</td>");
+                iBuilder.AppendLine("<td align=right nowrap>" + Z.C("姓名") + "&nbsp;:&nbsp;</td>");
                 iBuilder.AppendLine("<td><input type=\"text\" id=\"cName\" name=\"cName\" size=\"8\" value=\"" + iMember.cName + "\"></td>");
                 iBuilder.AppendLine("</tr>");
 
                 iBuilder.AppendLine("<tr>");
-                iBuilder.AppendLine("<td align=right nowrap>" + XLanguage.Show("电话") + "&nbsp;:&nbsp;</td>");
+                iBuilder.AppendLine("<td align=right nowrap>" + Z.C("电话") + "&nbsp;:&nbsp;</td>");
                 iBuilder.AppendLine("<td><input type=\"text\" id=\"cPhone\" name=\"cPhone\" value=\""+iMember.cPhone+"\"></td>");
                 iBuilder.AppendLine("</tr>");
 
                 iBuilder.AppendLine("<tr>");
-                iBuilder.AppendLine("<td align=right nowrap>" + XLanguage.Show("手机") + "&nbsp;:&nbsp;</td>");
+                iBuilder.AppendLine("<td align=right nowrap>" + Z.C("手机") + "&nbsp;:&nbsp;</td>");
                 iBuilder.AppendLine("<td><input type=\"text\" id=\"cMobile\" name=\"cMobile\" value=\"" + iMember.cMobile + "\"></td>");
                 iBuilder.AppendLine("</tr>");
 
                 iBuilder.AppendLine("<tr>");
-                iBuilder.AppendLine("<td align=right nowrap>" + XLanguage.Show("邮箱") + "&nbsp;:&nbsp;</td>");
+                iBuilder.AppendLine("<td align=right nowrap>" + Z.C("邮箱") + "&nbsp;:&nbsp;</td>");
                 iBuilder.AppendLine("<td><input type=\"text\" id=\"cMail\" name=\"cMail\" size=\"24\" value=\"" + iMember.cMail + "\"></td>");
                 iBuilder.AppendLine("</tr>");
 
@@ -242,22 +242,22 @@ namespace ZenroTia.Page
                 iBuilder.AppendLine("</tr>");
 
                iBuilder.AppendLine("<tr>");
-                iBuilder.AppendLine("<td align=right nowrap>" + XLanguage.Show("姓名") + "&nbsp;:&nbsp;</td>");
+                iBuilder.AppendLine("<td align=right nowrap>" + Z.C("姓名") + "&nbsp;:&nbsp;</td>");
                 iBuilder.AppendLine("<td>" + iMember.cName + "</td>");
                 iBuilder.AppendLine("</tr>");
 
                 iBuilder.AppendLine("<tr>");
-                iBuilder.AppendLine("<td align=right nowrap>" + XLanguage.Show("电话") + "&nbsp;:&nbsp;</td>");
+                iBuilder.AppendLine("<td align=right nowrap>" + Z.C("电话") + "&nbsp;:&nbsp;</td>");
                 iBuilder.AppendLine("<td>" + iMember.cPhone + "</td>");
                 iBuilder.AppendLine("</tr>");
 
                 iBuilder.AppendLine("<tr>");
-                iBuilder.AppendLine("<td align=right nowrap>" + XLanguage.Show("手机") + "&nbsp;:&nbsp;</td>");
+                iBuilder.AppendLine("<td align=right nowrap>" + Z.C("手机") + "&nbsp;:&nbsp;</td>");
                 iBuilder.AppendLine("<td>" + iMember.cMobile + "</td>");
                 iBuilder.AppendLine("</tr>");
 
                 iBuilder.AppendLine("<tr>");
-                iBuilder.AppendLine("<td align=right nowrap>" + XLanguage.Show("邮箱") + "&nbsp;:&nbsp;</td>");
+                iBuilder.AppendLine("<td align=right nowrap>" + Z.C("邮箱") + "&nbsp;:&nbsp;</td>");
                 iBuilder.AppendLine("<td>" + iMember.cMail + "</td>");
                 iBuilder.AppendLine("</tr>");
 
@@ -269,7 +269,7 @@ namespace ZenroTia.Page
                
 
                 iBuilder.AppendLine("<tr>");
-                iBuilder.AppendLine("<td align=right nowrap>" + XLanguage.Show("关注热点") + "&nbsp;:&nbsp;</td>");
+                iBuilder.AppendLine("<td align=right nowrap>" + Z.C("关注热点") + "&nbsp;:&nbsp;</td>");
                 iBuilder.AppendLine("<td>" + iMember.cInterests + "</td>");
                 iBuilder.AppendLine("</tr>");
 

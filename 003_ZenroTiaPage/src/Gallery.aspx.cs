@@ -6,7 +6,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 
-using XEntity;
 using ZenroTia.Entity;
 namespace ZenroTia.Page {
 	public class _Mobile_Gallery : System.Web.UI.Page {

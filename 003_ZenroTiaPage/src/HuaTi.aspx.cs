@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using XEntity;
 using ZenroTia.Entity;
 using System.Web;
 using System.Web.Security;

@@ -29,13 +29,13 @@ namespace ZenroTia.Page
             Validater.Clear();
             if (XConfig.IsChinese)
             {
-                Validater.Append(new ValidateInfo("cLoginName", "登录名", "2..16个汉字,实名最好！", Validate.JustBetween, 2, 32));
-                Validater.Append(new ValidateInfo("cPassword", "密码", "长度为6-32", Validate.JustBetween, 6, 32));
+                Validater.Append(new ValidateInfo("cLoginName", "登录名", "2..16个汉字,实名最好！", (int)ValidateStyle.JustBetween, 2, 32));
+                Validater.Append(new ValidateInfo("cPassword", "密码", "长度为6-32", (int)ValidateStyle.JustBetween, 6, 32));
             }
             if (XConfig.IsEnglish)
             {
-                Validater.Append(new ValidateInfo("cLoginName", "LoginName", "2..16 chars", Validate.JustBetween, 2, 32));
-                Validater.Append(new ValidateInfo("cPassword", "Password", "6-32 chars", Validate.JustBetween, 6, 32));
+                Validater.Append(new ValidateInfo("cLoginName", "LoginName", "2..16 chars", (int)ValidateStyle.JustBetween, 2, 32));
+                Validater.Append(new ValidateInfo("cPassword", "Password", "6-32 chars", (int)ValidateStyle.JustBetween, 6, 32));
             }
 
             StringBuilder sb = new StringBuilder();

@@ -69,7 +69,7 @@ namespace ZenroTia.Page
             writerbuilder.AppendLine("         <span id=\"echo_img_count\" style=\"font-size:8px;color:#0000FF;\">" + writer.files.Count + "</span>");
             writerbuilder.AppendLine("         </div>");
             writerbuilder.AppendLine("         <input type=\"hidden\" id=\"from\" name=\"from\" value=\"0\">");
-            writerbuilder.AppendLine("         <input type=\"hidden\" id=\"idstyle\" name=\"idstyle\" value=\"" + (int)Styles.Private + "\">");
+            writerbuilder.AppendLine("         <input type=\"hidden\" id=\"idstyle\" name=\"idstyle\" value=\"" + (int)BlogStyle.Private + "\">");
             writerbuilder.AppendLine("<div style=\"float:left;width:220px;color:#AAAAAA;padding-top:5px;padding-left:10px;\">");
             if (XConfig.IsChinese)
             {

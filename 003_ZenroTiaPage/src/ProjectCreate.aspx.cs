@@ -68,7 +68,7 @@ public partial class _Computer_Include_ProjectCreate : System.Web.UI.Page
                         BlogInfo Blog = new BlogInfo();
                         Blog.idUser = Me.id;
                         Blog.idProject = idProject;
-                        Blog.idStyle = (int)XBlogStyle.Changable;
+                        Blog.idStyle = (int)BlogStyle.Changable;
                         if (XConfig.IsChinese) {
                             Blog.cContent = Me.cLoginName +"创建了新项目“" + Projectinfo.cTitle + "”";
                         }

@@ -11,7 +11,6 @@ using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using System.Drawing;
 using System.Drawing.Text;
-using XEntity;
 using ZenroTia.Entity;
 
 namespace ZenroTia.Page {

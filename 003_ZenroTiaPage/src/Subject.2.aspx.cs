@@ -40,7 +40,7 @@ public partial class _Mobile_Subject : System.Web.UI.Page
         int iPagesize = 20;
         int iPageno = 1;
         if (Request["page"] != null) { iPageno = int.Parse(Request["page"].ToString()); if (iPageno < 1 || iPageno > 100) { iPageno = 1; } }
-        PageBuffer = XBlogs.ListForMobile(0, id, (int)XBlogStyle.All, Me.id, iPageno, iPagesize,
+        PageBuffer = XBlogs.ListForMobile(0, id, (int)BlogStyle.All, Me.id, iPageno, iPagesize,
         "WHERE IDHREF=" + id + " AND ID!=IDHREF AND (DCREATE<'"+ DateTime.Now.ToString(Common.F1) + "')",
         "", "/Mobile/Subject.aspx","","");
     }

@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using ZenroTia.Entity;
-using ThumbDB;
 
 namespace ZenroTia.Page
 {

@@ -1,6 +1,5 @@
 using System;
 using ZenroTia.Entity;
-using ThumbDB;
 
 namespace ZenroTia.Page
 {

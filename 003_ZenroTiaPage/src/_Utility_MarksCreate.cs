@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using System.Collections.Generic;
 using ZenroTia.Entity;
-using ThumbDB;
 
 namespace ZenroTia.Page
 {

@@ -18,6 +18,9 @@ namespace ZenroTia.Entity
         public int PrivateIndex = 0;
 
         public string cDepartment = "";
+        // the request's, as Me gives them: pages that name a UserInfo "Me" reach them through it
+        public string remoteIP { get { return global::Me.remoteIP; } }
+        public bool SameRouter { get { return global::Me.SameRouter; } }
 
         public UserInfo() { }
 
