@@ -16,7 +16,7 @@ public static class Me
             if (Request.ServerVariables["HTTP_REFERER"] == null) { return false; }
             string referer = Request.ServerVariables["HTTP_REFERER"].ToString().ToLower();
             string[] urls = referer.Split('/');
-            string hostname = Request.ServerVariables["HTTP_HOST"].ToString().ToLower();
+            string hostname = Hostname + Hostport;
             if (hostname != urls[2]) { return false; }
             return true;
         }

@@ -1,0 +1,2 @@
+<%@ Control Language="C#" Inherits="ZenroTia.Page.Components_Footer" %>
+<%= PageBuffer %>

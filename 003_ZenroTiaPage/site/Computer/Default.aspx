@@ -1,0 +1,12 @@
+<%@ Page Language="C#" Inherits="ZenroTia.Page._Computer_Default" %>
+<%@ Register Src="~/Components/Header.ascx" TagPrefix="z" TagName="Header" %>
+<%@ Register Src="~/Components/Footer.ascx" TagPrefix="z" TagName="Footer" %>
+<!DOCTYPE html>
+<html><head>
+<%= Me.Css() %>
+</head><body>
+<z:Header runat="server" />
+<%= PageNavigate %>
+<z:Footer runat="server" />
+<script><%= PageScript %></script>
+</body></html>

@@ -1,0 +1,14 @@
+<%@ Page Language="C#" Inherits="ZenroTia.Page._Computer_Detail" %>
+<%@ Register Src="~/Components/Header.ascx" TagPrefix="z" TagName="Header" %>
+<%@ Register Src="~/Components/Footer.ascx" TagPrefix="z" TagName="Footer" %>
+<!DOCTYPE html>
+<html><head>
+<title><%= PageTitle %></title>
+<%= Me.Css() %>
+</head><body>
+<z:Header runat="server" />
+<%= PageBuffer %>
+<%= PageEcho %>
+<z:Footer runat="server" />
+<script><%= PageScript %></script>
+</body></html>

@@ -1,0 +1,9 @@
+<%@ Page Language="C#" Inherits="ZenroTia.Page._Computer_WeiXin_Upload" %>
+<!DOCTYPE html>
+<html><head>
+<%= Me.Css() %>
+</head><body>
+<%= UserName %>
+<form runat="server" enctype="multipart/form-data"><input type="file" name="file"><input type="submit"></form>
+<%= PageHelp %>
+</body></html>

@@ -1,0 +1,9 @@
+<%@ Page Language="C#" Inherits="ZenroTia.Page._Mobile_Company" %>
+<!DOCTYPE html>
+<html><head>
+<%= Me.Css() %>
+</head><body>
+<%= PageBuffer %>
+<%= PageNavigate %>
+<%= PageDate %>
+</body></html>

@@ -1,0 +1,7 @@
+<%@ Page Language="C#" Inherits="ZenroTia.Page._Mobile_Detail" %>
+<!DOCTYPE html>
+<html><head>
+<%= Me.Css() %>
+</head><body>
+<%= PageBuffer %>
+</body></html>

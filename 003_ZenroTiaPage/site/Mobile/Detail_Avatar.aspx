@@ -1,0 +1,9 @@
+<%@ Page Language="C#" Inherits="ZenroTia.Page._Mobile_Detail_Avatar" %>
+<!DOCTYPE html>
+<html><head>
+<%= Me.Css() %>
+</head><body>
+<form runat="server" enctype="multipart/form-data"><input type="file" name="file"><input type="submit"></form>
+<%= PageEcho %>
+<%= PageBuffer %>
+</body></html>

@@ -1,0 +1,8 @@
+<%@ Page Language="C#" Inherits="ZenroTia.Page._Mobile_Include_FileShow" %>
+<!DOCTYPE html>
+<html><head>
+<%= Me.Css() %>
+</head><body>
+<%= PageBuffer %>
+<a href="<%= PageFile %>"><%= PageFile %></a>
+</body></html>

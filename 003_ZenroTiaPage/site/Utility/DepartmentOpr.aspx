@@ -1,0 +1,1 @@
+<%@ Page Language="C#" Inherits="ZenroTia.Page._Utility_DepartmentOpr" %>
