@@ -76,7 +76,8 @@ namespace    Elvitra.Base
                  {
                      using (CryptoStream cs = new CryptoStream(ms, mCSP.CreateDecryptor(), CryptoStreamMode.Read))
                      {
-                         cs.Read(textByte, 0, textByte.Length);
+                         // Read gives the plain length; the buffer's padding tail is cut off.
+                         Array.Resize(ref textByte, cs.Read(textByte, 0, textByte.Length));
                          cs.Close();
                          ms.Close();
                      }
@@ -291,6 +292,97 @@ namespace    Elvitra.Base
             }
         }
 
+        #endregion
+
+        #region 截断、表情与口令
+        /// <summary>
+        /// Drops the trailing comma of a list built as "a,b," or "X=1,Y=2,".
+        /// </summary>
+        public static string UnTail(string v)
+        {
+            if (v.EndsWith(","))
+            {
+                return v.Substring(0, v.Length - 1);
+            }
+            return v;
+        }
+
+        /// <summary>
+        /// Width in bytes as Trunc counts it: a non-ASCII (Chinese) character counts 2.
+        /// </summary>
+        public static int StringLength(string v)
+        {
+            int len = 0;
+            foreach (char c in v)
+            {
+                len += c > 127 ? 2 : 1;
+            }
+            return len;
+        }
+
+        /// <summary>
+        /// A text wider than len is cut by Trunc and gets "..." at its end.
+        /// </summary>
+        public static string TruncTail(string v, int len)
+        {
+            if (StringLength(v) <= len)
+            {
+                return v;
+            }
+            return Trunc(v, len) + "...";
+        }
+
+        /// <summary>
+        /// TruncTail to len; with line above 0, a run wider than line without a space gets a
+        /// "&lt;br&gt;" so that it wraps in a narrow box.
+        /// </summary>
+        public static string TruncWidth(string v, int len, int line)
+        {
+            string s = TruncTail(v, len);
+            if (line <= 0)
+            {
+                return s;
+            }
+            StringBuilder sb = new StringBuilder();
+            int w = 0;
+            foreach (char c in s)
+            {
+                w = c == ' ' ? 0 : w + (c > 127 ? 2 : 1);
+                if (w > line)
+                {
+                    sb.Append("<br>");
+                    w = c > 127 ? 2 : 1;
+                }
+                sb.Append(c);
+            }
+            return sb.ToString();
+        }
+
+        /// <summary>
+        /// The emotion code [EM]n[/EM] (n as listed by /Utility/Emotion.aspx) becomes its image.
+        /// </summary>
+        public static string Emotion2Html(string v)
+        {
+            return Regex.Replace(v, @"\[EM\](\d{1,2})\[/EM\]", "<img src=\"/Images/Emotion/$1.gif\">");
+        }
+
+        /// <summary>
+        /// Keeps the Chinese characters; every other character becomes a space between words.
+        /// </summary>
+        public static string PureChinese2(string inputString)
+        {
+            return Regex.Replace(inputString, @"[^\u4e00-\u9fa5]", " ");
+        }
+
+        public static string DESEncrypt(string v)
+        {
+            return UrlEncrypt(v);
+        }
+
+        public static string DESDecrypt(string v)
+        {
+            return UrlDecrypt(v);
+        }
         #endregion
 
     }

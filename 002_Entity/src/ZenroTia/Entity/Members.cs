@@ -1,5 +1,8 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.Web;
+using FirebirdSql.Data.FirebirdClient;
 
 namespace ZenroTia.Entity
 {
@@ -224,6 +227,239 @@ namespace ZenroTia.Entity
         #endregion
     }
     
+    #region Members
+    /// <summary>
+    /// The members table, and the login state of the request: the member's id in the session,
+    /// and with "remember" a cookie "id.token" that logs in again when the session is new.
+    /// </summary>
+    public class Members : FirebirdHelper
+    {
+        private static string Database = "TBLMEMBERS";
+        private static string Columns = "IDSYSTEM,IDSTYLE,IDDEPARTMENT,CLOGINNAME,CPASSWORD,IDGENDER,CAVATAR,CNAME,CPHONE,CMOBILE,CMAIL,CQQ,CINTERESTS,IBLOGS,IFANS,IFOCUS,IRANK,DVISIT,DCREATE";
+        private static string Key = "ZENROTIA_MEMBER";
+
+        private MemberInfo _Default = null;
+
+        /// <summary>
+        /// The logged-in member after Initialize or Login, else null.
+        /// </summary>
+        public MemberInfo Default
+        {
+            get { return _Default; }
+        }
+
+        public List<MemberInfo> Query(string conditionString, string orderString)
+        {
+            List<MemberInfo> list = new List<MemberInfo>();
+            string sql = "SELECT * FROM " + Database + " " + conditionString + " " + orderString;
+            try
+            {
+                FbDataReader dr = ExecuteReader(sql);
+                while (dr.Read())
+                {
+                    list.Add(Read(dr));
+                }
+                dr.Close();
+            }
+            catch (Exception ex)
+            {
+                throw new WeiboException("Entity.Members,Query:" + sql, ex);
+            }
+            return list;
+        }
+
+        /// <summary>
+        /// An empty MemberInfo (id 0) when there is no such member.
+        /// </summary>
+        public MemberInfo Load(int local_id)
+        {
+            MemberInfo item = new MemberInfo();
+            string sql = "SELECT * FROM " + Database + " WHERE ID=@ID";
+            try
+            {
+                FbDataReader dr = ExecuteReader(sql, new FbParameter("@ID", local_id));
+                if (dr.Read())
+                {
+                    item = Read(dr);
+                }
+                dr.Close();
+            }
+            catch (Exception ex)
+            {
+                throw new WeiboException("Entity.Members,Load:" + sql, ex);
+            }
+            return item;
+        }
+
+        /// <summary>
+        /// The password is kept as the hash that Login checks; item itself is not changed.
+        /// </summary>
+        public bool Insert(MemberInfo item, out int index)
+        {
+            index = 0;
+            object[] values = { item.idSystem, item.idStyle, item.idDepartment, item.cLoginName, Hash(item.cLoginName, item.cPassword),
+                                item.idGender, item.cAvatar, item.cName, item.cPhone, item.cMobile, item.cMail, item.cQQ, item.cInterests,
+                                item.iBlogs, item.iFans, item.iFocus, item.iRank, item.dVisit, item.dCreate };
+            string[] names = Columns.Split(',');
+            FbParameter[] parameters = new FbParameter[names.Length];
+            for (int i = 0; i < names.Length; i++)
+            {
+                parameters[i] = new FbParameter("@" + names[i], values[i]);
+            }
+            string sql = "INSERT INTO " + Database + " (" + Columns + ") VALUES (@" + Columns.Replace(",", ",@") + ") RETURNING ID";
+            try
+            {
+                FbDataReader dr = ExecuteReader(sql, parameters);
+                if (dr.Read())
+                {
+                    index = Convert.ToInt32(dr[0]);
+                }
+                dr.Close();
+            }
+            catch (Exception ex)
+            {
+                throw new WeiboException("Entity.Members,Insert:" + sql, ex);
+            }
+            return index > 0;
+        }
+
+        public bool UpdateByCommand(int local_id, string command)
+        {
+            string sql = "UPDATE " + Database + " SET " + XString.UnTail(command) + " WHERE ID=@ID";
+            try
+            {
+                ExecuteSql(sql, new FbParameter("@ID", local_id));
+            }
+            catch (Exception ex)
+            {
+                throw new WeiboException("Entity.Members,UpdateByCommand:" + sql, ex);
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Deletes the member with what the member wrote, followed and said (the admin page).
+        /// </summary>
+        public void Remove(int local_id, string loginName, int checkcode)
+        {
+            if (checkcode != 127823492) return;
+            ArrayList alist = new ArrayList();
+            alist.Add("DELETE FROM " + Database + " WHERE ID=@ID");
+            alist.Add("DELETE FROM TBLBLOG WHERE IDUSER=@ID");
+            alist.Add("DELETE FROM TBLFILES WHERE IDUSER=@ID");
+            alist.Add("DELETE FROM TBLDISCUSS WHERE IDUSER=@ID");
+            alist.Add("DELETE FROM TBLATTENTION WHERE IDUSER=@ID OR IDINFO=@ID");
+            alist.Add("DELETE FROM TBLMESSAGE WHERE IDUSER=@ID OR IDSAYER=@ID");
+            alist.Add("DELETE FROM TBLWEIXIN WHERE IDSAYER=@ID OR IDLISTENER=@ID");
+            try
+            {
+                ExecuteSqlTran(alist, new FbParameter("@ID", local_id));
+            }
+            catch (Exception ex)
+            {
+                throw new WeiboException("Entity.Members,Remove:" + loginName, ex);
+            }
+        }
+
+        /// <summary>
+        /// Sets Default from the session, or from the remember cookie when its token still
+        /// matches the member's password.
+        /// </summary>
+        public void Initialize()
+        {
+            HttpContext context = HttpContext.Current;
+            int id = 0;
+            if (context.Session[Key] != null)
+            {
+                id = (int)context.Session[Key];
+            }
+            else if (context.Request.Cookies[Key] != null)
+            {
+                string[] parts = context.Request.Cookies[Key].Value.Split('.');
+                if (parts.Length == 2 && int.TryParse(parts[0], out id) && parts[1] == Token(Load(id)))
+                {
+                    context.Session[Key] = id;
+                }
+                else
+                {
+                    id = 0;
+                }
+            }
+            _Default = IndexHelper.IsUser(id) ? Users.Find(id) : null;
+        }
+
+        /// <summary>
+        /// On a right name and password the member is logged in for the session, and with
+        /// remember for 30 days by cookie; Default tells which.
+        /// </summary>
+        public void Login(string loginName, string password, bool remember)
+        {
+            _Default = null;
+            UserInfo user = Users.FindByName(XString.SqlSafe(loginName));
+            if (!IndexHelper.IsUser(user.id)) return;
+            MemberInfo item = Load(user.id);
+            if (item.cPassword != Hash(item.cLoginName, password)) return;
+
+            HttpContext.Current.Session[Key] = item.id;
+            if (remember)
+            {
+                HttpCookie cookie = new HttpCookie(Key, item.id + "." + Token(item));
+                cookie.Expires = DateTime.Now.AddDays(30);
+                HttpContext.Current.Response.Cookies.Add(cookie);
+            }
+            _Default = user;
+        }
+
+        public void Logout()
+        {
+            HttpContext.Current.Session.Remove(Key);
+            HttpContext.Current.Request.Cookies.Remove(Key);
+            HttpCookie cookie = new HttpCookie(Key, "");
+            cookie.Expires = DateTime.Now.AddDays(-1);
+            HttpContext.Current.Response.Cookies.Add(cookie);
+            _Default = null;
+        }
+
+        // Passwords count without case, as MemberInfo keeps them; the hash is salted with the
+        // login name as project passwords are with the title.
+        private static string Hash(string loginName, string password)
+        {
+            return XString.MD5(loginName.ToLower() + "-" + XString.SqlSafe(password).ToLower());
+        }
+
+        private static string Token(MemberInfo item)
+        {
+            return XString.MD5(item.id + "." + item.cPassword);
+        }
+
+        private static MemberInfo Read(FbDataReader dr)
+        {
+            MemberInfo item = new MemberInfo();
+            item.id = Convert.ToInt32(dr["ID"]);
+            item.idSystem = Convert.ToInt32(dr["IDSYSTEM"]);
+            item.idStyle = Convert.ToInt32(dr["IDSTYLE"]);
+            item.idDepartment = Convert.ToInt32(dr["IDDEPARTMENT"]);
+            item.cLoginName = dr["CLOGINNAME"].ToString();
+            item.cPassword = dr["CPASSWORD"].ToString();
+            item.idGender = Convert.ToInt32(dr["IDGENDER"]);
+            item.cAvatar = dr["CAVATAR"].ToString();
+            item.cName = dr["CNAME"].ToString();
+            item.cPhone = dr["CPHONE"].ToString();
+            item.cMobile = dr["CMOBILE"].ToString();
+            item.cMail = dr["CMAIL"].ToString();
+            item.cQQ = dr["CQQ"].ToString();
+            item.cInterests = dr["CINTERESTS"].ToString();
+            item.iBlogs = Convert.ToInt32(dr["IBLOGS"]);
+            item.iFans = Convert.ToInt32(dr["IFANS"]);
+            item.iFocus = Convert.ToInt32(dr["IFOCUS"]);
+            item.iRank = Convert.ToInt32(dr["IRANK"]);
+            item.dVisit = Convert.ToDateTime(dr["DVISIT"]);
+            item.dCreate = Convert.ToDateTime(dr["DCREATE"]);
+            return item;
+        }
+    }
+    #endregion
+
     #region XMembers
     /// <summary>
     /// XMember
