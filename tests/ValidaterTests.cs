@@ -5,8 +5,13 @@ using Xunit;
 
 namespace ZenroTia.Tests
 {
-    public class ValidaterTests
+    public class ValidaterTests : System.IDisposable
     {
+        // Under Mono a stand-in request sends later config reads to Web.config handling: the
+        // database tests' connection string is read before one exists, and none is left behind.
+        static ValidaterTests() { System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(ZenroTia.Entity.FirebirdHelper).TypeHandle); }
+        public void Dispose() { HttpContext.Current = null; }
+
         // a login form as the Login pages register it, posted with the given query
         static void Post(string query)
         {

@@ -61,7 +61,7 @@ namespace ZenroTia.Entity
 
         public static void Append(AttributeInfo item)
         {
-            item.id = Convert.ToInt32(FirebirdScalar.Execute("INSERT INTO TBLBLOG_ATTRIBUTES (IDBLOG,IDPROJECT,IDUSER,IATTTYPE,CATTVALUE,DCREATE) " +
+            item.id = Convert.ToInt32(FirebirdHelper.ExecuteScalar("INSERT INTO TBLBLOG_ATTRIBUTES (IDBLOG,IDPROJECT,IDUSER,IATTTYPE,CATTVALUE,DCREATE) " +
                 "VALUES (@p0,@p1,@p2,@p3,@p4,@p5) RETURNING ID", item.idBlog, item.idProject, item.idUser, item.iAttType, item.cAttValue, item.dCreate));
             Items.Add(item);
         }
@@ -72,7 +72,7 @@ namespace ZenroTia.Entity
         /// </summary>
         public static void Remove(int idBlog, int idUser = 0, int iAttType = -1)
         {
-            FirebirdScalar.Execute("DELETE FROM TBLBLOG_ATTRIBUTES WHERE IDBLOG=@p0 AND (@p1=0 OR IDUSER=@p1) AND (@p2<0 OR IATTTYPE=@p2)", idBlog, idUser, iAttType);
+            FirebirdHelper.ExecuteScalar("DELETE FROM TBLBLOG_ATTRIBUTES WHERE IDBLOG=@p0 AND (@p1=0 OR IDUSER=@p1) AND (@p2<0 OR IATTTYPE=@p2)", idBlog, idUser, iAttType);
             Items.RemoveAll(a => a.idBlog == idBlog && (idUser == 0 || a.idUser == idUser) && (iAttType < 0 || a.iAttType == iAttType));
         }
 

@@ -100,7 +100,7 @@ namespace ZenroTia.Entity
 
         public static bool Insert(DepartmentInfo item)
         {
-            FirebirdParams.Execute("INSERT INTO TBLDEPARTMENTS (IDROOT,ILEVEL,IDUSER,CTITLE,CCONTENT,CAVATAR) VALUES (@p0,@p1,@p2,@p3,@p4,@p5)",
+            FirebirdHelper.ExecuteScalar("INSERT INTO TBLDEPARTMENTS (IDROOT,ILEVEL,IDUSER,CTITLE,CCONTENT,CAVATAR) VALUES (@p0,@p1,@p2,@p3,@p4,@p5)",
                 item.idRoot, item.iLevel, item.idUser, item.cTitle, item.cContent, item.cAvatar);
             Initialize();
             return true;
@@ -109,7 +109,7 @@ namespace ZenroTia.Entity
         // 只有创建者可以删除
         public static bool Delete(int id, int user)
         {
-            FirebirdParams.Execute("DELETE FROM TBLDEPARTMENTS WHERE ID=@p0 AND IDUSER=@p1", id, user);
+            FirebirdHelper.ExecuteScalar("DELETE FROM TBLDEPARTMENTS WHERE ID=@p0 AND IDUSER=@p1", id, user);
             Initialize();
             return true;
         }

@@ -60,13 +60,13 @@ namespace ZenroTia.Entity
             // 调用者都给出同一个校验码，同 Blogs.Remove
             if (checkcode != 66273823) return;
             if (Find(item.idProject, item.idUser)) return;
-            FirebirdParams.Execute("INSERT INTO TBLJOINERS (IDPROJECT,IDUSER) VALUES (@p0,@p1)", item.idProject, item.idUser);
+            FirebirdHelper.ExecuteScalar("INSERT INTO TBLJOINERS (IDPROJECT,IDUSER) VALUES (@p0,@p1)", item.idProject, item.idUser);
             Items.Add(item);
         }
 
         public static void Remove(int project, int user)
         {
-            FirebirdParams.Execute("DELETE FROM TBLJOINERS WHERE IDPROJECT=@p0 AND IDUSER=@p1", project, user);
+            FirebirdHelper.ExecuteScalar("DELETE FROM TBLJOINERS WHERE IDPROJECT=@p0 AND IDUSER=@p1", project, user);
             Items.RemoveAll(delegate(JoinerInfo j) { return j.idProject == project && j.idUser == user; });
         }
 

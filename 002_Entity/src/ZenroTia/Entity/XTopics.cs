@@ -31,7 +31,7 @@ namespace ZenroTia.Entity
         /// </summary>
         public bool Insert(TopicInfo item)
         {
-            FirebirdScalar.Execute("MERGE INTO " + Database + " T USING RDB$DATABASE ON T.CTITLE=@p0 " +
+            FirebirdHelper.ExecuteScalar("MERGE INTO " + Database + " T USING RDB$DATABASE ON T.CTITLE=@p0 " +
                 "WHEN MATCHED THEN UPDATE SET T.ICOUNT=T.ICOUNT+1 " +
                 "WHEN NOT MATCHED THEN INSERT (IDUSER,CTITLE,ICOUNT,DCREATE) VALUES (@p1,@p0,1,@p2)", item.cTitle, item.idUser, item.dCreate);
             return true;
