@@ -3,7 +3,7 @@
 # ZENROTIA when missing and the database from schema.sql when missing (ZENROTIA owns the tables).
 # Run as root: reads SYSDBA's password from /etc/firebird/3.0/SYSDBA.password.
 set -euo pipefail
-DB=/var/lib/firebird/3.0/data/zenrotia.fdb
+DB=${ZENROTIA_DB:-/var/lib/firebird/3.0/data/zenrotia.fdb}
 up() { (exec 3<>/dev/tcp/127.0.0.1/3050) 2>/dev/null; }
 if ! up; then
     /etc/init.d/firebird3.0 start
