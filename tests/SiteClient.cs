@@ -12,6 +12,9 @@ namespace ZenroTia.Tests
     public class SiteClient
     {
         public static string Root = "http://127.0.0.1:" + (Environment.GetEnvironmentVariable("ZENROTIA_PORT") ?? "8080");
+
+        // The first member registered is the administrator (Regist gives it idStyle 128): "admin" comes first.
+        static SiteClient() { Member("admin"); }
         public CookieContainer Cookies = new CookieContainer();
         public string UserAgent = "Mozilla/5.0 (Windows NT 6.1; rv:20.0) Firefox/20.0";
         public int Status;
