@@ -28,8 +28,11 @@ namespace ZenroTia.Tests
 
             Assert.True(new Discuss().Insert(new DiscussInfo(id, bob, "评论 comment")));
             Assert.Equal("评论 comment", new Discuss().Query("WHERE IDINFO=" + id, "")[0].cContent);
+            new Focus().Delete(alice, bob);
             Assert.True(new Focus().Insert(new FocusInfo(alice, bob)));
-            Assert.NotEmpty(new Focus().Query("WHERE IDINFO=" + alice + " AND IDUSER=" + bob, ""));
+            Assert.False(new Focus().Insert(new FocusInfo(alice, bob)));
+            Assert.Single(new Focus().Query("WHERE IDINFO=" + alice + " AND IDUSER=" + bob, ""));
+            new Focus().Delete(alice, bob);
             int before = new Messages().Query("WHERE IDUSER=" + bob, "").Count;
             Assert.True(new Messages().Insert(new MessageInfo(0, bob, alice, "私信 " + id)));
             Assert.Equal(before + 1, new Messages().Query("WHERE IDUSER=" + bob, "").Count);
