@@ -8,6 +8,7 @@
 </head><body>
 <z:Header runat="server" />
 <%= PageNavigate %>
+<span id="blog_company"><img src="/Images/ajax-loader2.gif"></span>
 <z:Footer runat="server" />
-<script><%= PageScript %></script>
+<script><%= PageScript %>GetList("#blog_company", 11);</script>
 </body></html>

@@ -5,5 +5,5 @@
 </head><body>
 <%= PageBuffer %>
 <%= PageNavigate %>
-<%= PageDate %>
+<script><%= PageDate %></script>
 </body></html>
