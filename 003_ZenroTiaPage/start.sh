@@ -26,6 +26,12 @@ cp "$ROOT"/004_ThumbsDbViewerCSharp/src/bin/Debug/net48/*.dll \
 
 if [ -f "$ROOT/002_Entity/db/setup.sh" ]; then bash "$ROOT/002_Entity/db/setup.sh"; fi
 
+# jQuery from npm (package.json here), under the names the pages load: /Common/jQuery-2.0.0.min.js,
+# and /Common/jQuery-1.3.2.js for old IE.
+[ -d "$HERE/node_modules" ] || (cd "$HERE" && npm install --no-audit --no-fund --ignore-scripts)
+cp "$HERE/node_modules/jquery2/dist/jquery.min.js" "$SITE/Common/jQuery-2.0.0.min.js"
+cp "$HERE/node_modules/jquery1/dist/node-jquery.js" "$SITE/Common/jQuery-1.3.2.js"
+
 # The code spells URLs in other cases than the files have (/images and /Images, /Computer/Weixin
 # and /Computer/WeiXin, /utility/departmentback.aspx ...), and Mono 6.8 finds files by exact case
 # only: every path of the sites gets a case-blind rewrite to its real spelling when the asked
