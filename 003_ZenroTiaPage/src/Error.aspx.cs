@@ -9,6 +9,8 @@ namespace ZenroTia.Page
     {
         protected void Page_Load(object sender, EventArgs e)
         {  
+            // As /Mobile/Copyright.aspx: with no error this throws, and Page_Error writes the licence message.
+            Exception objErr = Server.GetLastError().GetBaseException();
         } 
         protected void Page_Error(object sender, EventArgs e)
         {

@@ -27,7 +27,7 @@ namespace ZenroTia.Page
 
 			if ( theId <= 0 )
 			{
-				Response.Redirect("/Computer/ProjectsList.aspx");
+				Response.Redirect("/Computer/ProjectList.aspx");
 			}
 
 			//项目主人
