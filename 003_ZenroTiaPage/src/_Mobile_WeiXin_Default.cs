@@ -90,7 +90,7 @@ namespace ZenroTia.Page
                     else
                     {
                         prints.AppendLine("<div class=\"right_memo\">");
-                        prints.AppendLine("" + XString.TruncWidth(xin.cContent, 210, 30) + "");
+                        prints.AppendLine("" + (xin.cContent.Contains("onclick=") ? xin.cContent : XString.TruncWidth(xin.cContent, 210, 30)) + "");
                         prints.AppendLine("</div>");
                     }
 
@@ -111,7 +111,7 @@ namespace ZenroTia.Page
                     else
                     {
                         prints.AppendLine("<div class=\"left_memo\">");
-                        prints.AppendLine("" + XString.TruncWidth(xin.cContent, 210, 30) + "");
+                        prints.AppendLine("" + (xin.cContent.Contains("onclick=") ? xin.cContent : XString.TruncWidth(xin.cContent, 210, 30)) + "");
                         prints.AppendLine("</div>");
                     }
 
