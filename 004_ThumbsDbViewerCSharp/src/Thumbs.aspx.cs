@@ -20,7 +20,7 @@ namespace ThumbsDbViewer_CSharp
         {
 
             // The cache file is looked up in the page's own folder.
-            string inputFile = Server.MapPath(".") + "\\"+"thumbs.db";
+            string inputFile = Path.Combine(Server.MapPath("."), "thumbs.db");
             if (File.Exists(inputFile))
             {
                 ThumbDB thumbDB = new ThumbDB(inputFile);
@@ -46,7 +46,7 @@ namespace ThumbsDbViewer_CSharp
                     {
                         string thumbfile = thumbfiles[i];
                         // Only cache entries whose file still exists beside the page are listed.
-                        if (File.Exists(Server.MapPath(".") + "\\" + thumbfile))
+                        if (File.Exists(Path.Combine(Server.MapPath("."), thumbfile)))
                         {
                             Image image = new Image();
                             // The name is URL-encoded so spaces and other reserved characters
