@@ -43,7 +43,7 @@ namespace ZenroTia.Page
             UserInfo me = Users.Browse;
             if (me.IsLogin == false) { Response.Redirect("/Computer/Login.aspx"); }
             string path_inc = Server.MapPath("/").ToLower().Replace("\\", "/");
-            string app_path = Server.MapPath("/EasyShare").ToLower().Replace("\\", "/");
+            string app_path = Server.MapPath("/EasyShare").Replace("\\", "/");
             path_root = app_path + "/";
             string path = app_path;
             if (Request["path"] != null)
@@ -203,7 +203,7 @@ namespace ZenroTia.Page
             bool valid = false;
             foreach (string user_path in user_paths)
             {
-                if (this.path_string.StartsWith(user_path.ToLower()))
+                if (this.path_string.StartsWith(user_path, StringComparison.OrdinalIgnoreCase))
                 {
                     root = user_path.ToLower();
                     valid = true;

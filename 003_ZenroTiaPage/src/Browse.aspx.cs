@@ -26,7 +26,7 @@ namespace ZenroTia.Page
 
             if (!browse.IsLogin) { Response.Redirect("/Mobile/Login.aspx");}
 
-            string root = (Server.MapPath("/EasyShare")).ToLower().Replace("\\", "/");
+            string root = (Server.MapPath("/EasyShare")).Replace("\\", "/");
             
             string path = root + "/";
 
@@ -206,7 +206,7 @@ namespace ZenroTia.Page
             {
                 string base_full = FullDirectory(p);
 
-                if (full != null && base_full != null && path_string.StartsWith(p.ToLower()) && full.StartsWith(base_full, StringComparison.OrdinalIgnoreCase))
+                if (full != null && base_full != null && path_string.StartsWith(p, StringComparison.OrdinalIgnoreCase) && full.StartsWith(base_full, StringComparison.OrdinalIgnoreCase))
                 {
                     root = p.ToLower();
                     found = true; break;

@@ -28,7 +28,7 @@ namespace ZenroTia.Page
 
             string path = "";
             if (Request["path"] != null)
-                path = Request["path"].ToString().ToLower();
+                path = Request["path"].ToString();
 
             string opr = "";
             if (Request["opr"] != null)

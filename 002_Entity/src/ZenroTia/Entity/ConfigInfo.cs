@@ -418,11 +418,11 @@ public static class XConfig
     }
 
     /// <summary>
-    /// Paths are normalised to forward slashes and lower case before the duplicate check.
+    /// Paths are normalised to forward slashes before the duplicate check.
     /// </summary>
     public static void ShareAppend(string path)
     {
-        path = path.Replace("\\", "/").ToLower();
+        path = path.Replace("\\", "/");
         if (Info.cSharePath.Contains(path) == false)
         {
             // Joined with "|" for saving, then switched back to newlines for in-memory use.
@@ -444,7 +444,7 @@ public static class XConfig
 
     public static bool ShareExists(string path)
     {
-        return (Info.cSharePath.Contains(path.ToLower()));
+        return (Info.cSharePath.Contains(path));
     }
 
     public static bool IsChinese
