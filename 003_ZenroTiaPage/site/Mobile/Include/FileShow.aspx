@@ -4,5 +4,5 @@
 <%= Me.Css() %>
 </head><body>
 <%= PageBuffer %>
-<a href="<%= PageFile %>"><%= PageFile %></a>
+<a href="/Utility/FileDownload.aspx?id=<%= HttpUtility.UrlEncode(Request["id"]) %>"><%= PageFile %></a>
 </body></html>
