@@ -9,7 +9,7 @@ namespace ZenroTia.Tests
     public class ThumbDBTests
     {
         // Writes a Thumbs.db: a Catalog of two entries (ids 1 and 12) and their streams "1" and "21".
-        private static void Write(string path, byte[] jpeg1, byte[] jpeg12)
+        internal static void Write(string path, byte[] jpeg1, byte[] jpeg12)
         {
             MemoryStream catalog = new MemoryStream();
             BinaryWriter w = new BinaryWriter(catalog);
