@@ -389,8 +389,9 @@ namespace ZenroTia.Entity
         }
 
         /// <summary>
-        /// On a right name and password the member is logged in for the session, and with
-        /// remember for 30 days by cookie; Default tells which.
+        /// On a right name and password Default is the member; with remember the member is also
+        /// logged in, for the session and for 30 days by cookie (without, the admin page's witness
+        /// check leaves the session as it is).
         /// </summary>
         public void Login(string loginName, string password, bool remember)
         {
@@ -400,9 +401,9 @@ namespace ZenroTia.Entity
             MemberInfo item = Load(user.id);
             if (item.cPassword != Hash(item.cLoginName, password)) return;
 
-            HttpContext.Current.Session[Key] = item.id;
             if (remember)
             {
+                HttpContext.Current.Session[Key] = item.id;
                 HttpCookie cookie = new HttpCookie(Key, item.id + "." + Token(item));
                 cookie.Expires = DateTime.Now.AddDays(30);
                 HttpContext.Current.Response.Cookies.Add(cookie);

@@ -249,7 +249,7 @@ namespace ZenroTia.Entity
 
         public static Boolean Append(int id)
         {
-            if (Items.Count > XConfig.GetCopyright)
+            if (Items.Count >= XConfig.GetCopyright)
             {
                 return false;
             }
