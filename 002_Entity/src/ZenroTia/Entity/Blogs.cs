@@ -33,6 +33,7 @@ namespace ZenroTia.Entity
             {
                 item.ContentEvaluating();
             }
+            string content = item.cContent;
             if (item.cContent.Length > XContent.MAXLENGTH)
             {
                 string filename = XContent.Filename(Checkcode(item), item.dCreate);
@@ -59,6 +60,7 @@ namespace ZenroTia.Entity
             StrSql.Append("'" + DateTime.Now.ToString(Common.F1) + "',");           // DSHOW,
             StrSql.Append("'" + item.dCreate.ToString(Common.F1) + "'");            // DCREATE
             StrSql.Append(") ");
+            item.cContent = content;    // the caller keeps the whole text (XBlogs.Append)
             try
             {
                 FirebirdHelper.ExecuteSql(StrSql.ToString());

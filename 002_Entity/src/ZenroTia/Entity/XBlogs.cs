@@ -792,12 +792,13 @@ namespace ZenroTia.Entity
         {
             if (MinIndex == 0 && MaxIndex == 0)
             {
-                Items = Entity.Query("TOP 1000 *", "ORDER BY ID DESC");
+                List<BlogInfo> loaded = Entity.Query("TOP 1000 *", "ORDER BY ID DESC");
 
-                if (Items.Count == 0)
+                if (loaded.Count == 0)
                 {
                     return;
                 }
+                Items = loaded;
 
                 foreach (BlogInfo b in Items)
                 {
@@ -853,6 +854,8 @@ namespace ZenroTia.Entity
         public static void Append(BlogInfo blog)
         {
             Items.Add(blog);
+            if (MinIndex == 0) { MinIndex = blog.id; }      // Initialize (every 3 s) then loads no second copy
+            if (MaxIndex < blog.id) { MaxIndex = blog.id; }
             if (hash[blog.id] == null)
             {
                 hash.Add(blog.id, blog);
@@ -861,6 +864,7 @@ namespace ZenroTia.Entity
 
         public static void Remove(int id)
         {
+            hash.Remove(id);
             foreach (BlogInfo b in Items)
             {
                 if (b.id == id)
@@ -880,7 +884,7 @@ namespace ZenroTia.Entity
             else
             {
                 BlogInfo b = Entity.Load(id);
-                Items.Add(b);
+                if (b.id > 0) { Items.Add(b); }     // no empty message (id 0) in the timelines
                 return b;
             }
         }
