@@ -128,10 +128,16 @@ function ShowPad(n) {
 }
 function SliderFix(side, left) { $('#slider_' + side).css('left', left + 'px'); }
 
-// Follow (title "create") or unfollow (title "delete") member id.
+// Follow (title "create") or unfollow (title "delete") member id; a list of found members
+// (Computer/Search #user_find, Mobile/SearchMember #members) is searched again, a page reloaded.
 function FocusAction(el, id, checksum) {
     var url = el.title == 'delete' ? '/Utility/FocusErase.aspx' : '/Utility/FocusCreate.aspx';
-    $.get(url, { id: id, checksum: checksum }, function (answer) { if (answer == 'OK') { window.location.reload(); } else { alert(answer); } });
+    $.get(url, { id: id, checksum: checksum }, function (answer) {
+        if (answer != 'OK') { alert(answer); }
+        else if ($(el).closest('#user_find').length) { ShowPad(0); }
+        else if ($(el).closest('#members').length) { $('#members').prev('form').submit(); }
+        else { window.location.reload(); }
+    });
 }
 function BlogDelete(id, checksum) { BlogErase(id, checksum, /\/blog\.aspx$/i.test(window.location.pathname) ? '/Computer/' : null); }
 function BlogDelete_Mobile(id, checksum) { BlogErase(id, checksum, '/Mobile/'); }
