@@ -23,8 +23,9 @@ function Thumb(url) {
     var dot = url.lastIndexOf('.');
     return /^http:/i.test(url) || dot < 0 ? url : url.substring(0, dot) + '_thumbs' + url.substring(dot);
 }
+// The galleries' pictures (Computer and Mobile: div imgList title="url") as thumbnails.
 $(function () {
-    $("div[id='imgList'][tips]").each(function () { $(this).html('<img src="' + Thumb($(this).attr('title')) + '">'); });
+    $("div[id='imgList'][title]").each(function () { $(this).html('<img src="' + Thumb($(this).attr('title')) + '">'); });
 });
 
 function AudioShow(el, url) { el.onclick = null; $(el).html('<audio src="' + url + '" controls autoplay></audio>'); }

@@ -49,7 +49,8 @@ function CreateDiscuss(el) {
     }
     $.post('/Utility/DiscussCreate.aspx', { idBlog: $('#idBlog').val(), cContent: answers.join(' ') }, function () { window.location.reload(); });
 }
-// The comment form of /Utility/BlogDiscuss.
+// The comment form of /Utility/BlogDiscuss, sent from the page it is in (Computer or Mobile Blog):
+// DiscussCreate's answer would lead to the Computer page.
 function CreateDiscussSingle() {
-    if ($.trim($('#cContent').val()).length) { document.form1.submit(); }
+    if ($.trim($('#cContent').val()).length) { $.post('/Utility/DiscussCreate.aspx', $(document.form1).serialize(), function () { window.location.reload(); }); }
 }
