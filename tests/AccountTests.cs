@@ -75,7 +75,7 @@ namespace ZenroTia.Tests
             Assert.Contains("登录名、密码错误", browser.Post("/Computer/Login.aspx", "cLoginName=alice&cPassword=wrongpwd"));
             Assert.Contains("登录名、密码错误", browser.Post("/Mobile/Login.aspx", "cLoginName=alice&cPassword=wrongpwd"));
             browser.Post("/Mobile/Login.aspx", "cLoginName=alice&cPassword=alicepwd");
-            Assert.Equal("/Computer/", browser.Location);
+            Assert.Equal("/Mobile/", browser.Location);
 
             // next time: a new session with only the member's cookie is still logged in
             SiteClient later = new SiteClient();

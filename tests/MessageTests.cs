@@ -144,6 +144,7 @@ namespace ZenroTia.Tests
             Assert.NotEqual("", thumb);
             Assert.Contains(doc, panel);
             Assert.Equal(200, Status(thumb));
+            Assert.Contains(thumb, bob.Get("/Mobile/Blog.aspx?id=" + IdOf(alice, text)));
 
             // Only its writer deletes it, with the checksum its list gives.
             Match delete = Regex.Match(panel, "BlogDelete\\(([0-9]+),'([0-9a-f]+)'\\)");

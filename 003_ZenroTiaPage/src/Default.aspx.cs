@@ -172,7 +172,7 @@ namespace ZenroTia.Page
             //documents
             foreach (DocumentInfo d in docList)
             {
-                if (d.id == blog.id)
+                if (d.idInfo == blog.id)
                 {
                     int iStyle = Common.FileStyle(d.cExtention);
                     switch (iStyle)

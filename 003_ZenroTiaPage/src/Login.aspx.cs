@@ -77,7 +77,7 @@ namespace ZenroTia.Page
                 Members.Login(LoginName, Password, true);
                 if (Members.Default != null)
                 {
-                    Response.Redirect("/Computer/");
+                    Response.Redirect("/Mobile/");
                 }
                 
                 if (XConfig.IsChinese)
