@@ -23,8 +23,13 @@ function Thumb(url) {
     var dot = url.lastIndexOf('.');
     return /^http:/i.test(url) || dot < 0 ? url : url.substring(0, dot) + '_thumbs' + url.substring(dot);
 }
+// The galleries' pictures (div imgList, title the picture; Computer/Gallery's have tips too): the
+// thumbnail, a click shows the picture.
 $(function () {
-    $("div[id='imgList'][tips]").each(function () { $(this).html('<img src="' + Thumb($(this).attr('title')) + '">'); });
+    $("div[id='imgList'][title]").each(function () {
+        var thumb = Thumb($(this).attr('title'));
+        $(this).html('<img src="' + thumb + '">').click(function () { ImageShow2(this, thumb); });
+    });
 });
 
 function AudioShow(el, url) { el.onclick = null; $(el).html('<audio src="' + url + '" controls autoplay></audio>'); }
