@@ -149,6 +149,8 @@ namespace ZenroTia.Tests
                     Assert.Contains(XString.UrlEncrypt(dir + "Sub"), folder);
                     Assert.Contains("\"@" + XString.UrlEncrypt(dir + "a.jpg") + "\"", folder);
                     Assert.Contains("\"!" + XString.UrlEncrypt(dir + "note.txt") + "\"", folder);
+                    // the sub-folder's 上级目录 leads back to the folder (a path from the root "/")
+                    Assert.Contains("?path=" + XString.UrlEncrypt(dir) + "'", admin.Get(page + "?path=" + XString.UrlEncrypt(dir + "Sub")));
                 }
                 string type;
                 Assert.Equal(thumb, Fetch(admin, "/Utility/Thumbs.aspx?file=" + XString.UrlEncrypt(dir + "a.jpg"), null, null, out type));

@@ -55,7 +55,7 @@ namespace ZenroTia.Page
                 path += "/";
             }
             this.path_string = path;
-            this.PathArray = path.Split(new char[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
+            this.PathArray = path.TrimEnd('/').Split(new char[] { '/' });
             StringBuilder sb = new StringBuilder();
             StringBuilder sstr = new StringBuilder();
             sstr.AppendLine("current_path = \"" + XString.UrlEncrypt(path_string) + "\";");

@@ -44,7 +44,7 @@ namespace ZenroTia.Page
 
             path_string = root;
 
-            PathArray = root.Split(new char[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
+            PathArray = root.TrimEnd('/').Split(new char[] { '/' });
             
             StringBuilder buffer = new StringBuilder();
             StringBuilder script = new StringBuilder();
