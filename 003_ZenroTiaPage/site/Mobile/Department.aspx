@@ -4,6 +4,6 @@
 <title><%= PageTitle %></title>
 <%= Me.Css() %>
 </head><body>
+<div class="sbt" onclick="<%= PageScript %>">&lt;&lt;</div>
 <%= PageBuffer %>
-<script><%= PageScript %></script>
 </body></html>
