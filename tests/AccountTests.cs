@@ -90,8 +90,13 @@ namespace ZenroTia.Tests
             later.Get("/");
             Assert.Equal("/Computer/Login.aspx", later.Location);
 
+            CookieCollection cookies = browser.Cookies.GetCookies(new Uri(SiteClient.Root));
             browser.Get("/Computer/Logout.aspx");
             Assert.Equal("/Computer/Login.aspx", browser.Location);
+            // a request still under way at logout, with the old cookies, does not log the member in again
+            SiteClient late = new SiteClient();
+            late.Cookies.Add(cookies);
+            late.Get("/Utility/UserSummery.aspx");
             browser.Get("/");
             Assert.Equal("/Computer/Login.aspx", browser.Location);
         }

@@ -375,12 +375,10 @@ namespace ZenroTia.Entity
             }
             else if (context.Request.Cookies[Key] != null)
             {
+                // Read on each request, not kept in the session: a request still under way when the
+                // member logs out cannot log the member in again.
                 string[] parts = context.Request.Cookies[Key].Value.Split('.');
-                if (parts.Length == 2 && int.TryParse(parts[0], out id) && parts[1] == Token(Load(id)))
-                {
-                    context.Session[Key] = id;
-                }
-                else
+                if (!(parts.Length == 2 && int.TryParse(parts[0], out id) && parts[1] == Token(Load(id))))
                 {
                     id = 0;
                 }
