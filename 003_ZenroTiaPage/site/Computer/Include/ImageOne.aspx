@@ -3,7 +3,7 @@
 <html><head>
 <%= Me.Css() %>
 </head><body>
-<form method="post" enctype="multipart/form-data" action="/Utility/UploadPrc.aspx" target="upload_echo"><input type="file" name="Filedata"><input type="submit"></form>
+<form method="post" enctype="multipart/form-data" action="/Utility/UploadPrc.aspx" target="upload_echo"><input type="file" name="Filedata" required><input type="submit"></form>
 <%= PageBuffer %>
-<iframe name="upload_echo" src="/Utility/UploadEcho.aspx" style="display:none;" onload="if (this.done) { window.location.reload(); } this.done = 1;"></iframe>
+<iframe name="upload_echo" src="/Utility/UploadEcho.aspx" style="display:none;" onload="if (this.done) { window.location.replace(window.location.pathname); } this.done = 1;"></iframe>
 </body></html>

@@ -4,6 +4,6 @@
 <%= Me.Css() %>
 </head><body>
 <%= UserName %>
-<form runat="server" enctype="multipart/form-data"><input type="file" name="file"><input type="submit"></form>
+<form runat="server" enctype="multipart/form-data"><input type="file" name="file" required><input type="submit"></form>
 <%= PageHelp %>
 </body></html>
