@@ -50,6 +50,7 @@ error_log $RUN/nginx-error.log;
 events { }
 http {
     include /etc/nginx/mime.types;
+    charset utf-8;    # Mono answers text/html without a charset; the pages are UTF-8
     access_log $RUN/nginx-access.log;
     client_body_temp_path $RUN/body;
     fastcgi_temp_path $RUN/fastcgi;
