@@ -91,7 +91,6 @@ namespace ZenroTia.Tests
             string notice = Unique("notice"), secret = Unique("secret");
             Assert.Equal(" ", Write(alice, notice, 1));
             Assert.Equal(" ", Write(alice, secret, 3));
-            Thread.Sleep(1100); // Personal lists what was written before this second
 
             Assert.Contains(notice, bob.Get("/Utility/BlogList.aspx?cmd=11"));
             Assert.DoesNotContain(secret, bob.Get("/Utility/BlogList.aspx?cmd=11"));
@@ -104,6 +103,19 @@ namespace ZenroTia.Tests
             Assert.Contains(notice, phone.Get("/Mobile/Company.aspx"));
             Assert.Contains(notice, phone.Get("/Mobile/Default.aspx"));
             Assert.DoesNotContain(secret, phone.Get("/Mobile/Personal.aspx"));
+        }
+
+        [Fact]
+        public void AnAnswerShowsOnTheSubjectPagesAtOnce()
+        {
+            SiteClient alice = SiteClient.Member("alice");
+            string subject = Unique("subject"), answer = Unique("answer");
+            Assert.Equal(" ", Write(alice, subject, 0));
+            int id = IdOf(alice, subject);
+            Assert.Equal(" ", alice.Post("/Utility/WritePrc.aspx", "cContent=" + answer + "&idstyle=0&from=" + id + "&predate="));
+            Assert.Contains(answer, alice.Get("/Computer/Subject.aspx?id=" + id));
+            alice.UserAgent = "Mozilla/5.0 (iPhone; CPU iPhone OS 6_0 like Mac OS X) Mobile/10A403";
+            Assert.Contains(answer, alice.Get("/Mobile/Subject.aspx?id=" + id));
         }
 
         [Fact]

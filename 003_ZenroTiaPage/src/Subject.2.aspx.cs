@@ -41,7 +41,7 @@ public partial class _Mobile_Subject : System.Web.UI.Page
         int iPageno = 1;
         if (Request["page"] != null) { iPageno = int.Parse(Request["page"].ToString()); if (iPageno < 1 || iPageno > 100) { iPageno = 1; } }
         PageBuffer = XBlogs.ListForMobile(0, id, (int)BlogStyle.All, Me.id, iPageno, iPagesize,
-        "WHERE IDHREF=" + id + " AND ID!=IDHREF AND (DCREATE<'"+ DateTime.Now.ToString(Common.F1) + "')",
+        "WHERE IDHREF=" + id + " AND ID!=IDHREF AND (DCREATE<'"+ DateTime.Now.AddSeconds(5).ToString(Common.F1) + "')",
         "", "/Mobile/Subject.aspx","","");
     }
 }

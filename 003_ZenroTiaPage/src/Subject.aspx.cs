@@ -99,7 +99,7 @@ namespace ZenroTia.Page
                 }
             }
         
-            string  iWhere  = "WHERE IDHREF=" + iBlogID + " AND ID!=IDHREF AND (DCREATE<'" + DateTime.Now.ToString(Common.F1) + "')";
+            string  iWhere  = "WHERE IDHREF=" + iBlogID + " AND ID!=IDHREF AND (DCREATE<'" + DateTime.Now.AddSeconds(5).ToString(Common.F1) + "')";
             int iRecords = 0;
             PageBuffer = XBlogs.List(0, iBlogID, 0, iUser.id, iPageIndex, iPageSize, iWhere, "", "", "", "", out iRecords);
             PageSummary = "ShowSummary2(" + iBlog.idUser + ");";

@@ -139,7 +139,7 @@ namespace ZenroTia.Page
                     sout.Append(" AND ");
                     sout.Append("(IDUSER=" + browse.id + ")");
                     sout.Append(" AND ");
-                    sout.Append("(DCREATE<'" + DateTime.Now.ToString(Common.F1) + "') ");
+                    sout.Append("(DCREATE<'" + DateTime.Now.AddSeconds(5).ToString(Common.F1) + "') ");
                     code = XBlogs.List(0, 0, 0, browse.id, iPages, iRecords,
                      sout.ToString(), "", 
                      "/Computer/Personal.aspx", "", "", out RecordIndex);
