@@ -68,6 +68,14 @@ namespace ZenroTia.Tests
         }
 
         [Fact]
+        public void ATooShortRegistPasswordLeavesTheModeAsItWas()
+        {
+            SiteClient admin = SiteClient.Member("admin");
+            Assert.Contains("注册口令太短了", admin.Post("/Admin/RegistMode.aspx", "registmode=1&RegistPassword=abc"));
+            Assert.DoesNotContain("cPasswordAdm", new SiteClient().Get("/Computer/Regist.aspx"));
+        }
+
+        [Fact]
         public void LoginRefusesAWrongPasswordRemembersTheMemberAndLogsOut()
         {
             SiteClient.Member("alice");

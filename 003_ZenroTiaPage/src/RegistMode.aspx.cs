@@ -37,8 +37,7 @@ namespace ZenroTia.Page
                 {
                     mode = int.Parse(Request.Form["registmode"].ToString());
                     // 保存配置
-                    XConfig.Info.iRegistMode = mode;
-                    if (mode == 0) { XConfig.Save(); }
+                    if (mode == 0) { XConfig.Info.iRegistMode = mode; XConfig.Save(); }
                     PageResult = "OK";
                     if (XConfig._err.Length > 0)
                     {
@@ -52,6 +51,7 @@ namespace ZenroTia.Page
                         if (Request.Form["RegistPassword"].ToString().Length >= 6)
                         {
                             XConfig._err = "";
+                            XConfig.Info.iRegistMode = mode;
                             XConfig.Info.cRegistPassword = XString.DESEncrypt(XString.SqlSafe(Request.Form["RegistPassword"].ToString().ToLower()));
                             XConfig.Save();
                             XConfig.Info.cRegistPassword = XString.SqlSafe(Request.Form["RegistPassword"].ToString().ToLower());
