@@ -137,6 +137,8 @@ namespace ZenroTia.Page
                                 {
                                     ZenroTia.Entity.Members members = new ZenroTia.Entity.Members();
                                     members.Remove(int.Parse(useridDel), loginNameDel, 127823492);
+                                    Users.Remove(useractor.id);
+                                    XBlogs.RemoveOf(useractor.id);
                                     strResult = "删除了用户(" + loginNameDel + ")的所有信息！";
                                 }
                             }
@@ -152,6 +154,12 @@ namespace ZenroTia.Page
                         if (onwerDel.Length == 9 && XString.PureNumber(weiboList).Length >= 9)
                         {
                             XBlogs.Entity.Remove(712312, weiboList, int.Parse(onwerDel));
+                            foreach (string idDel in weiboList.Split(','))
+                            {
+                                int id;
+                                // 只移除数据库中已删除的微博
+                                if (int.TryParse(idDel.Trim(), out id) && XBlogs.Entity.Load(id).id == 0) { XBlogs.Remove(id); XAttributes.Remove(id); }
+                            }
                             strResult = "删除了用户(" + onwerDel + ")的指定微博信息！";
                         }
                     }

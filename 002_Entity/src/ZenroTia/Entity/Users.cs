@@ -269,6 +269,24 @@ namespace ZenroTia.Entity
             return true;
         }
 
+        public static void Remove(int id)
+        {
+            List<UserInfo> left = Items.FindAll(u => u.id != id);
+            Hashtable ids = new Hashtable();
+            Hashtable names = new Hashtable();
+            for (int i = 0; i < left.Count; i++)
+            {
+                ids.Add(left[i].id, i);
+                if (names[left[i].cLoginName.ToLower()] == null)
+                {
+                    names.Add(left[i].cLoginName.ToLower(), i);
+                }
+            }
+            Items = left;
+            hash_id = ids;
+            hash_name = names;
+        }
+
         public static UserInfo Browse
         {
             get

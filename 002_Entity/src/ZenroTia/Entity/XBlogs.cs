@@ -875,6 +875,11 @@ namespace ZenroTia.Entity
             }
         }
 
+        public static void RemoveOf(int idUser)
+        {
+            foreach (BlogInfo b in Items.FindAll(x => x.idUser == idUser)) { Remove(b.id); }
+        }
+
         public static BlogInfo Load(int id)
         {
             if (hash[id] != null)
