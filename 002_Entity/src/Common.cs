@@ -139,6 +139,17 @@ public static class Common
     }
     #endregion
 
+    #region 校验码
+    // A random key of this run of the site: the checksums that guard links, forms and uploads are
+    // made from their text and this key, so no one outside the site can make them.
+    private static readonly string SignKey = Guid.NewGuid().ToString("N");
+
+    public static string Sign(string v)
+    {
+        return XString.MD5(v + "!" + SignKey);
+    }
+    #endregion
+
     #region 错误报告
     public static string Error(string err)
     {
