@@ -150,6 +150,15 @@ public static class Common
     }
     #endregion
 
+    #region 页面文字
+    // A stored text (SqlSafe keeps ' as &#39;) written into a page or an attribute: it shows as
+    // the member typed it, and its markup shows as text.
+    public static string Html(string v)
+    {
+        return System.Web.HttpUtility.HtmlEncode(System.Web.HttpUtility.HtmlDecode(v));
+    }
+    #endregion
+
     #region 错误报告
     public static string Error(string err)
     {
