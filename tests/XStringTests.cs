@@ -14,6 +14,8 @@ namespace ZenroTia.Tests
             Assert.NotEqual("今天开会 meeting at 9", cipher);
             Assert.Equal("今天开会 meeting at 9", XString.AESDecrypt(cipher, key));
             Assert.NotEqual("今天开会 meeting at 9", XString.AESDecrypt(cipher, "SW20130506070810"));
+            // a key of a size AES does not take fails, instead of giving the plain text back as the cipher
+            Assert.ThrowsAny<System.Security.Cryptography.CryptographicException>(() => XString.AESEncrypt("今天开会 meeting at 9", "SW2013"));
         }
 
         [Fact]

@@ -21,7 +21,8 @@ namespace    Elvitra.Base
         #region AES 加密解密
      
         private static byte[] _aes_key = new byte[] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
-        private static string _aes_keystring = "SUPERAES12345678";
+        // The key of the one-argument overloads: the setting XString.AESKey, else the built-in one.
+        private static string _aes_keystring = System.Configuration.ConfigurationManager.AppSettings["XString.AESKey"] ?? "SUPERAES12345678";
 
         public static byte[] AESEncrypt(byte[] inputByteArray, string strKey)
         {
@@ -46,7 +47,8 @@ namespace    Elvitra.Base
             }
             catch
             {
-                return inputByteArray;
+                // A key of a size AES does not take: no plain text goes out as if it were encrypted.
+                throw;
             }
         }
 
@@ -160,7 +162,9 @@ namespace    Elvitra.Base
 
         }
 
-        private static string _QueryStringKey = "grandprz";
+        // The key of the URL cipher: the setting XString.UrlKey, else the built-in one (Config.xml keeps the
+        // registration password in this cipher).
+        private static string _QueryStringKey = System.Configuration.ConfigurationManager.AppSettings["XString.UrlKey"] ?? "grandprz";
         public static string UrlEncrypt(string QueryString)
         {
             return XString.UrlEncrypt(QueryString, _QueryStringKey);
