@@ -74,7 +74,13 @@ namespace ZenroTia.Tests
             Assert.Contains("<img src=\"/Images/Emotion/3.gif\">", panel);
             Assert.Contains(">#" + topic + "#</a>", panel);
             Assert.Contains(topic, alice.Get("/Utility/HuaTi.aspx"));
-            Assert.Contains(plain, bob.Get("/Computer/BlogList.aspx?id=" + Regex.Match(panel, "Detail.aspx\\?id=([0-9]+)").Groups[1].Value));
+            string owner = Regex.Match(panel, "Detail.aspx\\?id=([0-9]+)").Groups[1].Value;
+            Assert.Contains(plain, bob.Get("/Computer/BlogList.aspx?id=" + owner));
+
+            // The link to the neighbouring message shows its first 60 letters as text: an emotion there is not cut in half.
+            string near = Unique("near") + new string('x', 36);
+            Assert.Equal(" ", Write(alice, near + " [EM]3[/EM] end", 0));
+            Assert.Contains(">" + near + "  end</a>", bob.Get("/Utility/BlogNext.aspx?id=" + (IdOf(alice, near) + 1) + "&iduser=" + owner));
 
             // Longer than XContent.MAXLENGTH (500): kept in a file, read back whole.
             string text = Unique("long") + " " + new string('x', 600) + " " + end;
@@ -185,6 +191,12 @@ namespace ZenroTia.Tests
             Assert.Contains(comment, alice.Get("/Utility/DiscussFloat.aspx?id=" + id));
             Assert.Equal("1", alice.Get("/Utility/BlogInfo.aspx?id=" + id + "&cmd=0"));
             Assert.Contains("dis_count_" + id + "\">1<", Panel(alice, text));
+
+            // The writer's notice of a comment shows the comment as typed.
+            bob.Post("/Utility/DiscussCreate.aspx", "idBlog=" + id + "&mode=1&DiscussContent=" + Uri.EscapeDataString(comment + " 1 < 2 & 3 > 2"));
+            string notice = alice.Get("/Utility/Messages.aspx");
+            Assert.Contains(comment + " 1 &lt; 2 &amp; 3 &gt; 2", notice);
+            Assert.DoesNotContain("1 < 2", notice);
         }
 
         [Fact]

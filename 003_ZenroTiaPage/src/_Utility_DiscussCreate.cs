@@ -48,6 +48,7 @@ namespace ZenroTia.Page
                 return;
             }
 
+            string said = XString.Emotion2Html(Common.Html(entity.cContent));   // the comment as typed, with its emotions, for the notice below
             if (entity.cContent.Contains("[EM]"))
             {
                 entity.cContent = XString.Emotion2Html(entity.cContent);
@@ -61,12 +62,12 @@ namespace ZenroTia.Page
                 StringBuilder buf = new StringBuilder();
                 if (XConfig.IsChinese)
                 {
-                    buf.Append("" + browse.cLoginName + "给您微博发表评论说“" + entity.cContent + "”");
+                    buf.Append("" + browse.cLoginName + "给您微博发表评论说“" + said + "”");
                     buf.Append("<a href=\"" + UrlHelper.BlogUrl(blog.id) + "#AA\">点击查看...</a>");
                 }
                 if (XConfig.IsEnglish)
                 {
-                    buf.Append("" + browse.cLoginName + " write discuss " + entity.cContent + " for your blog, ");
+                    buf.Append("" + browse.cLoginName + " write discuss " + said + " for your blog, ");
                     buf.Append("<a href=\"" + UrlHelper.BlogUrl(blog.id) + "#AA\">detail...</a>");
                 }
                 MessageInfo msg = new MessageInfo(XMessage.CodeOfDiscuss(idBlog, blog.idUser), blog.idUser, browse.id, buf.ToString());
