@@ -48,7 +48,7 @@ namespace ZenroTia.Page
                     UserInfo cert = Users.Find(members.Default.id);
                     if (cert != null)
                     {
-                        if (cert.dCreate < DateTime.Now.AddDays(-10) && cert.iBlogs >= 10)
+                        if (cert.id != browse.id && cert.dCreate < DateTime.Now.AddDays(-10) && cert.iBlogs >= 10)
                         {
                             Session["ADMIN_CHECK"] = (object)members.Default.cLoginName;
                         }
