@@ -28,16 +28,16 @@ namespace ZenroTia.Page
             sb.AppendLine("<span id=\"sound_pad\"></span>");
             sb.AppendLine("<div id=\"blog_d_mid\" style=\"\">");
             sb.AppendLine("<img src=\"" + dept.cAvatar + "\" style=\"margin-bottom:10px;\"><br>");
-            sb.AppendLine("<b style=\"font-size:16px;\">" + dept.cTitle + "</b><br>");
+            sb.AppendLine("<b style=\"font-size:16px;\">" + Common.Html(dept.cTitle) + "</b><br>");
             foreach (DepartmentInfo info2 in list2)
             {
-                sb.Append("" + Z.C("上级") + "&nbsp;:&nbsp;" + info2.cTitle + "<br>");
+                sb.Append("" + Z.C("上级") + "&nbsp;:&nbsp;" + Common.Html(info2.cTitle) + "<br>");
             }
             if (sons.Count > 0)
             {
                 foreach (DepartmentInfo info3 in sons)
                 {
-                    sb.Append("" + Z.C("下级") + "&nbsp;:&nbsp;" + info3.cTitle + "<br>");
+                    sb.Append("" + Z.C("下级") + "&nbsp;:&nbsp;" + Common.Html(info3.cTitle) + "<br>");
                 }
             }
             if (dept.cContent.Length > 1)
@@ -78,11 +78,11 @@ namespace ZenroTia.Page
                     sb.Append("<div style=\"float:left;width:130px;padding-top:3px;overflow:hidden;white-space:nowrap;-o-text-overflow:ellipsis;text-overflow:ellipsis;\">");
                     if (XJoiners.Find(info4.id, login.id))
                     {
-                        sb.Append("<a href=\"" + UrlHelper.ProjectUrl(info4.id) + "\">" + info4.cTitle + "</a>");
+                        sb.Append("<a href=\"" + UrlHelper.ProjectUrl(info4.id) + "\">" + Common.Html(info4.cTitle) + "</a>");
                     }
                     else
                     {
-                        sb.Append("" + info4.cTitle + " (未加入)");
+                        sb.Append("" + Common.Html(info4.cTitle) + " (未加入)");
                     }
                     sb.Append("<br>" + info4.dEnd.ToString(Common.F4) + "");
                     sb.Append("</div>");

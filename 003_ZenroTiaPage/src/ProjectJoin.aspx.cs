@@ -39,10 +39,10 @@ namespace ZenroTia.Page
                     XMembers.Entity.UpdateByCommand(idUser, "IDSTYLE=" + user.idStyle);
 
                     //写消息Message---项目管理员加入
-                    string info = "您被邀请加入" + project.cTitle + "项目！<a href=\"" + UrlHelper.ProjectUrl(project.id) + "\">点击浏览...</a>";
+                    string info = "您被邀请加入" + Common.Html(project.cTitle) + "项目！<a href=\"" + UrlHelper.ProjectUrl(project.id) + "\">点击浏览...</a>";
                     if (XConfig.IsEnglish)
                     {
-                        info = "You were invited as leader to join project(" + project.cTitle + ")! <a href=\"" + UrlHelper.ProjectUrl(project.id) + "\">visit...</a>";
+                        info = "You were invited as leader to join project(" + Common.Html(project.cTitle) + ")! <a href=\"" + UrlHelper.ProjectUrl(project.id) + "\">visit...</a>";
                     }
                     XMessage.Append(new MessageInfo(XMessage.CodeOfJoin(idProject, idUser), idUser, browse.id, info));
                 }

@@ -26,7 +26,7 @@ namespace ZenroTia.Page
             {
                 if (prj.cTitle.Contains(search))
                 {
-                    string dispTitle = prj.cTitle.Replace(search, "<font class=\"r12\">" + search + "</font>");
+                    string dispTitle = Common.Html(prj.cTitle).Replace(Common.Html(search), "<font class=\"r12\">" + Common.Html(search) + "</font>");
 
                     if (XJoiners.Find(prj.id, browse.id))
                     {
