@@ -19,6 +19,7 @@ namespace ZenroTia.Page
             Response.ContentType = "text/html;charset=UTF-8";
             int idProject = 0;
             if (Request["id"] != null) { idProject = int.Parse(Request["id"].ToString()); }
+            if (!Users.Browse.IsLogin || !XJoiners.Find(idProject, Users.Browse.id)) return;   // only the project's members see its members, as on its page
 
             StringBuilder sb = new StringBuilder();
             List<JoinerInfo> joins = XJoiners.MembersOf(idProject);
