@@ -26,7 +26,7 @@ namespace ZenroTia.Page
             if (Request["checksum"] != null)
             {
                 checksum = XString.SqlSafe(Request["checksum"].ToString().ToLower());
-                if ( string.Compare( checksum , XString.MD5 (  id.ToString() + browse.id.ToString() ) , true ) == 0)
+                if ( string.Compare( checksum , Common.Sign (  id.ToString() + browse.id.ToString() ) , true ) == 0)
                 { 
                     XProjects.Delete(id, browse.id);
                 }

@@ -88,7 +88,7 @@ namespace ZenroTia.Page
                     if (!XProjects.HasChildren(info.id))
                     {
                         sb.Append("<div class=\"marker_over\" style=\"margin-right:0px;\" ");
-                        sb.Append("onclick=\"if(confirm('" + Z.C("确实要删除这个项目吗？") + "')) { window.location='/Utility/ProjectDelete.aspx?id=" + info.id + "&checksum=" + XString.MD5(info.id.ToString() + myInfo.id.ToString()) + "'; }\">" + Z.C("删除") + "</div>");
+                        sb.Append("onclick=\"if(confirm('" + Z.C("确实要删除这个项目吗？") + "')) { window.location='/Utility/ProjectDelete.aspx?id=" + info.id + "&checksum=" + Common.Sign(info.id.ToString() + myInfo.id.ToString()) + "'; }\">" + Z.C("删除") + "</div>");
                     }
                 }
                 sb.AppendLine("</td>");
