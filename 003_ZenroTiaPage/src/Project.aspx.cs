@@ -86,7 +86,7 @@ namespace ZenroTia.Page
                     if (end_time.Day != 1)
                     {
                         end_time =
-                            end_time.AddMonths(1).AddDays((double)(1 - end_time.Day));
+                            end_time.AddDays((double)(1 - end_time.Day)).AddMonths(1);
                     }
                 }
                 // The fields must hold the final range before scale is computed, because XB reads
@@ -95,9 +95,9 @@ namespace ZenroTia.Page
                 this.end_time = end_time;
                 // The bar chart is 698 px wide and the visible range fills 90% of it, so with a
                 // 31-day range the scale is 0.9*698/31 ≈ 20.26 px per day. DaysOffset returns 0
-                // when end is not after start, which makes this a division by zero: the double
-                // result is Infinity, and XB's int cast of it is unspecified.
-                this.scale = 0.9 * num2 / DaysOffset(start_time, end_time);
+                // when the range is under a day or end is not after start: such a range counts
+                // as one day, so the scale stays finite.
+                this.scale = 0.9 * num2 / Math.Max(1, DaysOffset(start_time, end_time));
                 BlogWriter writer =
                     Attachments.My(this.browse.id);
                 writer.Reset();

@@ -51,7 +51,7 @@ namespace ZenroTia.Page {
             if (Request["t2"] != null) { tm2 = DateTime.Parse(Request["t2"].ToString() + " 23:59:59"); custom_step = true; }
             if (!custom_step) {
                 if (tm1.Day != 1) { tm1 = tm1.AddDays(1 - tm1.Day); }
-                if (tm2.Day != 1) { tm2 = tm2.AddMonths(1); tm2 = tm2.AddDays(1 - tm2.Day); }
+                if (tm2.Day != 1) { tm2 = tm2.AddDays(1 - tm2.Day); tm2 = tm2.AddMonths(1); }
             }
 
             this.start_time = tm1;
@@ -63,7 +63,7 @@ namespace ZenroTia.Page {
 
             //图像初始化
             double scale_x = 0.9;
-            this.scale = scale_x * ((width - 0) - this.pageLeft - this.pageOffset * 2) / DaysOffset(tm1, tm2);
+            this.scale = scale_x * ((width - 0) - this.pageLeft - this.pageOffset * 2) / Math.Max(1, DaysOffset(tm1, tm2));
             using (Bitmap bitmap = new Bitmap(width, height, PixelFormat.Format32bppArgb)) {
             using (Graphics g = Graphics.FromImage(bitmap)) {
                 g.SmoothingMode = SmoothingMode.HighQuality;
@@ -204,7 +204,7 @@ namespace ZenroTia.Page {
                     g.DrawLine(pen1, x3,  y, x3,  y1);
                     g.FillRectangle(new SolidBrush(Color.FromArgb(128, 255, 255, 255)), new Rectangle(x3,  y, (int)(szTag.Width + 5), (int)(szTag.Height + 5)));
                     g.DrawRectangle(pen1, new Rectangle(x3, y,  (int)(szTag.Width + 5), (int)(szTag.Height + 5)));
-                    g.DrawString(tag, font07, new SolidBrush(Color.FromArgb(255, 255, 255)), x3 + 3,  y + 3);
+                    g.DrawString(tag, font07, brush, x3 + 3,  y + 3);
                 }
             }
         }
