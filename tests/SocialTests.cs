@@ -76,6 +76,11 @@ namespace ZenroTia.Tests
             Assert.Contains(mark, bob.Get("/Mobile/Fans.aspx"));
             Assert.Contains("FocusAction(this," + b + ",", alice.Get("/Mobile/Focus.aspx"));
             if (!bobFollowed) { Assert.Equal("OK", Follow(bob, a, true)); }
+            // on bob's fans lists carol is offered her own follow of alice, not bob's
+            SiteClient carol = SiteClient.Member("carol");
+            if (Follows(carol, a)) { Follow(carol, a, false); }
+            Assert.Contains("title=\"create\" onclick=\"FocusAction(this," + a + ",", carol.Get("/Computer/Fans.aspx?id=" + b));
+            Assert.Contains("title=\"create\" onclick=\"FocusAction(this," + a + ",", carol.Get("/Mobile/Fans.aspx?id=" + b));
             Assert.Contains("FocusAction(this," + b + ",'" + Md5(b) + "')\">取消关注(互粉)", alice.Get("/Computer/Focus.aspx"));
 
             Assert.Equal("OK", Follow(alice, b, false));

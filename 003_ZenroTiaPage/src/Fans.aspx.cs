@@ -51,10 +51,10 @@ namespace ZenroTia.Page
          System.Collections.Generic.List<FocusInfo> focusList = XFocus.Query(onwer.id, onwer.id);
          Hashtable hTable = new Hashtable();//反向查找：哪些人关注你
 
-         foreach (FocusInfo dr in focusList)
+         foreach (FocusInfo dr in XFocus.Query(browse.id, 0))
             {
             // 若关注列表该用户的编号，且之前没有添加过
-            if (dr.idUser == onwer.id && hTable[dr.idInfo] == null)
+            if (dr.idUser == browse.id && hTable[dr.idInfo] == null)
                {
                hTable.Add(dr.idInfo, onwer.id);
                }

@@ -59,9 +59,9 @@ namespace ZenroTia.Page
             //取出粉丝。。。。。。............
             List<FocusInfo> list = XFocus.Query(onwer.id, onwer.id);
             Hashtable focus = new Hashtable();
-            foreach (FocusInfo info in list)
+            foreach (FocusInfo info in XFocus.Query(browse.id, 0))
             {
-                if (info.idUser == onwer.id && focus[info.idInfo] == null)
+                if (info.idUser == browse.id && focus[info.idInfo] == null)
                 {
                     focus.Add(info.idInfo, onwer.id);
                 }
