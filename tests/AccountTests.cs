@@ -152,6 +152,32 @@ namespace ZenroTia.Tests
         }
 
         [Fact]
+        public void TypedNamesWithMarkupCharactersShowAsTyped()
+        {
+            // a login name and profile fields holding <, >, " and &, as request validation lets them through
+            string typed = "x<1> & \"y\"", shown = "x&lt;1&gt; &amp; &quot;y&quot;", field = Uri.EscapeDataString(typed);
+            Assert.Contains("value=\"" + shown + "\"", new SiteClient().Post("/Computer/Login.aspx", "cLoginName=" + field + "&cPassword=wrongpwd"));
+            Assert.Contains("value=\"" + shown + "\"", new SiteClient().Post("/Mobile/Login.aspx", "cLoginName=" + field + "&cPassword=wrongpwd"));
+
+            SiteClient bob = SiteClient.Member("bob");
+            int id = int.Parse(Regex.Match(bob.Get("/Utility/UserSummery.aspx"), @"Detail\.aspx\?id=(\d+)").Groups[1].Value);
+            bob.Post("/Computer/Detail.aspx", "cName=" + field + "&idGender=0&cPhone=" + field + "&cMobile=1&cMail=" + field + "&cQQ=1&cInterests=" + field);
+            Assert.Contains("name=\"cName\" size=\"8\" value=\"" + shown + "\"", bob.Get("/Computer/Detail.aspx"));
+            SiteClient carol = SiteClient.Member("carol");
+            Assert.Contains("<td>" + shown + "</td>", carol.Get("/Computer/Detail.aspx?id=" + id));
+            string info = carol.Get("/Utility/UserInfo.aspx?id=" + id);
+            Assert.Contains("&nbsp;:&nbsp;" + shown + "</div>", info);
+            // carol follows bob, with the checksum the page gives: her friends lists show his fields
+            carol.Get("/Utility/FocusCreate.aspx?id=" + id + "&checksum=" + Regex.Match(info, @"FocusAction\(this," + id + ",'(\\w+)'").Groups[1].Value);
+            foreach (string friends in new[] { carol.Get("/Computer/WeiXin/Friends.aspx"), carol.Get("/Mobile/WeiXin/Friends.aspx") })
+            {
+                Assert.Contains("&nbsp;:&nbsp;" + shown, friends);
+                Assert.Contains("href=\"mailto:" + shown + "\"", friends);
+                Assert.DoesNotContain(typed, friends);
+            }
+        }
+
+        [Fact]
         public void UploadedAvatarIsTheMiddleSquareShrunkAndCanBeCropped()
         {
             SiteClient carol = SiteClient.Member("carol");

@@ -171,27 +171,27 @@ namespace ZenroTia.Page
 
                 iBuilder.AppendLine("<tr>");
                 iBuilder.AppendLine("<td align=right nowrap>" + Z.C("姓名") + "&nbsp;:&nbsp;</td>");
-                iBuilder.AppendLine("<td><input type=\"text\" id=\"cName\" name=\"cName\" size=\"8\" value=\"" + iMember.cName + "\"></td>");
+                iBuilder.AppendLine("<td><input type=\"text\" id=\"cName\" name=\"cName\" size=\"8\" value=\"" + Common.Html(iMember.cName) + "\"></td>");
                 iBuilder.AppendLine("</tr>");
 
                 iBuilder.AppendLine("<tr>");
                 iBuilder.AppendLine("<td align=right nowrap>" + Z.C("电话") + "&nbsp;:&nbsp;</td>");
-                iBuilder.AppendLine("<td><input type=\"text\" id=\"cPhone\" name=\"cPhone\" value=\""+iMember.cPhone+"\"></td>");
+                iBuilder.AppendLine("<td><input type=\"text\" id=\"cPhone\" name=\"cPhone\" value=\""+Common.Html(iMember.cPhone)+"\"></td>");
                 iBuilder.AppendLine("</tr>");
 
                 iBuilder.AppendLine("<tr>");
                 iBuilder.AppendLine("<td align=right nowrap>" + Z.C("手机") + "&nbsp;:&nbsp;</td>");
-                iBuilder.AppendLine("<td><input type=\"text\" id=\"cMobile\" name=\"cMobile\" value=\"" + iMember.cMobile + "\"></td>");
+                iBuilder.AppendLine("<td><input type=\"text\" id=\"cMobile\" name=\"cMobile\" value=\"" + Common.Html(iMember.cMobile) + "\"></td>");
                 iBuilder.AppendLine("</tr>");
 
                 iBuilder.AppendLine("<tr>");
                 iBuilder.AppendLine("<td align=right nowrap>" + Z.C("邮箱") + "&nbsp;:&nbsp;</td>");
-                iBuilder.AppendLine("<td><input type=\"text\" id=\"cMail\" name=\"cMail\" size=\"24\" value=\"" + iMember.cMail + "\"></td>");
+                iBuilder.AppendLine("<td><input type=\"text\" id=\"cMail\" name=\"cMail\" size=\"24\" value=\"" + Common.Html(iMember.cMail) + "\"></td>");
                 iBuilder.AppendLine("</tr>");
 
                 iBuilder.AppendLine("<tr>");
                 iBuilder.AppendLine("<td align=right nowrap>ＱＱ&nbsp;:&nbsp;</td>");
-                iBuilder.AppendLine("<td><input type=\"text\" id=\"cQQ\" name=\"cQQ\" value=\"" + iMember.cQQ + "\"></td>");
+                iBuilder.AppendLine("<td><input type=\"text\" id=\"cQQ\" name=\"cQQ\" value=\"" + Common.Html(iMember.cQQ) + "\"></td>");
                 iBuilder.AppendLine("</tr>");
 
                 iBuilder.AppendLine("<tr>");
@@ -205,7 +205,7 @@ namespace ZenroTia.Page
                 {
                     iBuilder.AppendLine("<span class=\"check_echo\">Words you focus...</span><br>");
                 }
-                iBuilder.AppendLine("<textarea id=\"cInterests\" name=\"cInterests\" cols=\"25\" rows=\"3\">" + iMember.cInterests + "</textarea>");
+                iBuilder.AppendLine("<textarea id=\"cInterests\" name=\"cInterests\" cols=\"25\" rows=\"3\">" + Common.Html(iMember.cInterests) + "</textarea>");
                 iBuilder.AppendLine("</td>");
                 iBuilder.AppendLine("</tr>");
 
@@ -243,34 +243,34 @@ namespace ZenroTia.Page
 
                iBuilder.AppendLine("<tr>");
                 iBuilder.AppendLine("<td align=right nowrap>" + Z.C("姓名") + "&nbsp;:&nbsp;</td>");
-                iBuilder.AppendLine("<td>" + iMember.cName + "</td>");
+                iBuilder.AppendLine("<td>" + Common.Html(iMember.cName) + "</td>");
                 iBuilder.AppendLine("</tr>");
 
                 iBuilder.AppendLine("<tr>");
                 iBuilder.AppendLine("<td align=right nowrap>" + Z.C("电话") + "&nbsp;:&nbsp;</td>");
-                iBuilder.AppendLine("<td>" + iMember.cPhone + "</td>");
+                iBuilder.AppendLine("<td>" + Common.Html(iMember.cPhone) + "</td>");
                 iBuilder.AppendLine("</tr>");
 
                 iBuilder.AppendLine("<tr>");
                 iBuilder.AppendLine("<td align=right nowrap>" + Z.C("手机") + "&nbsp;:&nbsp;</td>");
-                iBuilder.AppendLine("<td>" + iMember.cMobile + "</td>");
+                iBuilder.AppendLine("<td>" + Common.Html(iMember.cMobile) + "</td>");
                 iBuilder.AppendLine("</tr>");
 
                 iBuilder.AppendLine("<tr>");
                 iBuilder.AppendLine("<td align=right nowrap>" + Z.C("邮箱") + "&nbsp;:&nbsp;</td>");
-                iBuilder.AppendLine("<td>" + iMember.cMail + "</td>");
+                iBuilder.AppendLine("<td>" + Common.Html(iMember.cMail) + "</td>");
                 iBuilder.AppendLine("</tr>");
 
                 iBuilder.AppendLine("<tr>");
                 iBuilder.AppendLine("<td align=right nowrap>ＱＱ&nbsp;:&nbsp;</td>");
-                iBuilder.AppendLine("<td>" + iMember.cQQ + "</td>");
+                iBuilder.AppendLine("<td>" + Common.Html(iMember.cQQ) + "</td>");
                 iBuilder.AppendLine("</tr>");
 
                
 
                 iBuilder.AppendLine("<tr>");
                 iBuilder.AppendLine("<td align=right nowrap>" + Z.C("关注热点") + "&nbsp;:&nbsp;</td>");
-                iBuilder.AppendLine("<td>" + iMember.cInterests + "</td>");
+                iBuilder.AppendLine("<td>" + Common.Html(iMember.cInterests) + "</td>");
                 iBuilder.AppendLine("</tr>");
 
                 iBuilder.AppendLine("</table>");

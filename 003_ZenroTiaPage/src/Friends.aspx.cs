@@ -75,17 +75,17 @@ namespace ZenroTia.Page
                     buffer.AppendLine("<a href=\"/Mobile/BlogList.aspx?id=" + info.id + "\" style=\"font-size:16px;\">" + info.cLoginName + "</a> ");
                     if (info.idDepartment > 0)
                     {
-                        buffer.AppendLine(" <a href=\"/Mobile/Department.aspx\">" + info.cDepartment + "</a><br>");
+                        buffer.AppendLine(" <a href=\"/Mobile/Department.aspx\">" + Common.Html(info.cDepartment) + "</a><br>");
                     }
                     else
                     {
                         buffer.AppendLine(" <a href=\"/Mobile/Department.aspx?mode=1\">" + (""+Z.C("未知部门")) + "</a><br>");
                     }
-                    buffer.AppendLine("" + (""+Z.C("姓名")) + "&nbsp;:&nbsp;" + info.cName + "<br>");
-                    buffer.AppendLine("" + (""+Z.C("电话")) + "&nbsp;:&nbsp;" + info.cPhone + " <br>");
-                    buffer.AppendLine("" + (""+Z.C("手机")) + "&nbsp;:&nbsp;" + info.cMobile + " <br>");
-                    buffer.AppendLine("" + (""+Z.C("邮箱")) + "&nbsp;:&nbsp;<a href=\"mailto:" + info.cMail + "\">" + info.cMail + "</a> <br>");
-                    buffer.AppendLine("ＱＱ&nbsp;:&nbsp;" + info.cQQ + " ");
+                    buffer.AppendLine("" + (""+Z.C("姓名")) + "&nbsp;:&nbsp;" + Common.Html(info.cName) + "<br>");
+                    buffer.AppendLine("" + (""+Z.C("电话")) + "&nbsp;:&nbsp;" + Common.Html(info.cPhone) + " <br>");
+                    buffer.AppendLine("" + (""+Z.C("手机")) + "&nbsp;:&nbsp;" + Common.Html(info.cMobile) + " <br>");
+                    buffer.AppendLine("" + (""+Z.C("邮箱")) + "&nbsp;:&nbsp;<a href=\"mailto:" + Common.Html(info.cMail) + "\">" + Common.Html(info.cMail) + "</a> <br>");
+                    buffer.AppendLine("ＱＱ&nbsp;:&nbsp;" + Common.Html(info.cQQ) + " ");
                     buffer.AppendLine("</div>");
                     buffer.AppendLine("</div>");
 

@@ -54,7 +54,7 @@ namespace ZenroTia.Page
             sb.Append("" + Z.C("用户") + "&nbsp;:&nbsp;" + you.cLoginName + " ");
             if (you.idDepartment > 0)
             {
-                sb.AppendLine("<a href=\"/Computer/Department.aspx\">" + you.cDepartment + "</a>");
+                sb.AppendLine("<a href=\"/Computer/Department.aspx\">" + Common.Html(you.cDepartment) + "</a>");
             }
             else
             {
@@ -62,23 +62,23 @@ namespace ZenroTia.Page
             }
             sb.AppendLine("</div>");
             sb.Append("<div id=\"blog_d_usr_line\">");
-            sb.Append("" + Z.C("姓名") + "&nbsp;:&nbsp;" + you.cName + "");
+            sb.Append("" + Z.C("姓名") + "&nbsp;:&nbsp;" + Common.Html(you.cName) + "");
             sb.AppendLine("</div>");
 
             sb.Append("<div id=\"blog_d_usr_line\">");
-            sb.Append("" + Z.C("电话") + "&nbsp;:&nbsp;" + you.cPhone + "");
+            sb.Append("" + Z.C("电话") + "&nbsp;:&nbsp;" + Common.Html(you.cPhone) + "");
             sb.AppendLine("</div>");
 
             sb.Append("<div id=\"blog_d_usr_line\">");
-            sb.Append("" + Z.C("手机") + "&nbsp;:&nbsp;" + you.cMobile + "");
+            sb.Append("" + Z.C("手机") + "&nbsp;:&nbsp;" + Common.Html(you.cMobile) + "");
             sb.AppendLine("</div>");
 
             sb.Append("<div id=\"blog_d_usr_line\">");
-            sb.Append("" + Z.C("邮箱") + "&nbsp;:&nbsp;" + you.cMail + "");
+            sb.Append("" + Z.C("邮箱") + "&nbsp;:&nbsp;" + Common.Html(you.cMail) + "");
             sb.AppendLine("</div>");
 
             sb.Append("<div id=\"blog_d_usr_line\">");
-            sb.Append("ＱＱ&nbsp;:&nbsp;" + you.cQQ + "");
+            sb.Append("ＱＱ&nbsp;:&nbsp;" + Common.Html(you.cQQ) + "");
             sb.AppendLine("</div>");
 
             sb.AppendLine("</div>");

@@ -81,23 +81,23 @@ namespace ZenroTia.Page
 					html.AppendLine("<div style=\"float:left;width:200px;height:60px;\">");
 					if ( ui.cName.Length > 0 )
 					{
-						html.AppendLine("" + Z.C("姓名") + "&nbsp;:&nbsp;" + ui.cName + " <br>");
+						html.AppendLine("" + Z.C("姓名") + "&nbsp;:&nbsp;" + Common.Html(ui.cName) + " <br>");
 					}
 					if ( ui.cPhone.Length > 0 )
 					{
-						html.AppendLine("" + Z.C("电话") + "&nbsp;:&nbsp;" + ui.cPhone + " <br>");
+						html.AppendLine("" + Z.C("电话") + "&nbsp;:&nbsp;" + Common.Html(ui.cPhone) + " <br>");
 					}
 					if ( ui.cMobile.Length > 0 )
 					{
-						html.AppendLine("" + Z.C("手机") + "&nbsp;:&nbsp;" + ui.cMobile + " <br>");
+						html.AppendLine("" + Z.C("手机") + "&nbsp;:&nbsp;" + Common.Html(ui.cMobile) + " <br>");
 					}
 					if ( ui.cMail.Length > 0 )
 					{
-						html.AppendLine("" + Z.C("邮箱") + "&nbsp;:&nbsp;<a href=\"mailto:" + ui.cMail  + "\">" + ui.cMail + "</a> <br>");
+						html.AppendLine("" + Z.C("邮箱") + "&nbsp;:&nbsp;<a href=\"mailto:" + Common.Html(ui.cMail)  + "\">" + Common.Html(ui.cMail) + "</a> <br>");
 					}
 					if ( ui.cQQ.Length > 0 )
 					{
-						html.AppendLine("ＱＱ&nbsp;:&nbsp;" + ui.cQQ + " ");
+						html.AppendLine("ＱＱ&nbsp;:&nbsp;" + Common.Html(ui.cQQ) + " ");
 					}
 					html.AppendLine("</div>");
 
