@@ -119,6 +119,20 @@ namespace ZenroTia.Tests
         }
 
         [Fact]
+        public void ACommentWithMarkupCharactersShowsAsTyped()
+        {
+            SiteClient alice = SiteClient.Member("alice");
+            SiteClient bob = SiteClient.Member("bob");
+            string text = Unique("marks");
+            Assert.Equal(" ", Write(alice, text, 0));
+            int id = IdOf(alice, text);
+            bob.Post("/Utility/DiscussCreate.aspx", "idBlog=" + id + "&mode=1&DiscussContent=" + Uri.EscapeDataString("x<1> & \"y\" [EM]3[/EM]"));
+            string floating = alice.Get("/Utility/DiscussFloat.aspx?id=" + id);
+            Assert.Contains("x&lt;1&gt; & \"y\" <img src=\"/Images/Emotion/3.gif\">", floating);
+            Assert.DoesNotContain("x<1>", floating);
+        }
+
+        [Fact]
         public void WriterRefusesWithItsErrorCodes()
         {
             Assert.Equal("ERROR:80000", new SiteClient().Post("/Utility/WritePrc.aspx", "cContent=x"));

@@ -85,6 +85,26 @@ namespace ZenroTia.Tests
             Assert.Empty(Send(carol, url, null, null));
         }
 
+        [Fact]
+        public void TextAndFileNamesWithMarkupCharactersShowAsTyped()
+        {
+            SiteClient alice = SiteClient.Member("alice");
+            SiteClient bob = SiteClient.Member("bob");
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8), text = "x<1> & \"y\" " + tag;
+
+            alice.Post("/Computer/Weixin/Default.aspx?listener=" + Id(bob), "content=" + Uri.EscapeDataString(text));
+            string page = bob.Get("/Mobile/WeiXin/Default.aspx?listener=" + Id(alice));
+            Assert.Contains("x&lt;1&gt; & \"y\" " + tag, page);
+            Assert.DoesNotContain(text, page);
+
+            // file names as the sender's browser gives them: shown as text, whole in the link's script
+            Send(alice, "/Computer/WeiXin/Upload.aspx?listener=" + Id(bob), "a<b>c'" + tag + ".txt", new byte[] { 1 });
+            Send(bob, "/Mobile/WeiXin/Upload.aspx?listener=" + Id(alice), "d<i>e'" + tag + ".doc", new byte[] { 2 });
+            page = bob.Get("/Computer/WeiXin/Default.aspx?listener=" + Id(alice));
+            Assert.Contains("'a\\u003cb\\u003ec\\u0027" + tag + ".txt')\">点击下载&nbsp;:&nbsp;a&lt;b&gt;c&#39;" + tag + ".txt</font>", page);
+            Assert.Contains("'d\\u003ci\\u003ee\\u0027" + tag + ".doc')\">点击下载&nbsp;:&nbsp;d&lt;i&gt;e&#39;" + tag + ".doc</font>", page);
+        }
+
         // The URL the page's Download(u, v, 'w', 'x') link of the last file of that name opens.
         static string DownloadOf(string page, string name)
         {

@@ -124,7 +124,7 @@ namespace ZenroTia.Page
                         XContent.Save(filename, file, time);
 
                         // 保存分发
-                        XWeiXin.Append(new WeiXinInfo(user.id, listener, "<font class=\"a\" onclick=\"Download(" + listener + "," + user.id + ",'" + time.ToString(Common.F16).Substring(2) + "','" + sname + "')\">点击下载&nbsp;:&nbsp;" + sname + "</font>"));
+                        XWeiXin.Append(new WeiXinInfo(user.id, listener, "<font class=\"a\" onclick=\"Download(" + listener + "," + user.id + ",'" + time.ToString(Common.F16).Substring(2) + "','" + HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(sname)) + "')\">点击下载&nbsp;:&nbsp;" + HttpUtility.HtmlEncode(sname) + "</font>"));
 
                         // 系统通知
                         StringBuilder notify = new StringBuilder();

@@ -91,7 +91,7 @@ namespace ZenroTia.Page
                                                        + listener_id + ","
                                                        + myInfo.id + ",'"
                                                        + now.ToString(Common.F16).Substring(2) + "','"
-                                                       + path_name + "')\">点击下载&nbsp;:&nbsp;" + path_name + "</font>")
+                                                       + HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(path_name)) + "')\">点击下载&nbsp;:&nbsp;" + HttpUtility.HtmlEncode(path_name) + "</font>")
                                                        );
 
                         StringBuilder sbLetter = new StringBuilder();

@@ -48,6 +48,7 @@ namespace ZenroTia.Page
                 return;
             }
 
+            entity.cContent = XString.UnHtml(entity.cContent);
             if (entity.cContent.Contains("[EM]"))
             {
                 entity.cContent = XString.Emotion2Html(entity.cContent);
