@@ -133,6 +133,7 @@ namespace ZenroTia.Tests
             Assert.NotEqual(blog, secret);
 
             Assert.Contains("全文搜索", bob.Get("/Computer/Search.aspx"));
+            Assert.Contains("#x&lt;1&gt; &amp; y#", bob.Get("/Computer/Search.aspx?words=" + Uri.EscapeDataString("x<1> & y")));
             Assert.Contains("/Mobile/BlogList.aspx?id=" + IdOf(bob, "alice"), bob.Get("/Utility/UserFind.aspx?mobile=1&words=ALIC"));
             Assert.Contains("id=\"words\"", bob.Get("/Mobile/SearchMember.aspx"));
         }

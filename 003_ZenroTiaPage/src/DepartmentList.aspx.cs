@@ -69,12 +69,12 @@ namespace ZenroTia.Page
                 builder.AppendLine("   <div style=\"float:left;width:300px;padding-top:6px;padding-left:20px;font-size:12px;\">");
                 if (user.idDepartment == item.id)
                 {
-                    builder.AppendLine("   <a href=\"" + UrlHelper.DepartmentUrl(item.id) + "\" style=\"font-size:16px;\" title=\"" + item.cTitle.ToUpper() + "\">" + XString.TruncTail(item.cTitle.ToUpper(), 16) + "</a> ");
+                    builder.AppendLine("   <a href=\"" + UrlHelper.DepartmentUrl(item.id) + "\" style=\"font-size:16px;\" title=\"" + Common.Html(item.cTitle.ToUpper()) + "\">" + Common.Html(XString.TruncTail(item.cTitle.ToUpper(), 16)) + "</a> ");
                     builder.AppendLine("   <a href=\"/Utility/DepartmentOpr.aspx?opr=leave&id=" + item.id + "&md5=" + XString.MD5(item.id + "!leave") + "\" class=\"sa3\">" + Z.C("离职") + "</a> ");
                 }
                 else
                 {
-                    builder.AppendLine("   <font style=\"font-size:16px;\" title=\"" + item.cTitle.ToUpper() + "\">" + XString.TruncTail(item.cTitle.ToUpper(), 16) + "</font> ");
+                    builder.AppendLine("   <font style=\"font-size:16px;\" title=\"" + Common.Html(item.cTitle.ToUpper()) + "\">" + Common.Html(XString.TruncTail(item.cTitle.ToUpper(), 16)) + "</font> ");
                     builder.AppendLine("   <a href=\"/Utility/DepartmentOpr.aspx?opr=join&id=" + item.id + "&md5=" + XString.MD5(item.id + "!join") + "\" class=\"sa1\">" + Z.C("入职") + "</a> ");
                 }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using System.Web;
 
 
 using ZenroTia.Entity;
@@ -31,12 +32,12 @@ namespace ZenroTia.Page
                 if (info.dStart > DateTime.Now.AddMonths(1)) continue;
                 if (info.Expired) continue;
 
-                string info_title = info.cTitle;
+                string info_title = Common.Html(info.cTitle);
                 if (info.cPassword.Length > 0) info_title += " [" + Z.C("保密") + "]";
                 if (XJoiners.Find(info.id, myInfo.id))
                 {
                     sb.AppendLine("<tr>");
-                    sb.Append("<td nowrap><div id=\"prjIcon\"><img src=\"" + info.cAvatar + "\" width=34 height=34 onclick=\"ProjectSelect(" + info.id + ",'" + info.cTitle + "')\"></div></td>");
+                    sb.Append("<td nowrap><div id=\"prjIcon\"><img src=\"" + info.cAvatar + "\" width=34 height=34 onclick=\"ProjectSelect(" + info.id + ",'" + HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(HttpUtility.HtmlDecode(info.cTitle))) + "')\"></div></td>");
 
                     sb.Append("<td nowrap>");
                     sb.Append("<div id=\"prjInfo\">" + XProjects.PreImage(info.iLevel));
@@ -44,7 +45,7 @@ namespace ZenroTia.Page
                     if (info.idDepartment > 0)
                     {
                         DepartmentInfo depart = XDepartments.Load(info.idDepartment);
-                        sb.Append("<a href=\"" + UrlHelper.DepartmentUrl(depart.id) + "\">" + depart.cTitle + "</a> &gt; ");
+                        sb.Append("<a href=\"" + UrlHelper.DepartmentUrl(depart.id) + "\">" + Common.Html(depart.cTitle) + "</a> &gt; ");
                     }
                     sb.Append("<a href=\"" + UrlHelper.ProjectUrl(info.id) + "\" style=\"font-size:12px;\">" + info_title + "</a>");
                     sb.Append("</div>");
@@ -61,7 +62,7 @@ namespace ZenroTia.Page
                     if (info.idDepartment > 0)
                     {
                         DepartmentInfo depart = XDepartments.Load(info.idDepartment);
-                        sb.Append("<a href=\"" + UrlHelper.DepartmentUrl(depart.id) + "\">" + depart.cTitle + "</a> &gt; ");
+                        sb.Append("<a href=\"" + UrlHelper.DepartmentUrl(depart.id) + "\">" + Common.Html(depart.cTitle) + "</a> &gt; ");
                     }
                     sb.Append(info_title + "</div>");
                     sb.Append("</td>");

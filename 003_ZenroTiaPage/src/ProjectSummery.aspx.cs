@@ -34,7 +34,7 @@ namespace ZenroTia.Page
             sb.AppendLine("<span id=\"sound_pad\"></span>");
             sb.AppendLine("<div id=\"blog_d_mid2\" style=\"\">");
             sb.AppendLine("<img src=\"" + project.cAvatar + "\" style=\"margin-bottom:10px;\"><br>");
-            sb.AppendLine("<b style=\"font-size:16px;\">" + project.cTitle + "</b><br>");
+            sb.AppendLine("<b style=\"font-size:16px;\">" + Common.Html(project.cTitle) + "</b><br>");
             foreach (ProjectInfo up in ups)
             {
                 if (XJoiners.Find(up.id, user.id))

@@ -81,7 +81,7 @@ namespace ZenroTia.Page
          
          //...............................................
          string sDiskSearchWords=searchWords;
-         if (sDiskSearchWords.Length>0) { sDiskSearchWords="#" + sDiskSearchWords + "#"; }
+         if (sDiskSearchWords.Length>0) { sDiskSearchWords="#" + HttpUtility.HtmlEncode(sDiskSearchWords) + "#"; }
 
          if (XConfig.IsChinese)
             {

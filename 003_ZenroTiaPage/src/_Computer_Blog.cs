@@ -68,7 +68,7 @@ namespace ZenroTia.Page
 			UserInfo user = Users.Find(blog.idUser);
 			if (blog.cTitle.Length > 0)
 			{
-				PageTitle = "#" + blog.cTitle.Replace("#", "") + "# @" + user.cLoginName;
+				PageTitle = "#" + Common.Html(blog.cTitle.Replace("#", "")) + "# @" + user.cLoginName;
 			}
 			else
 			{

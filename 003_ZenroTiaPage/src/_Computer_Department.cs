@@ -38,10 +38,10 @@ namespace ZenroTia.Page
             DepartmentInfo depart = XDepartments.Load(id);
 
             // 设置Title
-            PageTitle =  "部门:" + depart.cTitle + " @" + XConfig.Info.cCompanyName;
+            PageTitle =  "部门:" + Common.Html(depart.cTitle) + " @" + XConfig.Info.cCompanyName;
             if (XConfig.IsEnglish)
             {
-                PageTitle = "DEPARTMENT:" + depart.cTitle + " @" + XConfig.Info.cCompanyName;
+                PageTitle = "DEPARTMENT:" + Common.Html(depart.cTitle) + " @" + XConfig.Info.cCompanyName;
             }
 
             // 发布一个博客
@@ -49,7 +49,7 @@ namespace ZenroTia.Page
             BlogWriter blogwr = Attachments.My(browse.id);
             blogwr.Reset();
             docmp.AppendLine("<div id=\"blog_writer\" class=\"blog_sz\" style=\"display:;border-top:solid 0px #FFFFFF;\">");
-            docmp.AppendLine("部门&nbsp;:&nbsp;<a href=\"/Computer/Department.aspx?id=" + id + "\">" + depart.cTitle + "</a><br>");
+            docmp.AppendLine("部门&nbsp;:&nbsp;<a href=\"/Computer/Department.aspx?id=" + id + "\">" + Common.Html(depart.cTitle) + "</a><br>");
             docmp.AppendLine("<table id=\"tab2\" width=\"100%\" cellpadding=\"0\" cellspacing=\"0\" border=\"0\" bordercolor=\"#CCCCCC\" style=\"border-collapse:collapse;text-align:left;\">");
             docmp.Append("<tr>");
             docmp.Append("<td style=\"padding-top:2px;padding-bottom:1px;\">");
