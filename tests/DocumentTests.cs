@@ -130,6 +130,23 @@ namespace ZenroTia.Tests
         }
 
         [Fact]
+        public void FileContentShowsTheNameAndTextAsTyped()
+        {
+            SiteClient alice = SiteClient.Member("alice");
+            string tag = "c" + Guid.NewGuid().ToString("N");
+            Write(alice, "content " + tag, 0, tag + "<b>.txt", Encoding.UTF8.GetBytes("x <b>y</b> " + tag));
+            string gallery = alice.Get("/Computer/Gallery.aspx");
+            int at = gallery.IndexOf(tag + "&lt;b&gt;.txt</div>");
+            Assert.True(at > 0);
+            string id = Regex.Match(gallery.Substring(gallery.LastIndexOf("FileShow2(", at)), "\\((\\d+)").Groups[1].Value;
+
+            string content = alice.Get("/Utility/FileContent.aspx?id=" + id);
+            Assert.Contains("Filename&nbsp;:&nbsp;" + tag + "&lt;b&gt;.txt<br>", content);
+            Assert.Contains("x &lt;b&gt;y&lt;/b&gt; " + tag, content);
+            Assert.DoesNotContain("<b>", content);
+        }
+
+        [Fact]
         public void EasyShareListsASharedFolderWithItsThumbnails()
         {
             SiteClient admin = SiteClient.Member("admin");

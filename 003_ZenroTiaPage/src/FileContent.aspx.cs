@@ -33,11 +33,11 @@ namespace ZenroTia.Page
                     sb.AppendLine("<div style=\"clear:both;width:546px;height:200px;background-color:#FFFFFF;padding:10px;overflow:auto;margin-bottom:2px;\">");
                     if (!info2.cThumbUrl.Contains("SOURCE_"))
                     {
-                        sb.AppendLine("Filename&nbsp;:&nbsp;" + info2.cThumbUrl + "<br>");
+                        sb.AppendLine("Filename&nbsp;:&nbsp;" + Common.Html(info2.cThumbUrl) + "<br>");
                         sb.AppendLine("Bytes&nbsp;:&nbsp;" + info2.iFilesize + " bytes<br>");
                         sb.AppendLine("Upload at&nbsp;:&nbsp;" + info2.dCreate.ToString(Common.F1) + "<br>");
                     }
-                    sb.AppendLine("" + info2.cContent.Replace("\n", "\n<br>") + "");
+                    sb.AppendLine("" + Common.Html(info2.cContent).Replace("\n", "\n<br>") + "");
                     sb.AppendLine("</div>");
                     if (!info2.cThumbUrl.Contains("SOURCE_"))
                     {
