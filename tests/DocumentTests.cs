@@ -123,6 +123,9 @@ namespace ZenroTia.Tests
             string link = Regex.Match(alice.Get(preview), "href=\"([^\"]*FileDownload[^\"]*)\"").Groups[1].Value;
             Assert.Equal(data, Fetch(new SiteClient(), link));
             Assert.Empty(Fetch(new SiteClient(), Regex.Replace(link, "md5=\\w+", "md5=" + XString.MD5("wrong"))));
+            // nor with the MD5 of the link's fields alone, made without the site's key
+            string user = Regex.Match(link, "user=(\\d+)").Groups[1].Value;
+            Assert.Empty(Fetch(new SiteClient(), Regex.Replace(link, "md5=\\w+", "md5=" + XString.MD5(id + "." + user + "!127.0.0.1"))));
             Assert.Contains(SiteClient.Root, alice.Get("/Preview/Help.aspx"));
 
             // A private message's file is not bob's to fetch.

@@ -49,7 +49,7 @@ namespace ZenroTia.Page
                         {
                             sb.AppendLine("<div style=\"float:left;width:140px;height:31px;margin-right:10px;padding:10px;padding-top:7px;border:dotted 1px #EEEEEE;color:#FFFF00;\" onclick=\"window.open('/Preview/Help.aspx');\">If you can't preview<br>click here get help...</div>");
                         }
-                        sb.AppendLine("<div style=\"float:left;width:140px;height:50px;margin-right:10px;cursor:pointer;background-image:url(/images/blog/fileopr.png);\" onclick=\"window.open('/Preview/Default.aspx?id=" + id + "&user=" + login.id + "&md5=" + XString.MD5(id + "." + login.id + "!" + Me.remoteIP + "") + "');\"></div> ");
+                        sb.AppendLine("<div style=\"float:left;width:140px;height:50px;margin-right:10px;cursor:pointer;background-image:url(/images/blog/fileopr.png);\" onclick=\"window.open('/Preview/Default.aspx?id=" + id + "&user=" + login.id + "&md5=" + Common.Sign(id + "." + login.id + "!" + Me.remoteIP + "") + "');\"></div> ");
                         sb.AppendLine("<div style=\"float:left;width:140px;height:50px;margin-right:10px;cursor:pointer;background-image:url(/images/blog/fileopr.png);background-position:-154px -0px;\" onclick=\"window.open('/Utility/FileDownload.aspx?id=" + id + "');\"></div> ");
                     }
                     Response.Write(sb.ToString());

@@ -65,7 +65,7 @@ namespace ZenroTia.Page
                 sb.AppendLine("<tr>");
                 sb.AppendLine("<td align=\"right\"></td>");
                 sb.AppendLine("<td>");
-                sb.AppendLine("<div style=\"float:left;width:140px;height:50px;margin-right:10px;cursor:pointer;background-image:url(/images/blog/fileopr.png);\" onclick=\"window.open('/Preview/Default.aspx?id=" + file + "&user=" + user.id + "&md5=" + XString.MD5(file+"." + user.id + "!"+Me.remoteIP) + "');\"></div> ");
+                sb.AppendLine("<div style=\"float:left;width:140px;height:50px;margin-right:10px;cursor:pointer;background-image:url(/images/blog/fileopr.png);\" onclick=\"window.open('/Preview/Default.aspx?id=" + file + "&user=" + user.id + "&md5=" + Common.Sign(file+"." + user.id + "!"+Me.remoteIP) + "');\"></div> ");
                 sb.AppendLine("<div style=\"float:left;width:140px;height:50px;margin-right:10px;cursor:pointer;background-image:url(/images/blog/fileopr.png);background-position:-154px -0px;\" onclick=\"window.open('/Utility/filedownload.aspx?id=" + file + "');\"></div> ");
                 sb.AppendLine("</td>");
                 sb.AppendLine("</tr>");
@@ -84,7 +84,7 @@ namespace ZenroTia.Page
                 sb.AppendLine("<tr>");
                 sb.AppendLine("<td align=\"right\"></td>");
                 sb.AppendLine("<td>");
-                sb.AppendLine("<div style=\"float:left;width:140px;height:50px;margin-right:10px;cursor:pointer;background-image:url(/images/blog/fileopr.png);\" onclick=\"window.open('/Preview/Default.aspx?id="+file+"&user="+user.id+"&md5=" + XString.MD5(file + "."+user.id+"!"+Me.remoteIP) + "');\"></div> ");
+                sb.AppendLine("<div style=\"float:left;width:140px;height:50px;margin-right:10px;cursor:pointer;background-image:url(/images/blog/fileopr.png);\" onclick=\"window.open('/Preview/Default.aspx?id="+file+"&user="+user.id+"&md5=" + Common.Sign(file + "."+user.id+"!"+Me.remoteIP) + "');\"></div> ");
                 sb.AppendLine("<div style=\"float:left;width:140px;height:50px;margin-right:10px;cursor:pointer;background-image:url(/images/blog/fileopr.png);background-position:-154px -0px;\" onclick=\"window.open('/Utility/filedownload.aspx?id=" + file + "');\"></div> ");
                 sb.AppendLine("</td>");
                 sb.AppendLine("</tr>");

@@ -30,7 +30,7 @@ namespace ZenroTia.Page
                     return;
                 if (strMd5.Length != 32)
                     return;
-                if (String.Compare(strMd5, XString.MD5(intId + "." + intUser + "!" + Me.remoteIP)) != 0)
+                if (String.Compare(strMd5, Common.Sign(intId + "." + intUser + "!" + Me.remoteIP)) != 0)
                     return;
 
                 oUser = SWB.Users.Find(intUser);
