@@ -30,6 +30,12 @@ namespace ZenroTia.Page
                 PageIndex = idProject.ToString();
             }
 
+            //项目主人
+            if (XProjects.Load(idProject).idUser != Employee.id)
+            {
+                return;
+            }
+
             if (IsPostBack)
             {
                 foreach (string name in Request.Files.AllKeys)
