@@ -31,17 +31,17 @@ namespace ZenroTia.Page
                 {
                     buf.Append("" + browse.cLoginName + "申请加入您创建的项目(" + proj.cTitle + ")！");
                     buf.Append("<a href=\"/Utility/ProjectApply.aspx?opr=add&id=" +
-                        proj.id + "&user=" + browse.id + "&md5=" + XString.MD5(proj.id + ":" + browse.id) + "\">批准</a> 或 ");
+                        proj.id + "&user=" + browse.id + "&md5=" + Common.Sign(proj.id + ":" + browse.id + "." + proj.idUser) + "\">批准</a> 或 ");
                     buf.Append("<a href=\"/Utility/ProjectApply.aspx?opr=del&id=" +
-                        proj.id + "&user=" + browse.id + "&md5=" + XString.MD5(proj.id + ":" + browse.id) + "\">忽略</a>");
+                        proj.id + "&user=" + browse.id + "&md5=" + Common.Sign(proj.id + ":" + browse.id + "." + proj.idUser) + "\">忽略</a>");
                 }
                 if (XConfig.IsEnglish)
                 {
                     buf.Append("" + browse.cLoginName + " apply to join your project(" + proj.cTitle + ")！");
                     buf.Append("<a href=\"/Utility/ProjectApply.aspx?opr=add&id=" +
-                        proj.id + "&user=" + browse.id + "&md5=" + XString.MD5(proj.id + ":" + browse.id) + "\">Approve</a> or ");
+                        proj.id + "&user=" + browse.id + "&md5=" + Common.Sign(proj.id + ":" + browse.id + "." + proj.idUser) + "\">Approve</a> or ");
                     buf.Append("<a href=\"/Utility/ProjectApply.aspx?opr=del&id=" +
-                        proj.id + "&user=" + browse.id + "&md5=" + XString.MD5(proj.id + ":" + browse.id) + "\">Ignore</a>");
+                        proj.id + "&user=" + browse.id + "&md5=" + Common.Sign(proj.id + ":" + browse.id + "." + proj.idUser) + "\">Ignore</a>");
                 }
 
                 MessageInfo msg = new MessageInfo(XMessage.CodeOfJoin(idProject, proj.idUser), proj.idUser, browse.id, buf.ToString());
@@ -56,7 +56,7 @@ namespace ZenroTia.Page
             {
                 int idUser = int.Parse(Request["user"].ToString());
                 string md5 = Request["md5"].ToString();
-                if (string.Compare(md5, XString.MD5(idProject + ":" + idUser), true) == 0)
+                if (string.Compare(md5, Common.Sign(idProject + ":" + idUser + "." + browse.id), true) == 0)
                 {
                     XJoiners.Append(66273823, new JoinerInfo(idProject, idUser));
 
