@@ -29,7 +29,7 @@ namespace ZenroTia.Page
                 StringBuilder buf = new StringBuilder();
                 if (XConfig.IsChinese)
                 {
-                    buf.Append("" + browse.cLoginName + "申请加入您创建的项目(" + proj.cTitle + ")！");
+                    buf.Append("" + browse.cLoginName + "申请加入您创建的项目(" + Common.Html(proj.cTitle) + ")！");
                     buf.Append("<a href=\"/Utility/ProjectApply.aspx?opr=add&id=" +
                         proj.id + "&user=" + browse.id + "&md5=" + Common.Sign(proj.id + ":" + browse.id + "." + proj.idUser) + "\">批准</a> 或 ");
                     buf.Append("<a href=\"/Utility/ProjectApply.aspx?opr=del&id=" +
@@ -37,7 +37,7 @@ namespace ZenroTia.Page
                 }
                 if (XConfig.IsEnglish)
                 {
-                    buf.Append("" + browse.cLoginName + " apply to join your project(" + proj.cTitle + ")！");
+                    buf.Append("" + browse.cLoginName + " apply to join your project(" + Common.Html(proj.cTitle) + ")！");
                     buf.Append("<a href=\"/Utility/ProjectApply.aspx?opr=add&id=" +
                         proj.id + "&user=" + browse.id + "&md5=" + Common.Sign(proj.id + ":" + browse.id + "." + proj.idUser) + "\">Approve</a> or ");
                     buf.Append("<a href=\"/Utility/ProjectApply.aspx?opr=del&id=" +
@@ -60,10 +60,10 @@ namespace ZenroTia.Page
                 {
                     XJoiners.Append(66273823, new JoinerInfo(idProject, idUser));
 
-                    string tipContent = "您加入" + proj.cTitle + "项目的申请被批准了，<a href=\"" + UrlHelper.ProjectUrl(proj.id) + "\">点击浏览...</a>";
+                    string tipContent = "您加入" + Common.Html(proj.cTitle) + "项目的申请被批准了，<a href=\"" + UrlHelper.ProjectUrl(proj.id) + "\">点击浏览...</a>";
                     if (XConfig.IsEnglish)
                     {
-                        tipContent = "Your applycation for " + proj.cTitle + " have approved, <a href=\"" + UrlHelper.ProjectUrl(proj.id) + "\">visit...</a>";
+                        tipContent = "Your applycation for " + Common.Html(proj.cTitle) + " have approved, <a href=\"" + UrlHelper.ProjectUrl(proj.id) + "\">visit...</a>";
                     }
                     XMessage.Append(new MessageInfo(XMessage.CodeOfJoin(idProject, idUser), idUser, browse.id, tipContent));
                 }
