@@ -123,10 +123,30 @@ namespace ZenroTia.Tests
             string link = Regex.Match(alice.Get(preview), "href=\"([^\"]*FileDownload[^\"]*)\"").Groups[1].Value;
             Assert.Equal(data, Fetch(new SiteClient(), link));
             Assert.Empty(Fetch(new SiteClient(), Regex.Replace(link, "md5=\\w+", "md5=" + XString.MD5("wrong"))));
+            // nor with the MD5 of the link's fields alone, made without the site's key
+            string user = Regex.Match(link, "user=(\\d+)").Groups[1].Value;
+            Assert.Empty(Fetch(new SiteClient(), Regex.Replace(link, "md5=\\w+", "md5=" + XString.MD5(id + "." + user + "!127.0.0.1"))));
             Assert.Contains(SiteClient.Root, alice.Get("/Preview/Help.aspx"));
 
             // A private message's file is not bob's to fetch.
             Assert.Empty(Fetch(SiteClient.Member("bob"), "/Utility/FileDownload.aspx?id=" + id));
+        }
+
+        [Fact]
+        public void FileContentShowsTheNameAndTextAsTyped()
+        {
+            SiteClient alice = SiteClient.Member("alice");
+            string tag = "c" + Guid.NewGuid().ToString("N");
+            Write(alice, "content " + tag, 0, tag + "<b>.txt", Encoding.UTF8.GetBytes("x <b>y</b> " + tag));
+            string gallery = alice.Get("/Computer/Gallery.aspx");
+            int at = gallery.IndexOf(tag + "&lt;b&gt;.txt</div>");
+            Assert.True(at > 0);
+            string id = Regex.Match(gallery.Substring(gallery.LastIndexOf("FileShow2(", at)), "\\((\\d+)").Groups[1].Value;
+
+            string content = alice.Get("/Utility/FileContent.aspx?id=" + id);
+            Assert.Contains("Filename&nbsp;:&nbsp;" + tag + "&lt;b&gt;.txt<br>", content);
+            Assert.Contains("x &lt;b&gt;y&lt;/b&gt; " + tag, content);
+            Assert.DoesNotContain("<b>", content);
         }
 
         [Fact]
