@@ -104,6 +104,10 @@ namespace ZenroTia.Tests
             string name = "f" + Guid.NewGuid().ToString("N") + ".txt";
             byte[] data = Encoding.UTF8.GetBytes("private text " + name);
             string type;
+            // its id is the member's and a checksum only the site can make: with the plain MD5 of "A" + id + "b" nothing attaches
+            string member = Regex.Match(upload, "id=(\\d{9})").Groups[1].Value;
+            Fetch(new SiteClient(), "/Utility/UploadPrc.aspx?id=" + member + XString.MD5("A" + member + "b"), "plain.txt", data, out type);
+            Assert.DoesNotContain("opr=clear", alice.Get("/Computer/Include/ImageOne.aspx"));
             Fetch(new SiteClient(), upload, name, data, out type);
             Write(alice, "private " + name, 3);
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using System.Threading;
-using Elvitra.Base;
 using Xunit;
 using ZenroTia.Entity;
 
@@ -21,6 +20,12 @@ namespace ZenroTia.Tests
                 ids.Add(int.Parse(m.Groups[1].Value));
             }
             return ids;
+        }
+
+        // The checksum of the message's delete link in a list its writer sees.
+        static string Checksum(string list, int id)
+        {
+            return Regex.Match(list, "BlogDelete\\(" + id + ",'([0-9a-f]+)'\\)").Groups[1].Value;
         }
 
         static int Write(SiteClient member, string text)
@@ -93,9 +98,10 @@ namespace ZenroTia.Tests
             }
             Assert.Single(IdsOf(home, text));
 
+            string square = alice.Get("/Utility/BlogList.aspx?cmd=11&page=1");
             foreach (int id in ids)
             {
-                Assert.Equal("OK", alice.Get("/Utility/BlogDelete.aspx?id=" + id + "&checksum=" + XString.MD5(id.ToString())));
+                Assert.Equal("OK", alice.Get("/Utility/BlogDelete.aspx?id=" + id + "&checksum=" + Checksum(square, id)));
             }
         }
 
@@ -114,7 +120,7 @@ namespace ZenroTia.Tests
 
             Mark(alice, id, 9999, "客户甲", 0);
             Assert.Equal(1, Kept(id));
-            Assert.Equal("OK", alice.Get("/Utility/BlogDelete.aspx?id=" + id + "&checksum=" + XString.MD5(id.ToString())));
+            Assert.Equal("OK", alice.Get("/Utility/BlogDelete.aspx?id=" + id + "&checksum=" + Checksum(alice.Get("/Utility/BlogList.aspx?cmd=1&page=1"), id)));
             Assert.Equal(" ", alice.Get("/Utility/MarksFind.aspx?id=" + id));
             Assert.Equal(0, Kept(id));
         }

@@ -4,6 +4,7 @@ using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
+using Elvitra.Base;
 using Xunit;
 
 namespace ZenroTia.Tests
@@ -158,10 +159,12 @@ namespace ZenroTia.Tests
             Assert.Equal(200, Status(thumb));
             Assert.Contains(thumb, bob.Get("/Mobile/Blog.aspx?id=" + IdOf(alice, text)));
 
-            // Only its writer deletes it, with the checksum its list gives.
+            // Only its writer deletes it, with the checksum her list gives her: not bob with it, nor
+            // she with the plain MD5 of its id.
             Match delete = Regex.Match(panel, "BlogDelete\\(([0-9]+),'([0-9a-f]+)'\\)");
             string url = "/Utility/BlogDelete.aspx?id=" + delete.Groups[1].Value + "&checksum=" + delete.Groups[2].Value;
-            Assert.Equal("ERROR BLOG ACCESS", bob.Get(url));
+            Assert.Equal("ERROR CHECKSUM CODE(NOT EQ)", bob.Get(url));
+            Assert.Equal("ERROR CHECKSUM CODE(NOT EQ)", alice.Get("/Utility/BlogDelete.aspx?id=" + delete.Groups[1].Value + "&checksum=" + XString.MD5(delete.Groups[1].Value)));
             Assert.Equal("OK", alice.Get(url));
             Assert.Equal("", Panel(alice, text));
             Assert.Equal(404, Status(thumb));

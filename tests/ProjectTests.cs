@@ -19,21 +19,14 @@ namespace ZenroTia.Tests
             Assert.DoesNotContain(title.ToUpper(), bob.Get("/Computer/DepartmentList.aspx"));
             Assert.Equal(200, bob.Status);
 
-            // Joining is by a department id and its checksum; a bad checksum changes nothing.
+            // Joining is by a department's link, whose checksum the site makes for the member it shows
+            // it to (here no department shows); a bad checksum, or the plain MD5 of the id and the
+            // action, changes nothing.
             bob.Get("/Utility/DepartmentOpr.aspx?opr=join&id=7&md5=bad");
             Assert.Equal("/Computer/DepartmentList.aspx", bob.Location);
             Assert.Contains("alert(", bob.Get("/Computer/Department.aspx?id=7"));
-            try
-            {
-                bob.Get("/Utility/DepartmentOpr.aspx?opr=join&id=7&md5=" + XString.MD5("7!join"));
-                Assert.DoesNotContain("alert(", bob.Get("/Computer/Department.aspx?id=7"));
-                Assert.Contains(">bob<", bob.Get("/Utility/DepartmentSummery.aspx?id=7"));
-                Assert.Contains(">bob<", bob.Get("/Mobile/Department.aspx?id=7"));
-            }
-            finally
-            {
-                bob.Get("/Utility/DepartmentOpr.aspx?opr=leave&id=7&md5=" + XString.MD5("7!leave"));
-            }
+            bob.Get("/Utility/DepartmentOpr.aspx?opr=join&id=7&md5=" + XString.MD5("7!join"));
+            Assert.Equal("/Computer/DepartmentList.aspx", bob.Location);
             Assert.Contains("alert(", bob.Get("/Computer/Department.aspx?id=7"));
             bob.Get("/Utility/DepartmentBack.aspx");
             Assert.Equal(200, bob.Status);

@@ -217,7 +217,7 @@ namespace ZenroTia.Page
 
             if (browse.id == blog.idUser)
             {
-                PageBuilder.AppendLine("<font class=\"a\" onclick=\"BlogDelete_Mobile(" + blog.id + ",'" + XString.MD5(blog.id.ToString()) + "');\">" + Z.C("删除") + "</font> | ");
+                PageBuilder.AppendLine("<font class=\"a\" onclick=\"BlogDelete_Mobile(" + blog.id + ",'" + Common.Sign(blog.id + "!delete." + browse.id) + "');\">" + Z.C("删除") + "</font> | ");
                 PageBuilder.AppendLine("<font class=\"a\" onclick=\"FixFloat(320, '/Utility/MarksDefine.aspx?id=" + blog.id + "');\">" + Z.C("标记") + "</font>");
             }
             PageBuilder.AppendLine("</div>");

@@ -70,17 +70,17 @@ namespace ZenroTia.Page
                 if (user.idDepartment == item.id)
                 {
                     builder.AppendLine("   <a href=\"" + UrlHelper.DepartmentUrl(item.id) + "\" style=\"font-size:16px;\" title=\"" + item.cTitle.ToUpper() + "\">" + XString.TruncTail(item.cTitle.ToUpper(), 16) + "</a> ");
-                    builder.AppendLine("   <a href=\"/Utility/DepartmentOpr.aspx?opr=leave&id=" + item.id + "&md5=" + XString.MD5(item.id + "!leave") + "\" class=\"sa3\">" + Z.C("离职") + "</a> ");
+                    builder.AppendLine("   <a href=\"/Utility/DepartmentOpr.aspx?opr=leave&id=" + item.id + "&md5=" + Common.Sign(item.id + "!leave." + user.id) + "\" class=\"sa3\">" + Z.C("离职") + "</a> ");
                 }
                 else
                 {
                     builder.AppendLine("   <font style=\"font-size:16px;\" title=\"" + item.cTitle.ToUpper() + "\">" + XString.TruncTail(item.cTitle.ToUpper(), 16) + "</font> ");
-                    builder.AppendLine("   <a href=\"/Utility/DepartmentOpr.aspx?opr=join&id=" + item.id + "&md5=" + XString.MD5(item.id + "!join") + "\" class=\"sa1\">" + Z.C("入职") + "</a> ");
+                    builder.AppendLine("   <a href=\"/Utility/DepartmentOpr.aspx?opr=join&id=" + item.id + "&md5=" + Common.Sign(item.id + "!join." + user.id) + "\" class=\"sa1\">" + Z.C("入职") + "</a> ");
                 }
 
                 if (user.id == item.idUser && Users.CountOfMember(item.id) == 0 && XDepartments.HasChildren(item.id) == false)
                 {
-                    builder.AppendLine("   <font class=\"a\" onclick=\"DeleteForm(" + item.id + ",'" + XString.MD5(item.id + "!delete") + "')\" class=\"sa4\">" + Z.C("删除") + "</font> ");
+                    builder.AppendLine("   <font class=\"a\" onclick=\"DeleteForm(" + item.id + ",'" + Common.Sign(item.id + "!delete." + user.id) + "')\" class=\"sa4\">" + Z.C("删除") + "</font> ");
                 }
                 builder.AppendLine("   </div>");
                 builder.AppendLine("   </td>");

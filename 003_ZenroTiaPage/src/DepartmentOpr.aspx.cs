@@ -22,12 +22,12 @@ namespace ZenroTia.Page
 
             int id = int.Parse(Request["id"].ToString());
             if (Request["opr"].ToString() == "delete" && 
-                string.Compare( XString.MD5(id.ToString() + "!delete") , Request["md5"].ToString() , true )==0)
+                string.Compare( Common.Sign(id.ToString() + "!delete." + browse.id) , Request["md5"].ToString() , true )==0)
             { 
                 XDepartments.Delete(id, browse.id);
             }
             if (Request["opr"].ToString() == "join" &&
-                string.Compare(XString.MD5(id.ToString() + "!join"), Request["md5"].ToString(), true) == 0)
+                string.Compare(Common.Sign(id.ToString() + "!join." + browse.id), Request["md5"].ToString(), true) == 0)
             {
                 DepartmentInfo dai = XDepartments.Load(id);
 
@@ -36,7 +36,7 @@ namespace ZenroTia.Page
                 XMembers.Entity.UpdateByCommand(browse.id , "IDDEPARTMENT=" + id.ToString()); 
             }
             if (Request["opr"].ToString() == "leave" &&
-                string.Compare(XString.MD5(id.ToString() + "!leave"), Request["md5"].ToString(), true) == 0)
+                string.Compare(Common.Sign(id.ToString() + "!leave." + browse.id), Request["md5"].ToString(), true) == 0)
             {
                 browse.idDepartment = 0;
                 XMembers.Entity.UpdateByCommand(browse.id, "IDDEPARTMENT=0"); 

@@ -25,7 +25,7 @@ namespace ZenroTia.Page
                     oBlog.Clear();
             }
 
-            string strUrl = "http://" + Me.Hostname + Me.Hostport + "/Utility/UploadPrc.aspx?id=" + oUser.id + XString.MD5("A" + oUser.id + "b");
+            string strUrl = "http://" + Me.Hostname + Me.Hostport + "/Utility/UploadPrc.aspx?id=" + oUser.id + Common.Sign("A" + oUser.id + "b");
             StringBuilder sb = new StringBuilder();
             sb.AppendLine("<div style=\"float:left;width:540px;\">");
             if (XConfig.IsChinese)

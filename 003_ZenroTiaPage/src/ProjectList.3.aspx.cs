@@ -90,7 +90,7 @@ namespace ZenroTia.Page
                             builder.AppendLine("(紧急)");
                         }
                     }
-                    builder.AppendLine("   <a href=\"/Utility/ProjectOpr.aspx?opr=leave&id=" + item.id + "&md5=" + XString.MD5(item.id + "!leave") + "\" class=\"sa2\">" + Z.C("退出") + "</a> ");
+                    builder.AppendLine("   <a href=\"/Utility/ProjectOpr.aspx?opr=leave&id=" + item.id + "&md5=" + Common.Sign(item.id + "!leave." + user.id) + "\" class=\"sa2\">" + Z.C("退出") + "</a> ");
 
                     myprojectcount++;
                 }
@@ -112,7 +112,7 @@ namespace ZenroTia.Page
 
                     if (item.cPassword.Length < 1)
                     {
-                        builder.AppendLine("   <a href=\"/Utility/ProjectOpr.aspx?opr=join&id=" + item.id + "&md5=" + XString.MD5(item.id + "!join") + "\" class=\"sa3\">" + Z.C("加入") + "</a> ");
+                        builder.AppendLine("   <a href=\"/Utility/ProjectOpr.aspx?opr=join&id=" + item.id + "&md5=" + Common.Sign(item.id + "!join." + user.id) + "\" class=\"sa3\">" + Z.C("加入") + "</a> ");
                     }
                     else
                     {
@@ -126,7 +126,7 @@ namespace ZenroTia.Page
 
                     if (Users.CountOfMember(item.id) == 0 && XProjects.HasChildren(item.id) == false)
                     {
-                        builder.AppendLine("   <font class=\"a\" onclick=\"DeleteForm(" + item.id + ",'" + XString.MD5(item.id + "!delete") + "')\" class=\"sa4\">" + Z.C("删除") + "</font> ");
+                        builder.AppendLine("   <font class=\"a\" onclick=\"DeleteForm(" + item.id + ",'" + Common.Sign(item.id + "!delete." + user.id) + "')\" class=\"sa4\">" + Z.C("删除") + "</font> ");
                     }
                 }
 

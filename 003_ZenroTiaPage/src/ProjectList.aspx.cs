@@ -65,7 +65,7 @@ namespace ZenroTia.Page
                 if (XJoiners.Find(p.id, browse.id))
                 {
                     sb.Append(Z.C("已加入") + " ");
-                    sb.AppendLine("   <a href=\"/Utility/ProjectOpr.aspx?opr=leave&id=" + p.id + "&md5=" + XString.MD5(p.id + "!leave") + "\" class=\"sa2\">" + Z.C("退出") + "</a> ");
+                    sb.AppendLine("   <a href=\"/Utility/ProjectOpr.aspx?opr=leave&id=" + p.id + "&md5=" + Common.Sign(p.id + "!leave." + browse.id) + "\" class=\"sa2\">" + Z.C("退出") + "</a> ");
                 }
                 else
                 {
@@ -75,7 +75,7 @@ namespace ZenroTia.Page
                     }
                     else
                     {
-                        sb.AppendLine("   <a href=\"/Utility/ProjectOpr.aspx?opr=join&id=" + p.id + "&md5=" + XString.MD5(p.id + "!join") + "\" class=\"sa3\">" + Z.C("加入") + "</a> ");
+                        sb.AppendLine("   <a href=\"/Utility/ProjectOpr.aspx?opr=join&id=" + p.id + "&md5=" + Common.Sign(p.id + "!join." + browse.id) + "\" class=\"sa3\">" + Z.C("加入") + "</a> ");
                     }
                 }
                 sb.AppendLine("</td>");

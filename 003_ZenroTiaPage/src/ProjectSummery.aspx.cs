@@ -84,11 +84,11 @@ namespace ZenroTia.Page
                 {
                     if (XConfig.IsChinese)
                     {
-                        sb.AppendLine("<font class=\"a\" onclick=\"Project2Department(this," + project.id + ")\">设项目属于我的部门...</font> ");
+                        sb.AppendLine("<font class=\"a\" onclick=\"Project2Department(this," + project.id + ",'" + Common.Sign(project.id + "!depart." + user.id) + "')\">设项目属于我的部门...</font> ");
                     }
                     if (XConfig.IsEnglish)
                     {
-                        sb.AppendLine("<font class=\"a\" onclick=\"Project2Department(this," + project.id + ")\">Project as my dept.</font> ");
+                        sb.AppendLine("<font class=\"a\" onclick=\"Project2Department(this," + project.id + ",'" + Common.Sign(project.id + "!depart." + user.id) + "')\">Project as my dept.</font> ");
                     }
                 }
             }

@@ -49,7 +49,7 @@ namespace ZenroTia.Page
                 throw new Exception("ERROR CHECKSUM CODE(NULL)");
             }
             string checksum = XString.SqlSafe(Request["checksum"].ToString().ToLower());
-            if (string.Compare(checksum, XString.MD5(id.ToString()), true) != 0)
+            if (string.Compare(checksum, Common.Sign(id + "!delete." + browse.id), true) != 0)
             {
                 throw new Exception("ERROR CHECKSUM CODE(NOT EQ)");
             }

@@ -153,7 +153,7 @@ namespace ZenroTia.Page
 				sb.AppendLine("<font class=\"a\" onclick=\"DropFloat(this,this,340,185,'/Utility/Transmit.aspx?id=" + origin.id + "','','right')\">" + Z.C("转发") + "</font> ");
 				if (origin.idUser == authuser.id)
 				{
-					sb.AppendLine(" | <font class=\"a\" onclick=\"BlogDelete(" + origin.id + ",'" + XString.MD5(origin.id.ToString()) + "');\">" + Z.C("删除") + "</font>");
+					sb.AppendLine(" | <font class=\"a\" onclick=\"BlogDelete(" + origin.id + ",'" + Common.Sign(origin.id + "!delete." + authuser.id) + "');\">" + Z.C("删除") + "</font>");
 				}
 				sb.AppendLine("</div>");
 			}
@@ -192,7 +192,7 @@ namespace ZenroTia.Page
 			sb.Append("<font class=\"a\" onclick=\"DropFloat(this,this,340,185,'/Utility/Transmit.aspx?id=" + blog.id + "','','right')\">" + Z.C("转发") + "</font>(<span id=\"tran_count_" + blog.id + "\">" + blog.iTransmit + "</span>) | ");
 			if (authuser.id == blog.idUser)
 			{
-				sb.AppendLine("<font class=\"a\" onclick=\"BlogDelete(" + blog.id + ",'" + XString.MD5(blog.id.ToString()) + "');\">" + Z.C("删除") + "</font> | ");
+				sb.AppendLine("<font class=\"a\" onclick=\"BlogDelete(" + blog.id + ",'" + Common.Sign(blog.id + "!delete." + authuser.id) + "');\">" + Z.C("删除") + "</font> | ");
 				if (XConfig.IsChinese)
 				{
 					sb.AppendLine("<font class=\"a\" onclick=\"DropAjax(this,this,260,335,'/Utility/MarksDefine.aspx?id=" + blog.id + "&rnd=" + XRandom.LongIndex() + "','ajax','right');\">" + Z.C("标记") + "</font>");

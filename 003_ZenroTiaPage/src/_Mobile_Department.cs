@@ -97,15 +97,15 @@ namespace ZenroTia.Page
 					html.AppendLine("   <a href=\"" + UrlHelper.DepartmentUrl(item.id) + "\" style=\"font-size:16px;\">" + HttpUtility.HtmlEncode(item.cTitle) + "</a> ");
 					if ( theUser.idDepartment == item.id )
 					{
-						html.AppendLine("   [<a href=\"/Utility/DepartmentOpr.aspx?opr=leave&id=" + item.id + "&md5=" + XString.MD5( item.id + "!leave" ) + "\" style=\"color:#00AA00;\">" + Z.C("离职") + "</a>] ");
+						html.AppendLine("   [<a href=\"/Utility/DepartmentOpr.aspx?opr=leave&id=" + item.id + "&md5=" + Common.Sign( item.id + "!leave." + theUser.id ) + "\" style=\"color:#00AA00;\">" + Z.C("离职") + "</a>] ");
 					}
 					else
 					{
-						html.AppendLine("   [<a href=\"/Utility/DepartmentOpr.aspx?opr=join&id=" + item.id + "&md5=" + XString.MD5( item.id + "!join" ) + "\" style=\"color:#0000AA;\">" + Z.C("入职") + "</a>] ");
+						html.AppendLine("   [<a href=\"/Utility/DepartmentOpr.aspx?opr=join&id=" + item.id + "&md5=" + Common.Sign( item.id + "!join." + theUser.id ) + "\" style=\"color:#0000AA;\">" + Z.C("入职") + "</a>] ");
 					}
 					if ( theUser.id == item.idUser && Users.CountOfMember(item.id) == 0 && !EntityDepartments.HasChildren(item.id) )
 					{
-						html.AppendLine("   [<a href=\"/Utility/DepartmentOpr.aspx?opr=delete&id=" + item.id + "&md5=" + XString.MD5( item.id + "!delete" ) + "\" style=\"color:#AA0000;\">" + Z.C("删除") + "</a>] ");
+						html.AppendLine("   [<a href=\"/Utility/DepartmentOpr.aspx?opr=delete&id=" + item.id + "&md5=" + Common.Sign( item.id + "!delete." + theUser.id ) + "\" style=\"color:#AA0000;\">" + Z.C("删除") + "</a>] ");
 					}
 					html.AppendLine("   </div>");
 					html.AppendLine("   </td>");

@@ -30,7 +30,7 @@ namespace ZenroTia.Page
                 return;
             }
             int idproject = int.Parse(Request["id"].ToString());
-            if (Request["opr"].ToString() == "join" && string.Compare(XString.MD5(idproject + "!join"), Request["md5"].ToString(), true) == 0)
+            if (Request["opr"].ToString() == "join" && string.Compare(Common.Sign(idproject + "!join." + browse.id), Request["md5"].ToString(), true) == 0)
             {
                 ProjectInfo pinfo = XProjects.Load(idproject);
                 if (pinfo.cPassword.Length == 0)
@@ -38,15 +38,15 @@ namespace ZenroTia.Page
                     XJoiners.Append(66273823, new JoinerInfo(idproject, browse.id));
                 }
             }
-            if (Request["opr"].ToString() == "leave" && string.Compare(XString.MD5(idproject + "!leave"), Request["md5"].ToString(), true) == 0)
+            if (Request["opr"].ToString() == "leave" && string.Compare(Common.Sign(idproject + "!leave." + browse.id), Request["md5"].ToString(), true) == 0)
             {
                 XJoiners.Remove(idproject, browse.id);
             }
-            if (Request["opr"].ToString() == "delete" && string.Compare(XString.MD5(idproject + "!delete"), Request["md5"].ToString(), true) == 0)
+            if (Request["opr"].ToString() == "delete" && string.Compare(Common.Sign(idproject + "!delete." + browse.id), Request["md5"].ToString(), true) == 0)
             {
                 XProjects.Delete(idproject, browse.id);
             }
-            if (Request["opr"].ToString() == "depart")
+            if (Request["opr"].ToString() == "depart" && XProjects.Load(idproject).idUser == browse.id && string.Compare(Common.Sign(idproject + "!depart." + browse.id), Request["md5"].ToString(), true) == 0)
             {
                 ProjectInfo info = XProjects.Load(idproject);
                 info.idDepartment = browse.idDepartment;

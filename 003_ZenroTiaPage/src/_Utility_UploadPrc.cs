@@ -16,7 +16,7 @@ public class _Utility_UploadPrc : System.Web.UI.Page
                 if (Request["id"] != null)
                 {
                     string strId = Request["id"].ToString();
-                    if (String.Compare(strId.Substring(9), XString.MD5("A" + strId.Substring(0, 9) + "b"), true) == 0)
+                    if (String.Compare(strId.Substring(9), Common.Sign("A" + strId.Substring(0, 9) + "b"), true) == 0)
                         oUser = SWB.Users.Find(int.Parse(strId.Substring(0, 9)));
                 }
                 if (!IndexHelper.IsUser(oUser.id))

@@ -177,8 +177,8 @@ function UnprotectIt(el) { $('#pwd_echo').html('<input type="hidden" id="cPasswo
 function SendApply(el, id) { $.get('/Utility/ProjectApply.aspx', { id: id }, function (answer) { $(el).html(answer); }); }
 function InviteHe(el, prj, usr) { $.get('/Utility/ProjectJoin.aspx', { prj: prj, usr: usr }, function () { window.location.reload(); }); }
 function KickoutHe(el, prj, usr) { $.get('/Utility/ProjectJoin.aspx', { prj: prj, usr: usr, cmd: 1 }, function () { window.location.reload(); }); }
-function Project2Department(el, id) {
-    $.get('/Utility/ProjectOpr.aspx', { id: id, opr: 'depart', md5: '' }, function (answer) { $('#department_name').html(answer); $(el).hide(); });
+function Project2Department(el, id, md5) {
+    $.get('/Utility/ProjectOpr.aspx', { id: id, opr: 'depart', md5: md5 }, function (answer) { $('#department_name').html(answer); $(el).hide(); });
 }
 
 // A file passed in WeiXin: u the member it was sent to, v the sender, w its time (yyyyMMddHHmmss).

@@ -1379,7 +1379,7 @@ namespace ZenroTia.Entity
 
                         if (b2.idUser == idBrowser)
                         {
-                            sb.AppendLine(" | <font class=\"a\" onclick=\"BlogDelete(" + b2.id + ",'" + XString.MD5(b2.id.ToString()) + "');\">" + Z.C("删除") + "</font>");
+                            sb.AppendLine(" | <font class=\"a\" onclick=\"BlogDelete(" + b2.id + ",'" + Common.Sign(b2.id + "!delete." + idBrowser) + "');\">" + Z.C("删除") + "</font>");
                         }
 
                         sb.AppendLine("</div>");
@@ -1504,7 +1504,7 @@ namespace ZenroTia.Entity
 
                 if (b.idUser == idBrowser)
                 {
-                    sb.AppendLine(" | <font class=\"a\" onclick=\"BlogDelete(" + b.id + ",'" + XString.MD5(b.id.ToString()) + "');\">" + Z.C("删除") + "</font>");
+                    sb.AppendLine(" | <font class=\"a\" onclick=\"BlogDelete(" + b.id + ",'" + Common.Sign(b.id + "!delete." + idBrowser) + "');\">" + Z.C("删除") + "</font>");
 
                     if (XConfig.IsChinese)
                     {
