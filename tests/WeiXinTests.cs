@@ -83,6 +83,9 @@ namespace ZenroTia.Tests
             string url = DownloadOf(alice.Get("/Mobile/WeiXin/Default.aspx?listener=" + Id(bob)), "notes.doc");
             Assert.Equal(notes, Send(alice, url, null, null));
             Assert.Empty(Send(carol, url, null, null));
+            // nor by naming herself its sender; bob, who sent it, fetches it again
+            Assert.Empty(Send(carol, Regex.Replace(url, "v=\\d+", "v=" + Id(carol)), null, null));
+            Assert.Equal(notes, Send(bob, url, null, null));
         }
 
         // The URL the page's Download(u, v, 'w', 'x') link of the last file of that name opens.

@@ -42,6 +42,12 @@ namespace ZenroTia.Page
             {
                 return;
             }
+            // The file is named after u, the member it was sent to; the sender v fetches it only when
+            // v's message to u holds that link.
+            if ((int.Parse(uid) != login.id) && !XWeiXin.QueryGroup(XWeiXin.Group(login.id, int.Parse(uid))).Exists(m => m.idSayer == login.id && m.cContent.Contains("Download(" + uid + "," + vid + ",'" + time + "'")))
+            {
+                return;
+            }
             string filename = "";
             if (Request["x"] != null)
             {
