@@ -54,6 +54,7 @@ namespace ZenroTia.Tests
             alice.Get("/Utility/ProjectDelete.aspx?id=7&checksum=bad");
             Assert.Equal("/Computer/ProjectList.aspx", alice.Location);
             Assert.Contains("本项目尚无成员", alice.Get("/Utility/ProjectSummery.aspx?id=7"));
+            Assert.Equal("", new SiteClient().Get("/Utility/ProjectSummery.aspx?id=7"));
             Assert.Equal("ERROR", alice.Get("/Utility/ProjectDuplicate.aspx?root=0&ctitle=" + title));
         }
 

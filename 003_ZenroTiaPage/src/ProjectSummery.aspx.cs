@@ -17,6 +17,10 @@ namespace ZenroTia.Page
         {
             Response.ContentType = "text/html;charset=UTF-8";
             UserInfo user = Users.Browse;
+            if (!user.IsLogin)
+            {
+                return;
+            }
             int id = 0;
             if (Request["id"] != null)
             {
@@ -24,6 +28,11 @@ namespace ZenroTia.Page
             }
             //项目
             ProjectInfo project = XProjects.Load(id);
+            //保密项目只给成员看
+            if (project.cPassword.Length > 0 && !XJoiners.Find(id, user.id))
+            {
+                return;
+            }
             List<ProjectInfo> parents = new List<ProjectInfo>();
             parents.Add(project);
             List<ProjectInfo> ups = XProjects.Parents(project.idRoot);
