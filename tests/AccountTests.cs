@@ -82,6 +82,11 @@ namespace ZenroTia.Tests
             SiteClient browser = new SiteClient();
             Assert.Contains("登录名、密码错误", browser.Post("/Computer/Login.aspx", "cLoginName=alice&cPassword=wrongpwd"));
             Assert.Contains("登录名、密码错误", browser.Post("/Mobile/Login.aspx", "cLoginName=alice&cPassword=wrongpwd"));
+            // the refused password comes back in its box as typed, quotes and all
+            foreach (string page in new string[] { "/Computer/Login.aspx", "/Mobile/Login.aspx" })
+            {
+                Assert.Contains("value=\"say&quot;hi&quot;x\"", browser.Post(page, "cLoginName=alice&cPassword=say%22hi%22x"));
+            }
             browser.Post("/Mobile/Login.aspx", "cLoginName=alice&cPassword=alicepwd");
             Assert.Equal("/Mobile/", browser.Location);
 

@@ -64,7 +64,7 @@ namespace ZenroTia.Page
             sb.AppendLine("<tr>");
             sb.AppendLine("<td class=\"caption\" nowrap>" + Validater.Title() + "&nbsp;:&nbsp;</td>");
             sb.AppendLine("<td>");
-            sb.AppendLine("<input type=\"password\" id=\"" + Validater.Name() + "\" name=\"" + Validater.Name() + "\" size=\"10\" maxlength=\"" + Validater.Length() + "\" value=\"" + Validater.Value() + "\">");
+            sb.AppendLine("<input type=\"password\" id=\"" + Validater.Name() + "\" name=\"" + Validater.Name() + "\" size=\"10\" maxlength=\"" + Validater.Length() + "\" value=\"" + HttpUtility.HtmlEncode(Validater.Value()) + "\">");
             sb.AppendLine("<span class=\"check_echo\">" + Validater.Echo() + "</span>");
             sb.AppendLine("</td>");
             sb.AppendLine("</tr>");
