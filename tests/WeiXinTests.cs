@@ -64,6 +64,18 @@ namespace ZenroTia.Tests
             Assert.True(page.IndexOf(hello) < page.IndexOf(reply));
             // Query answers the last message's id of the conversation, the page's last_index.
             Assert.Contains("var last_index=" + alice.Get("/Computer/WeiXin/Query.aspx?listener=" + Id(bob)) + ";", page);
+
+            // Text that holds markup characters shows as typed, from either page's form.
+            string mobile = "1<2 & 3>2 m" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string computer = "1<2 & 3>2 c" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            alice.Post("/Mobile/WeiXin/Default.aspx?listener=" + Id(bob), "content=" + Uri.EscapeDataString(mobile));
+            alice.Post("/Computer/Weixin/Default.aspx?listener=" + Id(bob), "content=" + Uri.EscapeDataString(computer));
+            page = bob.Get("/Mobile/WeiXin/Default.aspx?listener=" + Id(alice));
+            foreach (string text in new string[] { mobile, computer })
+            {
+                Assert.Contains(text.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;"), page);
+                Assert.DoesNotContain(text, page);
+            }
         }
 
         [Fact]

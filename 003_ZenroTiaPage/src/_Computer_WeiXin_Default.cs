@@ -40,7 +40,7 @@ namespace ZenroTia.Page
                 }
                 if (content.Length > 0 && content.Length <= 256)
                 {
-                    WeiXinInfo winfo = new WeiXinInfo(browse.id, id, content);
+                    WeiXinInfo winfo = new WeiXinInfo(browse.id, id, Common.Html(content));
                     XWeiXin.Append(winfo);
 
                     //系统Tip

@@ -48,7 +48,7 @@ namespace ZenroTia.Page
                 if (content.Length > 0 && content.Length <= 256)
                 {
                     // 保存私信
-                    XWeiXin.Append(new WeiXinInfo(browse.id, listener, content));
+                    XWeiXin.Append(new WeiXinInfo(browse.id, listener, Common.Html(content)));
                     // 存储站内消息
                     StringBuilder builder = new StringBuilder();
                     if (XConfig.IsChinese)
