@@ -134,6 +134,28 @@ namespace ZenroTia.Tests
         }
 
         [Fact]
+        public void FileNamesAndTextsWithMarkupCharactersShowAsTyped()
+        {
+            SiteClient alice = SiteClient.Member("alice");
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 10);
+            Write(alice, "files " + tag, 0, "a<b>" + tag + ".txt", Encoding.UTF8.GetBytes("x<b>y</b> " + tag),
+                "a<b>" + tag + ".xyz", Encoding.UTF8.GetBytes("z<b>w</b> " + tag));
+            foreach (string ext in new string[] { ".txt", ".xyz" })
+            {
+                object id = ZenroTia.Entity.FirebirdHelper.ExecuteScalar("SELECT ID FROM TBLFILES WHERE CTHUMBURL=@p0", "a<b>" + tag + ext);
+                string computer = alice.Get("/Computer/Include/FileShow.aspx?id=" + id);
+                Assert.Contains(ext == ".txt" ? "x&lt;b&gt;y&lt;/b&gt; " + tag : "z&lt;b&gt;w&lt;/b&gt; " + tag, computer);
+                string mobile = alice.Get("/Mobile/Include/FileShow.aspx?id=" + id);
+                foreach (string page in new string[] { computer, mobile })
+                {
+                    Assert.Contains("a&lt;b&gt;" + tag + ext, page);
+                    Assert.DoesNotContain("<b>", page);
+                }
+                if (ext == ".txt") Assert.Contains("x&lt;b&gt;y&lt;/b&gt; " + tag, mobile);
+            }
+        }
+
+        [Fact]
         public void EasyShareListsASharedFolderWithItsThumbnails()
         {
             SiteClient admin = SiteClient.Member("admin");

@@ -54,13 +54,13 @@ namespace ZenroTia.Page
             if (info.cContent.StartsWith("unknow"))
             {
                 sb.AppendLine("<table>");
-                sb.AppendLine("<tr><td style=\"width:90px;\" align=\"right\">" + Z.C("文件名") + "&nbsp;:&nbsp;</td><td>" + info.cThumbUrl + "</td></tr>");
+                sb.AppendLine("<tr><td style=\"width:90px;\" align=\"right\">" + Z.C("文件名") + "&nbsp;:&nbsp;</td><td>" + Common.Html(info.cThumbUrl) + "</td></tr>");
                 sb.AppendLine("<tr><td align=\"right\">" + Z.C("字节") + "&nbsp;:&nbsp;</td><td>" + info.iFilesize + " bytes</td></tr>");
                 sb.AppendLine("<tr><td align=\"right\">" + Z.C("上传时间") + "&nbsp;:&nbsp;</td><td>" + info.dCreate.ToString(Common.F1) + "</td></tr>");
                 sb.AppendLine("<tr>");
                 sb.AppendLine("<td align=\"right\">" + Z.C("文本") + "&nbsp;:&nbsp;</td>");
                 String text = XContent.Load(info.cImageUrl, info.dCreate);
-                sb.AppendLine("<td><textarea style=\"width:650px;height:300px;border:solid 0px #CCCCCC;\" readonly>" + text + "</textarea></td>");
+                sb.AppendLine("<td><textarea style=\"width:650px;height:300px;border:solid 0px #CCCCCC;\" readonly>" + Common.Html(text) + "</textarea></td>");
                 sb.AppendLine("</tr>");
                 sb.AppendLine("<tr>");
                 sb.AppendLine("<td align=\"right\"></td>");
@@ -74,12 +74,12 @@ namespace ZenroTia.Page
             else
             {
                 sb.AppendLine("<table>");
-                sb.AppendLine("<tr><td style=\"width:90px;\" align=\"right\">" + Z.C("文件名") + "&nbsp;:&nbsp;</td><td>" + info.cThumbUrl + "</td></tr>");
+                sb.AppendLine("<tr><td style=\"width:90px;\" align=\"right\">" + Z.C("文件名") + "&nbsp;:&nbsp;</td><td>" + Common.Html(info.cThumbUrl) + "</td></tr>");
                 sb.AppendLine("<tr><td align=\"right\">" + Z.C("字节") + "&nbsp;:&nbsp;</td><td>" + info.iFilesize + " bytes</td></tr>");
                 sb.AppendLine("<tr><td align=\"right\">" + Z.C("上传时间") + "&nbsp;:&nbsp;</td><td>" + info.dCreate.ToString(Common.F1) + "</td></tr>");
                 sb.AppendLine("<tr>");
                 sb.AppendLine("<td align=\"right\">" + Z.C("文本") + "&nbsp;:&nbsp;</td>");
-                sb.AppendLine("<td><textarea style=\"width:650px;height:300px;border:solid 0px #CCCCCC;\" readonly>" + info.cContent + "</textarea></td>");
+                sb.AppendLine("<td><textarea style=\"width:650px;height:300px;border:solid 0px #CCCCCC;\" readonly>" + Common.Html(info.cContent) + "</textarea></td>");
                 sb.AppendLine("</tr>");
                 sb.AppendLine("<tr>");
                 sb.AppendLine("<td align=\"right\"></td>");

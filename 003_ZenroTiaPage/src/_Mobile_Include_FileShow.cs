@@ -45,11 +45,11 @@ namespace ZenroTia.Page
                     // 展示文档
                     StringBuilder b = new StringBuilder();
                     // 重写下载文件
-                    PageFile = doc.cThumbUrl;
-                    b.AppendLine("" + Z.C("文件") + "&nbsp;:&nbsp;" + doc.cThumbUrl + "<br>");
+                    PageFile = Common.Html(doc.cThumbUrl);
+                    b.AppendLine("" + Z.C("文件") + "&nbsp;:&nbsp;" + Common.Html(doc.cThumbUrl) + "<br>");
                     b.AppendLine("" + Z.C("字节") + "&nbsp;:&nbsp;" + doc.iFilesize + " bytes<br>");
                     b.AppendLine("" + Z.C("上传") + "&nbsp;:&nbsp;" + doc.dCreate.ToString(Common.F1) + "<br>");
-                    b.AppendLine("" + doc.cContent.Replace("\n", "\n<br>") + "");
+                    b.AppendLine("" + Common.Html(doc.cContent).Replace("\n", "\n<br>") + "");
                     PageBuffer = b.ToString();
                     return;
                 }
