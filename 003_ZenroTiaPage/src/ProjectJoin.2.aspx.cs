@@ -61,17 +61,17 @@ namespace ZenroTia.Page
             if (XConfig.IsChinese)
             {
                 sb.AppendLine("项目&nbsp;:&nbsp;");
-                sb.AppendLine("<b>" + info.cTitle + "</b>");
+                sb.AppendLine("<b>" + Common.Html(info.cTitle) + "</b>");
                 sb.AppendLine("<br>时间&nbsp;:&nbsp;" + info.dStart.ToString(Common.F4) + " ~ " + info.dEnd.ToString(Common.F4));
-                sb.AppendLine("<br>简介&nbsp;:&nbsp;" + info.cContent);
+                sb.AppendLine("<br>简介&nbsp;:&nbsp;" + Common.Html(info.cContent));
                 sb.AppendLine("<br>创建&nbsp;:&nbsp;" + "<a id=\"user_icon\" tips=\"" + info.idUser + "\" href=\"" + UrlHelper.MemberUrl(info.idUser) + "\">" + Users.NameOf(info.idUser) + "</a> 创建于" + info.dCreate.ToString(Common.F1));
             }
             if (XConfig.IsEnglish)
             {
                 sb.AppendLine("ProjectName&nbsp;:&nbsp;");
-                sb.AppendLine("<b>" + info.cTitle + "</b>");
+                sb.AppendLine("<b>" + Common.Html(info.cTitle) + "</b>");
                 sb.AppendLine("<br>Time&nbsp;:&nbsp;" + info.dStart.ToString(Common.F4) + " to " + info.dEnd.ToString(Common.F4));
-                sb.AppendLine("<br>Subtract&nbsp;:&nbsp;" + info.cContent);
+                sb.AppendLine("<br>Subtract&nbsp;:&nbsp;" + Common.Html(info.cContent));
                 sb.AppendLine("<br>Create by&nbsp;:&nbsp;" + "<a id=\"user_icon\" tips=\"" + info.idUser + "\" href=\"" + UrlHelper.MemberUrl(info.idUser) + "\">" + Users.NameOf(info.idUser) + "</a> at " + info.dCreate.ToString(Common.F1));
             }
             sb.AppendLine("</td>");

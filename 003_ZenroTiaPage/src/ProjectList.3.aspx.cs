@@ -76,7 +76,7 @@ namespace ZenroTia.Page
                 if (XJoiners.Find(item.id, user.id))
                 {
                     {
-                        builder.AppendLine("   <a href=\"" + UrlHelper.ProjectUrl(item.id) + "\" style=\"font-size:16px;\" title=\"" + item.cTitle.ToUpper() + "\">" + XString.TruncTail(item.cTitle.ToUpper(), 20) + "</a> ");
+                        builder.AppendLine("   <a href=\"" + UrlHelper.ProjectUrl(item.id) + "\" style=\"font-size:16px;\" title=\"" + Common.Html(item.cTitle.ToUpper()) + "\">" + Common.Html(XString.TruncTail(item.cTitle.ToUpper(), 20)) + "</a> ");
                         if (item.iGrade == 2)
                         {
                             builder.AppendLine("(一般)");
@@ -96,7 +96,7 @@ namespace ZenroTia.Page
                 }
                 else
                 {
-                    builder.AppendLine("   <font style=\"font-size:16px;\" title=\"" + item.cTitle.ToUpper() + "\">" + XString.TruncTail(item.cTitle.ToUpper(), 20) + "</font> ");
+                    builder.AppendLine("   <font style=\"font-size:16px;\" title=\"" + Common.Html(item.cTitle.ToUpper()) + "\">" + Common.Html(XString.TruncTail(item.cTitle.ToUpper(), 20)) + "</font> ");
                     if (item.iGrade == 2)
                     {
                         builder.AppendLine("(一般)");

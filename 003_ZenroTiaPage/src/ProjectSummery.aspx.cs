@@ -48,11 +48,11 @@ namespace ZenroTia.Page
             {
                 if (XJoiners.Find(up.id, user.id))
                 {
-                    sb.Append("" + Z.C("上级") + "&nbsp;:&nbsp;<a href=\"" + UrlHelper.ProjectUrl(up.id) + "\">" + up.cTitle + "</a><br>");
+                    sb.Append("" + Z.C("上级") + "&nbsp;:&nbsp;<a href=\"" + UrlHelper.ProjectUrl(up.id) + "\">" + Common.Html(up.cTitle) + "</a><br>");
                 }
                 else
                 {
-                    sb.Append("" + Z.C("上级") + "&nbsp;:&nbsp;" + up.cTitle + "<br>");
+                    sb.Append("" + Z.C("上级") + "&nbsp;:&nbsp;" + Common.Html(up.cTitle) + "<br>");
                 }
             }
             if (downs.Count > 0)
@@ -61,11 +61,11 @@ namespace ZenroTia.Page
                 {
                     if (XJoiners.Find(down.id, user.id))
                     {
-                        sb.Append("" + Z.C("下级") + "&nbsp;:&nbsp;<a href=\"" + UrlHelper.ProjectUrl(down.id) + "\">" + down.cTitle + "</a><br>");
+                        sb.Append("" + Z.C("下级") + "&nbsp;:&nbsp;<a href=\"" + UrlHelper.ProjectUrl(down.id) + "\">" + Common.Html(down.cTitle) + "</a><br>");
                     }
                     else
                     {
-                        sb.Append("" + Z.C("下级") + "&nbsp;:&nbsp;" + down.cTitle + "<br>");
+                        sb.Append("" + Z.C("下级") + "&nbsp;:&nbsp;" + Common.Html(down.cTitle) + "<br>");
                     }
                 }
             }
@@ -75,7 +75,7 @@ namespace ZenroTia.Page
             sb.AppendLine("" + Z.C("结束") + "&nbsp;:&nbsp;" + project.dEnd.ToString(Common.F4) + "<br>");
             if (project.cContent.Length > 1)
             {
-                sb.AppendLine("" + project.cContent + "<br>");
+                sb.AppendLine("" + Common.Html(project.cContent) + "<br>");
             }
             sb.AppendLine("<a href=\"/Computer/ProjectList.aspx\">"+Z.C("全部项目")+"</a>");
             sb.AppendLine("<div id=\"blog_d_clear\"></div>");
@@ -84,7 +84,7 @@ namespace ZenroTia.Page
             if (project.idDepartment > 0)
             {
                 DepartmentInfo dept = XDepartments.Load(project.idDepartment);
-                sb.AppendLine("<a href=\"" + UrlHelper.DepartmentUrl(dept.id) + "\">" + dept.cTitle + "</a>");
+                sb.AppendLine("<a href=\"" + UrlHelper.DepartmentUrl(dept.id) + "\">" + Common.Html(dept.cTitle) + "</a>");
             }
             else
             {

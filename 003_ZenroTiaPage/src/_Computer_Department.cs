@@ -38,10 +38,10 @@ namespace ZenroTia.Page
             DepartmentInfo depart = XDepartments.Load(id);
 
             // 设置Title
-            PageTitle =  "部门:" + depart.cTitle + " @" + XConfig.Info.cCompanyName;
+            PageTitle =  "部门:" + Common.Html(depart.cTitle) + " @" + XConfig.Info.cCompanyName;
             if (XConfig.IsEnglish)
             {
-                PageTitle = "DEPARTMENT:" + depart.cTitle + " @" + XConfig.Info.cCompanyName;
+                PageTitle = "DEPARTMENT:" + Common.Html(depart.cTitle) + " @" + XConfig.Info.cCompanyName;
             }
 
             // 发布一个博客
@@ -71,7 +71,7 @@ namespace ZenroTia.Page
             }
             if (XConfig.IsEnglish)
             {
-                docmp.AppendLine("Here write blogs for " + depart.cTitle);
+                docmp.AppendLine("Here write blogs for " + Common.Html(depart.cTitle));
             }
             docmp.AppendLine("</div>");
             docmp.AppendLine("      </div>");
