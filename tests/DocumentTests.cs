@@ -104,6 +104,10 @@ namespace ZenroTia.Tests
             string name = "f" + Guid.NewGuid().ToString("N") + ".txt";
             byte[] data = Encoding.UTF8.GetBytes("private text " + name);
             string type;
+            // its id is the member's and a checksum only the site can make: with the plain MD5 of "A" + id + "b" nothing attaches
+            string member = Regex.Match(upload, "id=(\\d{9})").Groups[1].Value;
+            Fetch(new SiteClient(), "/Utility/UploadPrc.aspx?id=" + member + XString.MD5("A" + member + "b"), "plain.txt", data, out type);
+            Assert.DoesNotContain("opr=clear", alice.Get("/Computer/Include/ImageOne.aspx"));
             Fetch(new SiteClient(), upload, name, data, out type);
             Write(alice, "private " + name, 3);
 
@@ -147,6 +151,28 @@ namespace ZenroTia.Tests
             Assert.Contains("Filename&nbsp;:&nbsp;" + tag + "&lt;b&gt;.txt<br>", content);
             Assert.Contains("x &lt;b&gt;y&lt;/b&gt; " + tag, content);
             Assert.DoesNotContain("<b>", content);
+        }
+
+        [Fact]
+        public void FileNamesAndTextsWithMarkupCharactersShowAsTyped()
+        {
+            SiteClient alice = SiteClient.Member("alice");
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 10);
+            Write(alice, "files " + tag, 0, "a<b>" + tag + ".txt", Encoding.UTF8.GetBytes("x<b>y</b> " + tag),
+                "a<b>" + tag + ".xyz", Encoding.UTF8.GetBytes("z<b>w</b> " + tag));
+            foreach (string ext in new string[] { ".txt", ".xyz" })
+            {
+                object id = ZenroTia.Entity.FirebirdHelper.ExecuteScalar("SELECT ID FROM TBLFILES WHERE CTHUMBURL=@p0", "a<b>" + tag + ext);
+                string computer = alice.Get("/Computer/Include/FileShow.aspx?id=" + id);
+                Assert.Contains(ext == ".txt" ? "x&lt;b&gt;y&lt;/b&gt; " + tag : "z&lt;b&gt;w&lt;/b&gt; " + tag, computer);
+                string mobile = alice.Get("/Mobile/Include/FileShow.aspx?id=" + id);
+                foreach (string page in new string[] { computer, mobile })
+                {
+                    Assert.Contains("a&lt;b&gt;" + tag + ext, page);
+                    Assert.DoesNotContain("<b>", page);
+                }
+                if (ext == ".txt") Assert.Contains("x&lt;b&gt;y&lt;/b&gt; " + tag, mobile);
+            }
         }
 
         [Fact]

@@ -83,6 +83,9 @@ namespace ZenroTia.Tests
             string url = DownloadOf(alice.Get("/Mobile/WeiXin/Default.aspx?listener=" + Id(bob)), "notes.doc");
             Assert.Equal(notes, Send(alice, url, null, null));
             Assert.Empty(Send(carol, url, null, null));
+            // nor by naming herself its sender; bob, who sent it, fetches it again
+            Assert.Empty(Send(carol, Regex.Replace(url, "v=\\d+", "v=" + Id(carol)), null, null));
+            Assert.Equal(notes, Send(bob, url, null, null));
         }
 
         [Fact]
@@ -92,10 +95,15 @@ namespace ZenroTia.Tests
             SiteClient bob = SiteClient.Member("bob");
             string tag = Guid.NewGuid().ToString("N").Substring(0, 8), text = "x<1> & \"y\" " + tag;
 
-            alice.Post("/Computer/Weixin/Default.aspx?listener=" + Id(bob), "content=" + Uri.EscapeDataString(text));
+            // typed on either page's form
+            alice.Post("/Computer/Weixin/Default.aspx?listener=" + Id(bob), "content=" + Uri.EscapeDataString(text + "C"));
+            alice.Post("/Mobile/WeiXin/Default.aspx?listener=" + Id(bob), "content=" + Uri.EscapeDataString(text + "M"));
             string page = bob.Get("/Mobile/WeiXin/Default.aspx?listener=" + Id(alice));
-            Assert.Contains("x&lt;1&gt; & \"y\" " + tag, page);
-            Assert.DoesNotContain(text, page);
+            foreach (string end in new string[] { "C", "M" })
+            {
+                Assert.Contains("x&lt;1&gt; & \"y\" " + tag + end, page);
+                Assert.DoesNotContain(text + end, page);
+            }
 
             // file names as the sender's browser gives them: shown as text, whole in the link's script
             Send(alice, "/Computer/WeiXin/Upload.aspx?listener=" + Id(bob), "a<b>c'" + tag + ".txt", new byte[] { 1 });

@@ -17,6 +17,10 @@ namespace ZenroTia.Page
         {
             Response.ContentType = "text/html;charset=UTF-8";
             UserInfo user = Users.Browse;
+            if (!user.IsLogin)
+            {
+                return;
+            }
             int id = 0;
             if (Request["id"] != null)
             {
@@ -24,6 +28,11 @@ namespace ZenroTia.Page
             }
             //项目
             ProjectInfo project = XProjects.Load(id);
+            //保密项目只给成员看
+            if (project.cPassword.Length > 0 && !XJoiners.Find(id, user.id))
+            {
+                return;
+            }
             List<ProjectInfo> parents = new List<ProjectInfo>();
             parents.Add(project);
             List<ProjectInfo> ups = XProjects.Parents(project.idRoot);
@@ -39,11 +48,11 @@ namespace ZenroTia.Page
             {
                 if (XJoiners.Find(up.id, user.id))
                 {
-                    sb.Append("" + Z.C("上级") + "&nbsp;:&nbsp;<a href=\"" + UrlHelper.ProjectUrl(up.id) + "\">" + up.cTitle + "</a><br>");
+                    sb.Append("" + Z.C("上级") + "&nbsp;:&nbsp;<a href=\"" + UrlHelper.ProjectUrl(up.id) + "\">" + Common.Html(up.cTitle) + "</a><br>");
                 }
                 else
                 {
-                    sb.Append("" + Z.C("上级") + "&nbsp;:&nbsp;" + up.cTitle + "<br>");
+                    sb.Append("" + Z.C("上级") + "&nbsp;:&nbsp;" + Common.Html(up.cTitle) + "<br>");
                 }
             }
             if (downs.Count > 0)
@@ -52,11 +61,11 @@ namespace ZenroTia.Page
                 {
                     if (XJoiners.Find(down.id, user.id))
                     {
-                        sb.Append("" + Z.C("下级") + "&nbsp;:&nbsp;<a href=\"" + UrlHelper.ProjectUrl(down.id) + "\">" + down.cTitle + "</a><br>");
+                        sb.Append("" + Z.C("下级") + "&nbsp;:&nbsp;<a href=\"" + UrlHelper.ProjectUrl(down.id) + "\">" + Common.Html(down.cTitle) + "</a><br>");
                     }
                     else
                     {
-                        sb.Append("" + Z.C("下级") + "&nbsp;:&nbsp;" + down.cTitle + "<br>");
+                        sb.Append("" + Z.C("下级") + "&nbsp;:&nbsp;" + Common.Html(down.cTitle) + "<br>");
                     }
                 }
             }
@@ -66,7 +75,7 @@ namespace ZenroTia.Page
             sb.AppendLine("" + Z.C("结束") + "&nbsp;:&nbsp;" + project.dEnd.ToString(Common.F4) + "<br>");
             if (project.cContent.Length > 1)
             {
-                sb.AppendLine("" + project.cContent + "<br>");
+                sb.AppendLine("" + Common.Html(project.cContent) + "<br>");
             }
             sb.AppendLine("<a href=\"/Computer/ProjectList.aspx\">"+Z.C("全部项目")+"</a>");
             sb.AppendLine("<div id=\"blog_d_clear\"></div>");
@@ -75,7 +84,7 @@ namespace ZenroTia.Page
             if (project.idDepartment > 0)
             {
                 DepartmentInfo dept = XDepartments.Load(project.idDepartment);
-                sb.AppendLine("<a href=\"" + UrlHelper.DepartmentUrl(dept.id) + "\">" + dept.cTitle + "</a>");
+                sb.AppendLine("<a href=\"" + UrlHelper.DepartmentUrl(dept.id) + "\">" + Common.Html(dept.cTitle) + "</a>");
             }
             else
             {
@@ -84,11 +93,11 @@ namespace ZenroTia.Page
                 {
                     if (XConfig.IsChinese)
                     {
-                        sb.AppendLine("<font class=\"a\" onclick=\"Project2Department(this," + project.id + ")\">设项目属于我的部门...</font> ");
+                        sb.AppendLine("<font class=\"a\" onclick=\"Project2Department(this," + project.id + ",'" + Common.Sign(project.id + "!depart." + user.id) + "')\">设项目属于我的部门...</font> ");
                     }
                     if (XConfig.IsEnglish)
                     {
-                        sb.AppendLine("<font class=\"a\" onclick=\"Project2Department(this," + project.id + ")\">Project as my dept.</font> ");
+                        sb.AppendLine("<font class=\"a\" onclick=\"Project2Department(this," + project.id + ",'" + Common.Sign(project.id + "!depart." + user.id) + "')\">Project as my dept.</font> ");
                     }
                 }
             }

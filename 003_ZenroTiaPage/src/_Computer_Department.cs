@@ -71,7 +71,7 @@ namespace ZenroTia.Page
             }
             if (XConfig.IsEnglish)
             {
-                docmp.AppendLine("Here write blogs for " + depart.cTitle);
+                docmp.AppendLine("Here write blogs for " + Common.Html(depart.cTitle));
             }
             docmp.AppendLine("</div>");
             docmp.AppendLine("      </div>");
