@@ -197,8 +197,10 @@ namespace ZenroTia.Tests
             int id = IdOf(alice, text);
 
             Assert.Contains("action=\"/Utility/TransmitPrc.aspx\"", carol.Get("/Utility/Transmit.aspx?id=" + id));
-            carol.Post("/Utility/TransmitPrc.aspx", "from=" + id + "&idstyle=0&content=" + forward);
+            carol.Post("/Utility/TransmitPrc.aspx", "from=" + id + "&idstyle=0&content=" + forward + "%20");
             string panel = Panel(carol, forward);
+            // the forward's text ends in a space: read back from the database it is still whole
+            Assert.Contains(forward, carol.Get("/Computer/Subject.aspx?id=" + IdOf(carol, forward)));
             Assert.Contains(text, panel);
             Assert.Contains("ALICE", panel);
             Assert.Equal("1", alice.Get("/Utility/BlogInfo.aspx?id=" + id + "&cmd=1"));

@@ -170,7 +170,7 @@ namespace ZenroTia.Entity
                     item.iActive = int.Parse(dr["iActive"].ToString());
                     item.dShow = DateTime.Parse(dr["dShow"].ToString());
                     item.dCreate = DateTime.Parse(dr["dCreate"].ToString());
-                    item.cContent = XString.AESDecrypt(dr["cContent"].ToString(), item.dCreate.ToString(Common.F16)).Trim();
+                    item.cContent = XString.AESDecrypt(dr["cContent"].ToString(), item.dCreate.ToString(Common.F16));
                     if (item.iChecksum == Checkcode(item))
                     {
                         if (item.cContent.StartsWith("/uploads/") && item.cContent.Contains(".dkf"))
