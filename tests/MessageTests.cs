@@ -188,6 +188,21 @@ namespace ZenroTia.Tests
         }
 
         [Fact]
+        public void AMessageReadFromTheDatabaseShowsOnceInTheTimeline()
+        {
+            SiteClient alice = SiteClient.Member("alice");
+            if (ZenroTia.Entity.Users.FindByName("alice").id == 0) { ZenroTia.Entity.Users.Initialize(); }
+            ZenroTia.Entity.BlogInfo blog = new ZenroTia.Entity.BlogInfo();
+            blog.idUser = ZenroTia.Entity.Users.FindByName("alice").id;
+            blog.cContent = Unique("stored");
+            int id;
+            Assert.True(ZenroTia.Entity.XBlogs.Entity.Insert(blog, out id));
+            alice.Get("/Computer/Blog.aspx?id=" + id);
+            alice.Get("/Computer/Blog.aspx?id=" + id);
+            Assert.Single(Regex.Matches(alice.Get("/Utility/BlogList.aspx?cmd=1"), "blog_panel_" + id + "\""));
+        }
+
+        [Fact]
         public void ForwardShowsWithTheOriginalAndCountsUntilItIsDeleted()
         {
             SiteClient alice = SiteClient.Member("alice");

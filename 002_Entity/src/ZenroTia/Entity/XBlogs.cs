@@ -59,12 +59,12 @@ namespace ZenroTia.Entity
                 {
                     hashBlogs.Add(b.id, b.id);
                     //读取专题列表
-                    if (b.idHref > 0 && !sids.Contains(b.idHref + ","))
+                    if (b.idHref > 0 && !("," + sids).Contains("," + b.idHref + ","))
                     {
                         ids.Append(b.idHref + ",");
                     }
                     //读取转发
-                    if (b.idTransmit > 0 && !sids.Contains(b.idTransmit + ","))
+                    if (b.idTransmit > 0 && !("," + sids).Contains("," + b.idTransmit + ","))
                     {
                         ids.Append(b.idTransmit + ",");
                     }
@@ -889,13 +889,15 @@ namespace ZenroTia.Entity
             else
             {
                 BlogInfo b = Entity.Load(id);
-                if (b.id > 0) { Items.Add(b); }     // no empty message (id 0) in the timelines
+                if (b.id > 0) { Items.Add(b); hash.Add(b.id, b); }     // no empty message (id 0) in the timelines
                 return b;
             }
         }
 
         public static List<BlogInfo> QueryHomeCalendar(int user ,DateTime dv_m1,DateTime dv_m2)
         {
+            UserInfo u_this = Users.Find(user);
+
             List<BlogInfo> items = new List<BlogInfo>();
 
             foreach (BlogInfo b in Items)
@@ -917,7 +919,7 @@ namespace ZenroTia.Entity
                 {
                     items.Add(b);
                 }
-                else if (b.idDepartment == user)
+                else if (b.idDepartment > 0 && b.idDepartment == u_this.idDepartment)
                 {
                     items.Add(b);
                 }
@@ -993,7 +995,7 @@ namespace ZenroTia.Entity
                 }
                 if (b.idDepartment > 0)
                 {
-                    if (b.idDepartment == u_this.idDepartment)
+                    if (b.idDepartment != u_this.idDepartment)
                     {
                         continue;
                     }
@@ -1162,12 +1164,12 @@ namespace ZenroTia.Entity
                 {
                     hashBlogs.Add(b.id, b.id);
                     //读取专题列表
-                    if (b.idHref > 0 && !sids.Contains(b.idHref + ","))
+                    if (b.idHref > 0 && !("," + sids).Contains("," + b.idHref + ","))
                     {
                         ids.Append(b.idHref + ",");
                     }
                     //读取转发
-                    if (b.idTransmit > 0 && !sids.Contains(b.idTransmit + ","))
+                    if (b.idTransmit > 0 && !("," + sids).Contains("," + b.idTransmit + ","))
                     {
                         ids.Append(b.idTransmit + ",");
                     }
