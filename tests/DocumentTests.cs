@@ -88,6 +88,37 @@ namespace ZenroTia.Tests
             string mobile = alice.Get("/Mobile/Gallery.aspx");
             Assert.Contains(image.Groups[1].Value, mobile);
             Assert.Contains(name + ".txt</div>text of " + name, mobile);
+
+            // the search's "followed members" and "projects" for carol, who has neither
+            SiteClient carol = SiteClient.Member("carol");
+            Assert.Contains("没有合适的图片、文档！", carol.Get("/Computer/Gallery.aspx?d=0&p=1"));
+            Assert.Contains("没有合适的图片、文档！", carol.Get("/Computer/Gallery.aspx?d=0&p=2"));
+        }
+
+        [Fact]
+        public void MobileGalleryShowsOnePageAtATime()
+        {
+            SiteClient alice = SiteClient.Member("alice");
+            if (ZenroTia.Entity.Users.FindByName("alice").id == 0) { ZenroTia.Entity.Users.Initialize(); }
+            int user = ZenroTia.Entity.Users.FindByName("alice").id, blog;
+            ZenroTia.Entity.BlogInfo info = new ZenroTia.Entity.BlogInfo();
+            info.idUser = user;
+            info.cContent = "gallery pages";
+            Assert.True(ZenroTia.Entity.XBlogs.Entity.Insert(info, out blog));
+            string tag = "pg" + Guid.NewGuid().ToString("N");
+            var docs = new System.Collections.Generic.List<ZenroTia.Entity.DocumentInfo>();
+            for (int i = 0; i < 61; i++) // the page holds 60; the newest (an hour ahead) come first
+                docs.Add(new ZenroTia.Entity.DocumentInfo(blog, 0, user, 1, "txt", "/uploads/p" + i + ".txt", "p.txt", tag + " " + i, DateTime.Now.AddHours(1).AddSeconds(-i)) { idStyle = 2 });
+            try
+            {
+                ZenroTia.Entity.XDocuments.Append(docs);
+                Assert.Equal(60, Regex.Matches(alice.Get("/Mobile/Gallery.aspx"), tag).Count);
+                Assert.Single(Regex.Matches(alice.Get("/Mobile/Gallery.aspx?id=" + user + "&page=2"), tag));
+            }
+            finally
+            {
+                ZenroTia.Entity.XBlogs.Entity.Delete(blog, user);
+            }
         }
 
         [Fact]

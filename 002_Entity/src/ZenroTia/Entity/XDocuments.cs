@@ -117,14 +117,14 @@ namespace ZenroTia.Entity {
                 StringBuilder sorts = new StringBuilder();
                 {
                     int index = 0;
-                    // Every matched item is written out. pageIndex is used only to build the
-                    // previous and next links.
+                    // Only the items of page pageIndex (pageSize to a page, counted in the sorted
+                    // list) are written out.
                     foreach (GalleryInfo v in list)
                     {
                         BlogInfo m = (BlogInfo)table[v.idInfo];
                         // Documents whose post was not returned are left out of the mobile list
                         // entirely.
-                        if (m != null)
+                        if (m != null && index >= (pageIndex - 1) * pageSize && index < pageIndex * pageSize)
                         {
                             if (v.Style == 0)
                             {
@@ -145,8 +145,8 @@ namespace ZenroTia.Entity {
                                 sorts.AppendLine("</div>");
                             }
                             sorts.AppendLine("<div id=\"docShadow\"></div>");
-                            index++;
                         }
+                        index++;
                     }
                     //翻页
                     {
@@ -481,6 +481,11 @@ namespace ZenroTia.Entity {
                         {
                             filter.Append("(IDUSER IN(" + myFocus + ") AND IDPROJECT=0) ");
                         }
+                        else
+                        {
+                            // following nobody: a condition no row meets, not a bare AND
+                            filter.Append("(1=0) ");
+                        }
                     }
                     break;
                 case 2:
@@ -490,6 +495,11 @@ namespace ZenroTia.Entity {
                         if (projects.Length > 0 && XConfig.GetRelease == 2012)
                         {
                             filter.Append("(IDPROJECT IN(" + projects + ")) ");
+                        }
+                        else
+                        {
+                            // in no project: a condition no row meets, not a bare AND
+                            filter.Append("(1=0) ");
                         }
                     }
                     break;
