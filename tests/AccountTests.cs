@@ -54,6 +54,13 @@ namespace ZenroTia.Tests
                 string config = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../003_ZenroTiaPage/site/Uploads/Config.xml"));
                 Assert.Contains("<iRegistMode>1</iRegistMode>", config);
                 Assert.DoesNotContain(password.ToLower(), config.ToLower());
+                // a later save of the settings (a shared folder added) keeps it encrypted
+                string dir = Path.Combine(Path.GetTempPath(), "Share-" + Guid.NewGuid().ToString("N")) + "/";
+                Directory.CreateDirectory(dir);
+                admin.Get("/Utility/PathPrc.aspx?path=" + Uri.EscapeDataString(dir));
+                admin.Get("/Utility/PathPrc.aspx?opr=del&path=" + Elvitra.Base.XString.UrlEncrypt(dir));
+                Directory.Delete(dir);
+                Assert.DoesNotContain(password.ToLower(), File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../003_ZenroTiaPage/site/Uploads/Config.xml")).ToLower());
                 foreach (string page in new[] { "/Computer/Regist.aspx", "/Mobile/Regist.aspx" })
                 {
                     Assert.Contains("name=\"cPasswordAdm\"", visitor.Get(page));

@@ -190,9 +190,19 @@ namespace ZenroTia.Tests
 
                 admin.Get("/Computer/Browse.aspx?path=" + XString.UrlEncrypt(Path.GetDirectoryName(dir.TrimEnd('/')) + "/"));
                 Assert.Equal("/Computer/", admin.Location);
+
+                // a share inside another: removing the outer one leaves it whole, and the outer one can come back
+                admin.Get("/Utility/PathPrc.aspx?path=" + Uri.EscapeDataString(dir + "Sub/"));
+                admin.Get("/Utility/PathPrc.aspx?opr=del&path=" + XString.UrlEncrypt(dir));
+                string shares = admin.Get("/Computer/Browse.aspx");
+                Assert.DoesNotContain(XString.UrlEncrypt(dir), shares);
+                Assert.Contains(XString.UrlEncrypt(dir + "Sub/"), shares);
+                admin.Get("/Utility/PathPrc.aspx?path=" + Uri.EscapeDataString(dir));
+                Assert.Contains(XString.UrlEncrypt(dir), admin.Get("/Computer/Browse.aspx"));
             }
             finally
             {
+                admin.Get("/Utility/PathPrc.aspx?opr=del&path=" + XString.UrlEncrypt(dir + "Sub/"));
                 admin.Get("/Utility/PathPrc.aspx?opr=del&path=" + XString.UrlEncrypt(dir));
                 Directory.Delete(dir, true);
             }

@@ -52,7 +52,7 @@ namespace ZenroTia.Page
                         {
                             XConfig._err = "";
                             XConfig.Info.iRegistMode = mode;
-                            XConfig.Info.cRegistPassword = XString.DESEncrypt(XString.SqlSafe(Request.Form["RegistPassword"].ToString().ToLower()));
+                            XConfig.Info.cRegistPassword = XString.SqlSafe(Request.Form["RegistPassword"].ToString().ToLower());
                             XConfig.Save();
                             XConfig.Info.cRegistPassword = XString.SqlSafe(Request.Form["RegistPassword"].ToString().ToLower());
                             PageResult = "OK";

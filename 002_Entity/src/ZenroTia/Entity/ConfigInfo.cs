@@ -402,11 +402,18 @@ public static class XConfig
 
     public static void Save()
     {
+        string password = Info.cRegistPassword;
         try
         {
             // The checksum is recomputed on every save, so edits through Save always keep the file
             // valid.
             Info.cCheckcode = XString.MD5(Info.cSoftware.ToLower() + Info.iRelease + Info.dCreate.ToString("HH:mm:ss MM-dd-yyyy"));
+            // In mode 1 the password is written encrypted (Load decrypts it) and stays plain in
+            // memory.
+            if (Info.iRegistMode == 1 && password.Length > 0)
+            {
+                Info.cRegistPassword = XString.DESEncrypt(password);
+            }
 
             string content = XmlUtility.XmlSerialize<ZenroTia.Entity.ConfigInfo>(Info);
             File.WriteAllText(filename, content, Encoding.GetEncoding("UTF-8"));
@@ -414,6 +421,10 @@ public static class XConfig
         catch (Exception e)
         {
             _err = e.Message;
+        }
+        finally
+        {
+            Info.cRegistPassword = password;
         }
     }
 
@@ -423,7 +434,7 @@ public static class XConfig
     public static void ShareAppend(string path)
     {
         path = path.Replace("\\", "/");
-        if (Info.cSharePath.Contains(path) == false)
+        if (ShareExists(path) == false)
         {
             // Joined with "|" for saving, then switched back to newlines for in-memory use.
             Info.cSharePath += "|" + path;
@@ -435,16 +446,24 @@ public static class XConfig
 
     public static void ShareRemove(string path)
     {
-        // Removes the text wherever it appears and leaves its separator behind; it does no case
-        // normalisation.
-        Info.cSharePath = Info.cSharePath.Replace(path, "");
+        // Removes the stored path equal to this one, not its text inside other paths; it does no
+        // case normalisation.
+        Info.cSharePath = string.Join("\n", Array.FindAll(Info.cSharePath.Split('\n'), share => share != path));
 
         Save();
     }
 
+    /// <summary>
+    /// True when one stored path equals this one, a trailing "/" aside (a path that is only a part
+    /// of a longer stored path does not count).
+    /// </summary>
     public static bool ShareExists(string path)
     {
-        return (Info.cSharePath.Contains(path));
+        foreach (string share in Info.cSharePath.Split('\n'))
+        {
+            if (share.Length > 0 && share.TrimEnd('/') == path.TrimEnd('/')) { return true; }
+        }
+        return false;
     }
 
     public static bool IsChinese
