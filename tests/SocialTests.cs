@@ -84,6 +84,12 @@ namespace ZenroTia.Tests
             Assert.Equal(fans, Count(bob, b, "Fans"));
             Assert.DoesNotContain(mark, bob.Get("/Computer/Fans.aspx"));
             Assert.DoesNotContain(mark, bob.Get("/Mobile/Fans.aspx"));
+
+            // an id that is no member is not followed: carol, who follows nobody, still gets no "public documents" choice
+            SiteClient carol = SiteClient.Member("carol");
+            Assert.DoesNotContain("公共文档", carol.Get("/Computer/Gallery.aspx"));
+            Assert.Equal("ERROR", Follow(carol, 1, true));
+            Assert.DoesNotContain("公共文档", carol.Get("/Computer/Gallery.aspx"));
         }
 
         [Fact]

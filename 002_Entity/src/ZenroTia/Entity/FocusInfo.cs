@@ -155,8 +155,8 @@ namespace ZenroTia.Entity
         {
             if (Duplicated(focus)) return false;
             // The cache already ruled out a duplicate, but Insert checks again against the
-            // database.
-            Entity.Insert(focus);
+            // database; what it refuses (no member, or a stored pair) stays out of the cache.
+            if (!Entity.Insert(focus)) return false;
             Items.Add(focus);
             return true;
         }
