@@ -137,7 +137,7 @@ namespace ZenroTia.Entity
 
             deleteSql += "DELETE FROM " + Database + " ";
 
-            deleteSql += "WHERE ID=" + local_id + " AND IDINFO=" + local_user;
+            deleteSql += "WHERE ID=" + local_id + " AND IDUSER=" + local_user;
 
             try
             {
