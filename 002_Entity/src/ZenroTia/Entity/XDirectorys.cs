@@ -151,7 +151,7 @@ namespace ZenroTia.Entity
         }
         /// <summary>
         /// Non-system subdirectories are appended to drivers, so the walk goes breadth-first. When
-        /// Index wraps to 0, the next pass appends the same subdirectories again.
+        /// Index wraps to 0, the next pass appends only subdirectories not already listed.
         /// </summary>
         public static string Scan()
         {
@@ -164,7 +164,7 @@ namespace ZenroTia.Entity
                 DirectoryInfo dir = new DirectoryInfo(current);
                 foreach (DirectoryInfo sub in dir.GetDirectories())
                 {
-                    if (!IsSystemFolder(sub.FullName)) { drivers.Add(sub.FullName); }
+                    if (!IsSystemFolder(sub.FullName) && !drivers.Contains(sub.FullName)) { drivers.Add(sub.FullName); }
                 }
                 string[] patterns = new string[] { "*.jpg", "*.jpeg", "*.mov", "*.mp4", "*.mp3" };
                 foreach (string pattern in patterns)
@@ -185,9 +185,9 @@ namespace ZenroTia.Entity
         }
         public static string Echo()
         {
-            // Index has already been advanced by Scan, so this throws when it equals
-            // drivers.Count, before the next Scan wraps it.
-            return "Index=" + Index + " SCANNING " + (string)drivers[Index];
+            // Index has already been advanced by Scan; when it equals drivers.Count the next Scan
+            // wraps it to 0, so that is the directory shown.
+            return "Index=" + Index + " SCANNING " + (string)drivers[Index < drivers.Count ? Index : 0];
         }
         private static string err = "";
         private static ArrayList folders = new ArrayList();
