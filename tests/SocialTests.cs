@@ -138,6 +138,11 @@ namespace ZenroTia.Tests
             Assert.NotEqual(blog, withFile);
             Assert.NotEqual(blog, secret);
 
+            // a quoted phrase that holds a hyphen finds its message
+            string left = "hl" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            int phrase = Write(alice, "短语 " + left + "-right", left, 0);
+            Assert.Contains("blog_panel_" + phrase + "\"", bob.Get("/Computer/Search.aspx?words=" + Uri.EscapeDataString("\"" + left + "-right\"")));
+
             Assert.Contains("全文搜索", bob.Get("/Computer/Search.aspx"));
             Assert.Contains("/Mobile/BlogList.aspx?id=" + IdOf(bob, "alice"), bob.Get("/Utility/UserFind.aspx?mobile=1&words=ALIC"));
             Assert.Contains("id=\"words\"", bob.Get("/Mobile/SearchMember.aspx"));

@@ -174,9 +174,10 @@ public static class XLucene
         content = content.ToLower();
 
         System.Text.ASCIIEncoding asciiEncoding = new System.Text.ASCIIEncoding();
-        // ASCII encoding turns every non-ASCII char into '?' (63), one byte per UTF-16 unit, so
-        // byte i lines up with content[i]. A trailing space ends the last alphanumeric run.
-        byte[] b = asciiEncoding.GetBytes(content + " ");
+        // ASCII encoding turns every non-ASCII char into '?' (63); each half of a surrogate pair
+        // (an emoji) is made a '?' first, so there is one byte per UTF-16 unit and byte i lines up
+        // with content[i]. A trailing space ends the last alphanumeric run.
+        byte[] b = asciiEncoding.GetBytes(System.Text.RegularExpressions.Regex.Replace(content, "[\uD800-\uDFFF]", "?") + " ");
         for (int i = 0; i < b.Length && i < DocLengthMax; i++)
         {
             // Byte 63 also matches a literal '?', so a real question mark is indexed as a one-char
@@ -254,7 +255,7 @@ public static class XLucene
         List<AnalyzerInfo> list = new List<AnalyzerInfo>();
         int v = distance;
         System.Text.ASCIIEncoding asciiEncoding = new System.Text.ASCIIEncoding();
-        byte[] b = asciiEncoding.GetBytes(str + " ");
+        byte[] b = asciiEncoding.GetBytes(System.Text.RegularExpressions.Regex.Replace(str, "[\uD800-\uDFFF]", "?") + " ");
         StringBuilder en = new StringBuilder();
         for (int i = 0; i < b.Length; i++)
         {
@@ -299,7 +300,7 @@ public static class XLucene
     /// <summary>
     /// Splits a query into groups, each prefixed "+" (required) or "-" (excluded). Spaces are put
     /// before +/- and runs of spaces are collapsed to one, so "a-b" becomes the groups "+a" and
-    /// "-b".
+    /// "-b"; a quoted "a-b" stays one required phrase.
     /// </summary>
     public static List<AnalyzerList> Analyzer(string words)
     {
@@ -316,7 +317,8 @@ public static class XLucene
         for (int i = 0; i < words.Length; i++)
         {
             string v = words.Substring(i, 1);
-            if (v == "+" || v == "-")
+            // Inside quotes a "+" or "-" is part of the phrase (a hyphenated word), not a new group.
+            if ((v == "+" || v == "-") && !yin)
             {
                 m = v;
                 if (swords.Length > 0)
