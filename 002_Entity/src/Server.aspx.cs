@@ -43,7 +43,8 @@ public static class Me
         {
             string locIP = Request.ServerVariables["LOCAL_ADDR"].ToString().ToLower();
             string remIP = Request.ServerVariables["REMOTE_ADDR"].ToString().ToLower();
-            if (remIP.StartsWith(locIP.Substring(0, locIP.LastIndexOf("."))))
+            // The address up to its last group: "." in IPv4, ":" in IPv6 (e.g. "::1").
+            if (remIP.StartsWith(locIP.Substring(0, locIP.LastIndexOfAny(new char[] { '.', ':' }))))
             { return true; }
             return false;
         }
