@@ -207,7 +207,7 @@ namespace ZenroTia.Entity
             foreach (ProjectInfo pNode in XProjects.TreeNodes)
             {
                 if ((pNode.Expired) || (pNode.iLevel > 0)) continue;
-                builder.AppendLine("<option " + ((root == pNode.id) ? "selected" : "") + " value=\"" + pNode.id + "\">" + XProjects.Pre(pNode.iLevel) + " " + pNode.cTitle + "(" + pNode.iLevel + ")</option>");
+                builder.AppendLine("<option " + ((root == pNode.id) ? "selected" : "") + " value=\"" + pNode.id + "\">" + XProjects.Pre(pNode.iLevel) + " " + Common.Html(pNode.cTitle) + "(" + pNode.iLevel + ")</option>");
             }
             builder.AppendLine("</select>");
             return builder.ToString();
@@ -222,7 +222,7 @@ namespace ZenroTia.Entity
             {
                 if ((!pNode.Expired) && XJoiners.Find(pNode.id, userid))
                 {
-                    builder.AppendLine("<option value=\"" + pNode.id + "\">" + XProjects.Pre(pNode.iLevel) + " " + pNode.cTitle + "</option>");
+                    builder.AppendLine("<option value=\"" + pNode.id + "\">" + XProjects.Pre(pNode.iLevel) + " " + Common.Html(pNode.cTitle) + "</option>");
                     count++;
                 }
             }
@@ -321,7 +321,7 @@ namespace ZenroTia.Entity
             {
                 builder.AppendLine("<tr>");
                 builder.AppendLine("<td class=\"ttd\">" + string.Format("{0:D2}", index) + "</td>");
-                builder.AppendLine("<td><a href=\"" + UrlHelper.ProjectUrl(item.id) + "\">" + item.cTitle + "</a></td>");
+                builder.AppendLine("<td><a href=\"" + UrlHelper.ProjectUrl(item.id) + "\">" + Common.Html(item.cTitle) + "</a></td>");
                 builder.AppendLine("<td>" + item.iRank + "</td>");
                 builder.AppendLine("</tr>");
                 index++;
