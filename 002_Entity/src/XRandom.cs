@@ -7,15 +7,15 @@ public static class XRandom
 {
     public static int Rand()
     {
-        return ra.Next(0, 10);
+        lock (ra) { return ra.Next(0, 10); }
     }
     public static int Rand(int a)
     {
-        return ra.Next(1, a + 1);
+        lock (ra) { return ra.Next(1, a + 1); }
     }
     public static int Rand(int a, int b)
     {
-        return ra.Next(a, b + 1);
+        lock (ra) { return ra.Next(a, b + 1); }
     }
 
     /// <summary>
@@ -26,5 +26,6 @@ public static class XRandom
         return string.Format("{0:D3}", Rand(1000) - 1) + string.Format("{0:D3}", Rand(1000) - 1) + string.Format("{0:D3}",
         Rand(1000) - 1);
     }
+    // Random is not thread-safe: every use of it is under lock (ra).
     static Random ra = new Random();
 }

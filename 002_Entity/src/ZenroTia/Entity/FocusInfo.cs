@@ -148,22 +148,26 @@ namespace ZenroTia.Entity
         /// </summary>
         public static void Initialize()
         {
-            Items = Entity.Query("", "");
+            lock (ItemsLock) { Items = Entity.Query("", ""); }
         }
 
         public static bool Append(FocusInfo focus)
         {
-            if (Duplicated(focus)) return false;
-            // The cache already ruled out a duplicate, but Insert checks again against the
-            // database; what it refuses (no member, or a stored pair) stays out of the cache.
-            if (!Entity.Insert(focus)) return false;
-            Items.Add(focus);
-            return true;
+            lock (ItemsLock)
+            {
+                if (Duplicated(focus)) return false;
+                // The cache already ruled out a duplicate, but Insert checks again against the
+                // database; what it refuses (no member, or a stored pair) stays out of the cache.
+                if (!Entity.Insert(focus)) return false;
+                Items.Add(focus);
+                return true;
+            }
         }
 
         public static bool Duplicated(FocusInfo focus)
         {
-            foreach (var item in Items)
+            List<FocusInfo> all; lock (ItemsLock) { all = new List<FocusInfo>(Items); }
+            foreach (var item in all)
             {
                 if (item.idInfo == focus.idInfo)
                 {
@@ -180,16 +184,19 @@ namespace ZenroTia.Entity
         {
             // Deletes from the database first, then removes only the first matching cache entry.
             Entity.Delete(info, user);
-            foreach (var item in Items)
+            lock (ItemsLock)
             {
-                if (item.idInfo == info)
+                foreach (var item in Items)
                 {
-                    if (item.idUser == user)
+                    if (item.idInfo == info)
                     {
-                        Items.Remove(item);
-                        // Leaving the loop right after Remove is required. Continuing a foreach
-                        // over a list that has just changed throws InvalidOperationException.
-                        break;
+                        if (item.idUser == user)
+                        {
+                            Items.Remove(item);
+                            // Leaving the loop right after Remove is required. Continuing a foreach
+                            // over a list that has just changed throws InvalidOperationException.
+                            break;
+                        }
                     }
                 }
             }
@@ -201,7 +208,8 @@ namespace ZenroTia.Entity
         /// </summary>
         public static bool IsMyFocus(int me, int he)
         {
-            foreach (var item in Items)
+            List<FocusInfo> all; lock (ItemsLock) { all = new List<FocusInfo>(Items); }
+            foreach (var item in all)
             {
                 if (item.idUser == me)
                 {
@@ -216,7 +224,8 @@ namespace ZenroTia.Entity
 
         public static bool IsMyFans(int me, int he)
         {
-            foreach (var item in Items)
+            List<FocusInfo> all; lock (ItemsLock) { all = new List<FocusInfo>(Items); }
+            foreach (var item in all)
             {
                 if (item.idUser == he)
                 {
@@ -237,7 +246,8 @@ namespace ZenroTia.Entity
         public static int CountOf(int me, int he)
         {
             int count = 0;
-            foreach (var item in Items)
+            List<FocusInfo> all; lock (ItemsLock) { all = new List<FocusInfo>(Items); }
+            foreach (var item in all)
             {
                 if (he > 0)
                 {
@@ -264,7 +274,8 @@ namespace ZenroTia.Entity
         public static List<FocusInfo> Query(int me, int he)
         {
             List<FocusInfo> items = new List<FocusInfo>();
-            foreach (var item in Items)
+            List<FocusInfo> all; lock (ItemsLock) { all = new List<FocusInfo>(Items); }
+            foreach (var item in all)
             {
                 if (he > 0 && item.idInfo == he)
                 {
@@ -287,7 +298,8 @@ namespace ZenroTia.Entity
         public static string MyFocus(int me)
         {
             StringBuilder sb = new StringBuilder();
-            foreach (var item in Items)
+            List<FocusInfo> all; lock (ItemsLock) { all = new List<FocusInfo>(Items); }
+            foreach (var item in all)
             {
                 if (item.idUser == me)
                 {
@@ -300,8 +312,10 @@ namespace ZenroTia.Entity
 
         public static Focus Entity = new Focus();
         /// <summary>
-        /// Shared by all requests and replaced wholesale by Initialize.
+        /// Shared by all requests and replaced wholesale by Initialize; changed and read under
+        /// ItemsLock.
         /// </summary>
         static List<FocusInfo> Items = new List<FocusInfo>();
+        static readonly object ItemsLock = new object();
     }
 }

@@ -116,39 +116,47 @@ namespace ZenroTia.Entity
     public static class Attachments
     {
         /// <summary>
-        /// Shared by every request and not locked, so entries persist until Clear removes them.
+        /// Shared by every request and changed and read under ItemsLock, so entries persist until
+        /// Clear removes them.
         /// </summary>
         public static List<BlogWriter> Items = new List<BlogWriter>();
+        private static readonly object ItemsLock = new object();
         //--------------------------------
         public static BlogWriter My(int idBrowse)
         {
-            // An id of 0 or below never matches; each call then adds a new writer.
-            if (idBrowse > 0)
+            lock (ItemsLock)
+            {
+                // An id of 0 or below never matches; each call then adds a new writer.
+                if (idBrowse > 0)
+                {
+                    foreach (BlogWriter writer in Items)
+                    {
+                        if (writer.Id == idBrowse)
+                        {
+                            return writer;
+                        }
+                    }
+                }
+
+                BlogWriter newer = new BlogWriter() { Id = idBrowse };
+                Items.Add(newer);
+                return newer;
+            }
+        }
+
+        public static void Clear(int idBrowse)
+        {
+            lock (ItemsLock)
             {
                 foreach (BlogWriter writer in Items)
                 {
                     if (writer.Id == idBrowse)
                     {
-                        return writer;
+                        // Removing during foreach is only allowed because the loop stops right after;
+                        // the break must stay.
+                        Items.Remove(writer);//删除数组项,避免多次点击添加按钮导致的累积问题
+                        break;
                     }
-                }
-            }
-
-            BlogWriter newer = new BlogWriter() { Id = idBrowse };
-            Items.Add(newer);
-            return newer;
-        }
-
-        public static void Clear(int idBrowse)
-        {
-            foreach (BlogWriter writer in Items)
-            {
-                if (writer.Id == idBrowse)
-                {
-                    // Removing during foreach is only allowed because the loop stops right after;
-                    // the break must stay.
-                    Items.Remove(writer);//删除数组项,避免多次点击添加按钮导致的累积问题
-                    break;
                 }
             }
         }

@@ -228,22 +228,27 @@ namespace ZenroTia.Entity
         private static List<UserInfo> Items = new List<UserInfo>();
         private static Hashtable hash_id = new Hashtable();
         private static Hashtable hash_name = new Hashtable();
+        // Requests share Items and its two indexes: they are changed and read under this lock.
+        private static readonly object ItemsLock = new object();
 
         public static void Initialize()
         {
             Int32 ci = 0;
             List<MemberInfo> mItems = XMembers.Entity.Query("","");
-            foreach (MemberInfo mv in mItems)
+            lock (ItemsLock)
             {
-                UserInfo item = new UserInfo(mv);
-                Items.Add(item);
-                hash_id.Add(item.id, ci);
-
-                if (hash_name[item.cLoginName.ToLower()] == null)
+                foreach (MemberInfo mv in mItems)
                 {
-                    hash_name.Add(item.cLoginName.ToLower(), ci);
+                    UserInfo item = new UserInfo(mv);
+                    Items.Add(item);
+                    hash_id.Add(item.id, ci);
+
+                    if (hash_name[item.cLoginName.ToLower()] == null)
+                    {
+                        hash_name.Add(item.cLoginName.ToLower(), ci);
+                    }
+                    ci++;
                 }
-                ci++;
             }
         }
 
@@ -255,15 +260,18 @@ namespace ZenroTia.Entity
             }
 
             List<MemberInfo> mItems = XMembers.Entity.Query("WHERE ID="+id,"");
-            foreach (MemberInfo mv in mItems)
+            lock (ItemsLock)
             {
-                UserInfo item = new UserInfo(mv);
-                Items.Add(item);
-                hash_id.Add(item.id, hash_id.Count);
-
-                if (hash_name[item.cLoginName.ToLower()] == null)
+                foreach (MemberInfo mv in mItems)
                 {
-                    hash_name.Add(item.cLoginName.ToLower(), hash_id.Count - 1);
+                    UserInfo item = new UserInfo(mv);
+                    Items.Add(item);
+                    hash_id.Add(item.id, hash_id.Count);
+
+                    if (hash_name[item.cLoginName.ToLower()] == null)
+                    {
+                        hash_name.Add(item.cLoginName.ToLower(), hash_id.Count - 1);
+                    }
                 }
             }
             return true;
@@ -271,20 +279,23 @@ namespace ZenroTia.Entity
 
         public static void Remove(int id)
         {
-            List<UserInfo> left = Items.FindAll(u => u.id != id);
-            Hashtable ids = new Hashtable();
-            Hashtable names = new Hashtable();
-            for (int i = 0; i < left.Count; i++)
+            lock (ItemsLock)
             {
-                ids.Add(left[i].id, i);
-                if (names[left[i].cLoginName.ToLower()] == null)
+                List<UserInfo> left = Items.FindAll(u => u.id != id);
+                Hashtable ids = new Hashtable();
+                Hashtable names = new Hashtable();
+                for (int i = 0; i < left.Count; i++)
                 {
-                    names.Add(left[i].cLoginName.ToLower(), i);
+                    ids.Add(left[i].id, i);
+                    if (names[left[i].cLoginName.ToLower()] == null)
+                    {
+                        names.Add(left[i].cLoginName.ToLower(), i);
+                    }
                 }
+                Items = left;
+                hash_id = ids;
+                hash_name = names;
             }
-            Items = left;
-            hash_id = ids;
-            hash_name = names;
         }
 
         public static UserInfo Browse
@@ -314,28 +325,34 @@ namespace ZenroTia.Entity
         // 根据ID查找用户
         public static UserInfo Find(int id)
         {
-            if (hash_id[id] != null)
+            lock (ItemsLock)
             {
-                int i = (int)hash_id[id];
-                UserInfo item = Items[i];
-
-                if (item.dLastVisit < DateTime.Now.AddMinutes(-10))
+                if (hash_id[id] != null)
                 {
-                    item.dVisit = DateTime.Now;
-                    item.Online = false;
+                    int i = (int)hash_id[id];
+                    UserInfo item = Items[i];
+
+                    if (item.dLastVisit < DateTime.Now.AddMinutes(-10))
+                    {
+                        item.dVisit = DateTime.Now;
+                        item.Online = false;
+                    }
+                    return item;
                 }
-                return item;
             }
             return new UserInfo();
         }
 
         public static UserInfo FindByName(string loginname)
         {
-            if (hash_name[loginname.ToLower()] != null)
+            lock (ItemsLock)
             {
-                int i = (int)hash_name[loginname.ToLower()];
-                UserInfo item = Items[i];
-                return item;
+                if (hash_name[loginname.ToLower()] != null)
+                {
+                    int i = (int)hash_name[loginname.ToLower()];
+                    UserInfo item = Items[i];
+                    return item;
+                }
             }
             return new UserInfo();
         }
@@ -352,7 +369,8 @@ namespace ZenroTia.Entity
 
             if (words.Length > 0)
             {
-                foreach (UserInfo mv in Items)
+                List<UserInfo> all; lock (ItemsLock) { all = new List<UserInfo>(Items); }
+                foreach (UserInfo mv in all)
                 {
                     if (mv.MatchOf(words))
                     {
@@ -368,7 +386,8 @@ namespace ZenroTia.Entity
         {
             int ra = 1;
             UserInfo mp = Find(id);
-            foreach (UserInfo mv in Items)
+            List<UserInfo> all; lock (ItemsLock) { all = new List<UserInfo>(Items); }
+            foreach (UserInfo mv in all)
             {
                 if (mv.id != mp.id)
                 {
@@ -385,7 +404,8 @@ namespace ZenroTia.Entity
         public static string MemberOf(int depart)
         {
             StringBuilder gSql = new StringBuilder();
-            foreach (UserInfo mv in Items)
+            List<UserInfo> all; lock (ItemsLock) { all = new List<UserInfo>(Items); }
+            foreach (UserInfo mv in all)
             {
                 if (mv.idDepartment == depart)
                 {
@@ -416,7 +436,8 @@ namespace ZenroTia.Entity
         public static int CountOfMember(int depart)
         {
             int rs = 0;
-            foreach (UserInfo mv in Items)
+            List<UserInfo> all; lock (ItemsLock) { all = new List<UserInfo>(Items); }
+            foreach (UserInfo mv in all)
             {
                 if (mv.idDepartment == depart)
                 {
@@ -430,7 +451,8 @@ namespace ZenroTia.Entity
         public static string Leaders()
         {
             StringBuilder gSql = new StringBuilder();
-            foreach (UserInfo mv in Items)
+            List<UserInfo> all; lock (ItemsLock) { all = new List<UserInfo>(Items); }
+            foreach (UserInfo mv in all)
             {
                 if (mv.IsCompanyLeader)
                 {
@@ -456,7 +478,8 @@ namespace ZenroTia.Entity
             StringBuilder mSql = new StringBuilder();
             int ci = 0;
 
-            foreach (UserInfo mv in Items)
+            List<UserInfo> all; lock (ItemsLock) { all = new List<UserInfo>(Items); }
+            foreach (UserInfo mv in all)
             {
                 if (mv.id != browse)
                 {
@@ -490,7 +513,8 @@ namespace ZenroTia.Entity
         public static int TeamRankOfDepartment(int depart)
         {
             int rs = 0;
-            foreach (UserInfo mv in Items)
+            List<UserInfo> all; lock (ItemsLock) { all = new List<UserInfo>(Items); }
+            foreach (UserInfo mv in all)
             {
                 if (mv.idDepartment == depart)
                 {
@@ -504,7 +528,8 @@ namespace ZenroTia.Entity
         public static int TeamRankOfProject(int prj)
         {
             int rs = 0;
-            foreach (UserInfo mv in Items)
+            List<UserInfo> all; lock (ItemsLock) { all = new List<UserInfo>(Items); }
+            foreach (UserInfo mv in all)
             {
                 if (XJoiners.Find(prj, mv.id))
                 {

@@ -12,6 +12,8 @@ namespace ZenroTia.Entity
 
         private static List<BlogInfo> Items = new List<BlogInfo>();
         private static Hashtable hash = new Hashtable();
+        // Requests share Items and hash: they are changed and read under this lock.
+        private static readonly object ItemsLock = new object();
         public static int MinIndex = 0;
         public static int MaxIndex = 0;                                                                   //系统索引
 
@@ -798,30 +800,33 @@ namespace ZenroTia.Entity
                 {
                     return;
                 }
-                Items = loaded;
-
-                foreach (BlogInfo b in Items)
+                lock (ItemsLock)
                 {
-                    XLucene.Append(b.id, "", b.idStyle, b.idProject, b.idDepartment, b.idUser, b.dCreate, b.cContent);
-                    if (MinIndex == 0)
-                    {
-                        MinIndex = b.id;
-                    }
-                    if (MinIndex > b.id)
-                    {
-                        MinIndex = b.id;
-                    }
-                    if (MaxIndex < b.id)
-                    {
-                        MaxIndex = b.id;
-                    }
-                    if (hash[b.id] == null)
-                    {
-                        hash.Add(b.id, b);
-                    }
-                }
+                    Items = loaded;
 
-                XDocuments.Initialize(MinIndex, MaxIndex + 1, Items);
+                    foreach (BlogInfo b in Items)
+                    {
+                        XLucene.Append(b.id, "", b.idStyle, b.idProject, b.idDepartment, b.idUser, b.dCreate, b.cContent);
+                        if (MinIndex == 0)
+                        {
+                            MinIndex = b.id;
+                        }
+                        if (MinIndex > b.id)
+                        {
+                            MinIndex = b.id;
+                        }
+                        if (MaxIndex < b.id)
+                        {
+                            MaxIndex = b.id;
+                        }
+                        if (hash[b.id] == null)
+                        {
+                            hash.Add(b.id, b);
+                        }
+                    }
+
+                    XDocuments.Initialize(MinIndex, MaxIndex + 1, Items);
+                }
             }
             else
             {
@@ -853,44 +858,53 @@ namespace ZenroTia.Entity
 
         public static void Append(BlogInfo blog)
         {
-            Items.Add(blog);
-            if (MinIndex == 0) { MinIndex = blog.id; }      // Initialize (every 3 s) then loads no second copy
-            if (MaxIndex < blog.id) { MaxIndex = blog.id; }
-            if (hash[blog.id] == null)
+            lock (ItemsLock)
             {
-                hash.Add(blog.id, blog);
+                Items.Add(blog);
+                if (MinIndex == 0) { MinIndex = blog.id; }      // Initialize (every 3 s) then loads no second copy
+                if (MaxIndex < blog.id) { MaxIndex = blog.id; }
+                if (hash[blog.id] == null)
+                {
+                    hash.Add(blog.id, blog);
+                }
             }
         }
 
         public static void Remove(int id)
         {
-            hash.Remove(id);
-            foreach (BlogInfo b in Items)
+            lock (ItemsLock)
             {
-                if (b.id == id)
+                hash.Remove(id);
+                foreach (BlogInfo b in Items)
                 {
-                    Items.Remove(b);
-                    break;
+                    if (b.id == id)
+                    {
+                        Items.Remove(b);
+                        break;
+                    }
                 }
             }
         }
 
         public static void RemoveOf(int idUser)
         {
-            foreach (BlogInfo b in Items.FindAll(x => x.idUser == idUser)) { Remove(b.id); }
+            lock (ItemsLock) { foreach (BlogInfo b in Items.FindAll(x => x.idUser == idUser)) { Remove(b.id); } }
         }
 
         public static BlogInfo Load(int id)
         {
-            if (hash[id] != null)
+            lock (ItemsLock)
             {
-                return (BlogInfo)hash[id];
-            }
-            else
-            {
-                BlogInfo b = Entity.Load(id);
-                if (b.id > 0) { Items.Add(b); hash.Add(b.id, b); }     // no empty message (id 0) in the timelines
-                return b;
+                if (hash[id] != null)
+                {
+                    return (BlogInfo)hash[id];
+                }
+                else
+                {
+                    BlogInfo b = Entity.Load(id);
+                    if (b.id > 0) { Items.Add(b); hash.Add(b.id, b); }     // no empty message (id 0) in the timelines
+                    return b;
+                }
             }
         }
 
@@ -900,7 +914,8 @@ namespace ZenroTia.Entity
 
             List<BlogInfo> items = new List<BlogInfo>();
 
-            foreach (BlogInfo b in Items)
+            List<BlogInfo> all; lock (ItemsLock) { all = new List<BlogInfo>(Items); }
+            foreach (BlogInfo b in all)
             {
                 if (b.dCreate < dv_m1)
                 {
@@ -940,7 +955,8 @@ namespace ZenroTia.Entity
 
             List<BlogInfo> items = new List<BlogInfo>();
 
-            foreach (BlogInfo b in Items)
+            List<BlogInfo> all; lock (ItemsLock) { all = new List<BlogInfo>(Items); }
+            foreach (BlogInfo b in all)
             {
                 if (b.dCreate < DateTime.Now.AddDays(-7))
                 {
@@ -966,7 +982,8 @@ namespace ZenroTia.Entity
 
             List<BlogInfo> renturn = new List<BlogInfo>();
 
-            foreach (BlogInfo b in Items)
+            List<BlogInfo> all; lock (ItemsLock) { all = new List<BlogInfo>(Items); }
+            foreach (BlogInfo b in all)
             {
                 if (b.id<=works)
                 {
@@ -1019,7 +1036,8 @@ namespace ZenroTia.Entity
 
             UserInfo u_this = Users.Find(user);
 
-            foreach (BlogInfo b in Items)
+            List<BlogInfo> all; lock (ItemsLock) { all = new List<BlogInfo>(Items); }
+            foreach (BlogInfo b in all)
             {
                 if (b.dCreate > DateTime.Now)
                 {

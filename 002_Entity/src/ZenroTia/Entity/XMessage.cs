@@ -12,31 +12,39 @@ namespace ZenroTia.Entity
             // without trimming old entries.
             string sqlcheck = "WHERE DCREATE>'" + DateTime.Now.AddDays(-7).ToString(Common.F1) + "'";
             string order = "ORDER BY ID DESC";
-            Items = Entity.Query(sqlcheck, order);
+            lock (ItemsLock) { Items = Entity.Query(sqlcheck, order); }
         }
         public static Messages Entity = new Messages();
         private static List<MessageInfo> Items = new List<MessageInfo>();
+        // Requests share Items: it is changed and read under this lock.
+        private static readonly object ItemsLock = new object();
         public static void Append(MessageInfo msg)
         {
-            Entity.Insert(msg); Items.Add(msg);
+            Entity.Insert(msg); lock (ItemsLock) { Items.Add(msg); }
         }
         public static void Remove(int user, int code)
         {
             // Deletes from the store first, then from the cache. The i-- re-examines the slot a
             // removal shifted into, so adjacent matches are all removed.
             Entity.Delete(user, code);
-            for (int i = 0; i < Items.Count; i++)
+            lock (ItemsLock)
             {
-                MessageInfo a = Items[i]; if (a.idUser == user && a.iCheckcode == code)
-                { Items.Remove(a); i--; }
+                for (int i = 0; i < Items.Count; i++)
+                {
+                    MessageInfo a = Items[i]; if (a.idUser == user && a.iCheckcode == code)
+                    { Items.Remove(a); i--; }
+                }
             }
         }
         public static List<MessageInfo> Query(int user)
         {
             List<MessageInfo> his = new List<MessageInfo>();
-            for (int i = 0; i < Items.Count; i++)
+            lock (ItemsLock)
             {
-                MessageInfo a = Items[i]; if (a.idUser == user) { his.Add(a); }
+                for (int i = 0; i < Items.Count; i++)
+                {
+                    MessageInfo a = Items[i]; if (a.idUser == user) { his.Add(a); }
+                }
             }
             // Newest first by dCreate.
             his.Sort(delegate(MessageInfo a, MessageInfo b)

@@ -19,67 +19,72 @@ namespace ZenroTia.Entity
         private static Hashtable hash_id = new Hashtable();
         private static Hashtable hash_name = new Hashtable();
         private static Projects Entity = new Projects();
+        // Requests share TreeNodes and its two indexes: XProjects changes and reads them under this lock.
+        private static readonly object TreeLock = new object();
         
         public static void Initialize()
         {
-            hash_id.Clear();
-            hash_name.Clear();
-            TreeNodes.Clear();
-
-            List<ProjectInfo> child = Entity.Query("", "ORDER BY ILEVEL,IGRADE,DCREATE");
-            if (child.Count == 0) return;
-            ProjectInfo topNode = child[child.Count - 1];
-            for (int i = 0; i <= topNode.iLevel; i++)
+            lock (TreeLock)
             {
-                foreach (ProjectInfo item in child)
+                hash_id.Clear();
+                hash_name.Clear();
+                TreeNodes.Clear();
+
+                List<ProjectInfo> child = Entity.Query("", "ORDER BY ILEVEL,IGRADE,DCREATE");
+                if (child.Count == 0) return;
+                ProjectInfo topNode = child[child.Count - 1];
+                for (int i = 0; i <= topNode.iLevel; i++)
                 {
-                    if (item.iLevel == i)
+                    foreach (ProjectInfo item in child)
                     {
-                        if (i == 0)
+                        if (item.iLevel == i)
                         {
-                            TreeNodes.Add(item);
-                        }
-                        else
-                        {
-                            int index = 0;
-                            foreach (ProjectInfo item2 in TreeNodes)
+                            if (i == 0)
                             {
-                                if (item.idRoot == item2.id)
+                                TreeNodes.Add(item);
+                            }
+                            else
+                            {
+                                int index = 0;
+                                foreach (ProjectInfo item2 in TreeNodes)
                                 {
-                                    TreeNodes.Insert(index + 1, item);
-                                    break;
+                                    if (item.idRoot == item2.id)
+                                    {
+                                        TreeNodes.Insert(index + 1, item);
+                                        break;
+                                    }
+                                    index++;
                                 }
-                                index++;
                             }
                         }
                     }
                 }
-            }
-            int index2 = 0;
-            foreach (ProjectInfo node in TreeNodes)
-            {
-                hash_id.Add(node.id, index2);
-                if (hash_name[node.idRoot + ":" + node.cTitle.ToLower()] == null)
+                int index2 = 0;
+                foreach (ProjectInfo node in TreeNodes)
                 {
-                    hash_name.Add(node.idRoot + ":" + node.cTitle.ToLower(), index2);
+                    hash_id.Add(node.id, index2);
+                    if (hash_name[node.idRoot + ":" + node.cTitle.ToLower()] == null)
+                    {
+                        hash_name.Add(node.idRoot + ":" + node.cTitle.ToLower(), index2);
+                    }
+                    index2++;
                 }
-                index2++;
-            }
-            foreach (ProjectInfo node in TreeNodes)
-            {
-                int root = node.idRoot;
-                while (root > 0)
+                foreach (ProjectInfo node in TreeNodes)
                 {
-                    ProjectInfo up = XProjects.Load(root);
-                    if (up.dStart > node.dStart)
+                    int root = node.idRoot;
+                    while (root > 0)
                     {
-                        up.dStart = node.dStart;
+                        ProjectInfo up = XProjects.Load(root);
+                        if (up.dStart > node.dStart)
+                        {
+                            up.dStart = node.dStart;
+                        }
+                        if (up.dEnd < node.dEnd)
+                        {
+                            up.dEnd = node.dEnd;
+                        }
+                        root = up.idRoot;
                     }
-                    if (up.dEnd < node.dEnd)
-                    {
-                        up.dEnd = node.dEnd;
-                    }
-                    root = up.idRoot;
                 }
             }
         }
@@ -115,16 +120,20 @@ namespace ZenroTia.Entity
 
         public static ProjectInfo Load(int id)
         {
-            if (hash_id[id] != null)
+            lock (TreeLock)
             {
-                int index = (int)hash_id[id];
-                return TreeNodes[index];
+                if (hash_id[id] != null)
+                {
+                    int index = (int)hash_id[id];
+                    return TreeNodes[index];
+                }
             }
             return new ProjectInfo();
         }
         public static bool HasChildren(int id)
         {
-            foreach (ProjectInfo node in TreeNodes)
+            List<ProjectInfo> all; lock (TreeLock) { all = new List<ProjectInfo>(TreeNodes); }
+            foreach (ProjectInfo node in all)
             {
                 if (node.idRoot == id)
                 {
@@ -135,9 +144,12 @@ namespace ZenroTia.Entity
         }
         public static bool Duplicate(int root, string name)
         {
-            if (hash_name[root + ":" + name.ToLower()] != null)
+            lock (TreeLock)
             {
-                return true;
+                if (hash_name[root + ":" + name.ToLower()] != null)
+                {
+                    return true;
+                }
             }
             return false;
         }
@@ -145,7 +157,8 @@ namespace ZenroTia.Entity
         {
             int num = 1;
             ProjectInfo node = Load(id);
-            foreach (ProjectInfo node2 in TreeNodes)
+            List<ProjectInfo> all; lock (TreeLock) { all = new List<ProjectInfo>(TreeNodes); }
+            foreach (ProjectInfo node2 in all)
             {
                 if ((node2.id != node.id) && (node2.iRank > node.iRank))
                 {
@@ -157,7 +170,8 @@ namespace ZenroTia.Entity
         public static List<ProjectInfo> Sons(int id)
         {
             List<ProjectInfo> children = new List<ProjectInfo>();
-            foreach (ProjectInfo node in TreeNodes)
+            List<ProjectInfo> all; lock (TreeLock) { all = new List<ProjectInfo>(TreeNodes); }
+            foreach (ProjectInfo node in all)
             {
                 if (node.idRoot == id)
                 {
@@ -182,7 +196,8 @@ namespace ZenroTia.Entity
             List<ProjectInfo> list = new List<ProjectInfo>();
             int maxLevel = 0;
             bool isParent = false;
-            foreach (ProjectInfo node in XProjects.TreeNodes)
+            List<ProjectInfo> all; lock (TreeLock) { all = new List<ProjectInfo>(TreeNodes); }
+            foreach (ProjectInfo node in all)
             {
                 if (node.id == id)
                 {
@@ -204,7 +219,8 @@ namespace ZenroTia.Entity
             StringBuilder builder = new StringBuilder();
             builder.AppendLine("<select id=\"" + ctrl + "\" name=\"" + ctrl + "\" style=\"padding:2px;width:250px;border:dotted 1px #888888;\">");
             builder.AppendLine("<option value=\"0\">" + Z.C("请选择上级项目") + "</option>");
-            foreach (ProjectInfo pNode in XProjects.TreeNodes)
+            List<ProjectInfo> all; lock (TreeLock) { all = new List<ProjectInfo>(TreeNodes); }
+            foreach (ProjectInfo pNode in all)
             {
                 if ((pNode.Expired) || (pNode.iLevel > 0)) continue;
                 builder.AppendLine("<option " + ((root == pNode.id) ? "selected" : "") + " value=\"" + pNode.id + "\">" + XProjects.Pre(pNode.iLevel) + " " + Common.Html(pNode.cTitle) + "(" + pNode.iLevel + ")</option>");
@@ -218,7 +234,8 @@ namespace ZenroTia.Entity
             builder.AppendLine("<select id=\"" + ctrl + "\" name=\"" + ctrl + "\" style=\"padding:2px;width:250px;border:dotted 1px #888888;\">");
             builder.AppendLine("<option selected value=\"0\">" + Z.C("请选择项目") + "</option>");
             int count = 0;
-            foreach (ProjectInfo pNode in XProjects.TreeNodes)
+            List<ProjectInfo> all; lock (TreeLock) { all = new List<ProjectInfo>(TreeNodes); }
+            foreach (ProjectInfo pNode in all)
             {
                 if ((!pNode.Expired) && XJoiners.Find(pNode.id, userid))
                 {
