@@ -89,10 +89,8 @@ namespace ZenroTia.Tests
             Assert.Contains(image.Groups[1].Value, mobile);
             Assert.Contains(name + ".txt</div>text of " + name, mobile);
 
-            // the search's "followed members" and "projects" for carol, who has neither
-            SiteClient carol = SiteClient.Member("carol");
-            Assert.Contains("没有合适的图片、文档！", carol.Get("/Computer/Gallery.aspx?d=0&p=1"));
-            Assert.Contains("没有合适的图片、文档！", carol.Get("/Computer/Gallery.aspx?d=0&p=2"));
+            // the search's "projects" for carol, in no project (none in the free edition)
+            Assert.Contains("没有合适的图片、文档！", SiteClient.Member("carol").Get("/Computer/Gallery.aspx?d=0&p=2"));
         }
 
         [Fact]

@@ -85,9 +85,13 @@ namespace ZenroTia.Tests
             Assert.DoesNotContain(mark, bob.Get("/Computer/Fans.aspx"));
             Assert.DoesNotContain(mark, bob.Get("/Mobile/Fans.aspx"));
 
-            // an id that is no member is not followed: carol, who follows nobody, still gets no "public documents" choice
+            // carol, once she follows nobody: the gallery search of followed members finds nothing, and an
+            // id that is no member is not followed (still no "public documents" choice)
             SiteClient carol = SiteClient.Member("carol");
+            foreach (Match f in Regex.Matches(carol.Get("/Computer/Focus.aspx"), @"FocusAction\(this,(\d+),'(\w+)'\)"))
+                carol.Get("/Utility/FocusErase.aspx?id=" + f.Groups[1].Value + "&checksum=" + f.Groups[2].Value);
             Assert.DoesNotContain("公共文档", carol.Get("/Computer/Gallery.aspx"));
+            Assert.Contains("没有合适的图片、文档！", carol.Get("/Computer/Gallery.aspx?d=0&p=1"));
             Assert.Equal("ERROR", Follow(carol, 1, true));
             Assert.DoesNotContain("公共文档", carol.Get("/Computer/Gallery.aspx"));
         }
