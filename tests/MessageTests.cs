@@ -217,6 +217,21 @@ namespace ZenroTia.Tests
         }
 
         [Fact]
+        public void AMessageReadFromTheDatabaseShowsOnceInTheTimeline()
+        {
+            SiteClient alice = SiteClient.Member("alice");
+            if (ZenroTia.Entity.Users.FindByName("alice").id == 0) { ZenroTia.Entity.Users.Initialize(); }
+            ZenroTia.Entity.BlogInfo blog = new ZenroTia.Entity.BlogInfo();
+            blog.idUser = ZenroTia.Entity.Users.FindByName("alice").id;
+            blog.cContent = Unique("stored");
+            int id;
+            Assert.True(ZenroTia.Entity.XBlogs.Entity.Insert(blog, out id));
+            alice.Get("/Computer/Blog.aspx?id=" + id);
+            alice.Get("/Computer/Blog.aspx?id=" + id);
+            Assert.Single(Regex.Matches(alice.Get("/Utility/BlogList.aspx?cmd=1"), "blog_panel_" + id + "\""));
+        }
+
+        [Fact]
         public void ForwardShowsWithTheOriginalAndCountsUntilItIsDeleted()
         {
             SiteClient alice = SiteClient.Member("alice");
@@ -226,8 +241,10 @@ namespace ZenroTia.Tests
             int id = IdOf(alice, text);
 
             Assert.Contains("action=\"/Utility/TransmitPrc.aspx\"", carol.Get("/Utility/Transmit.aspx?id=" + id));
-            carol.Post("/Utility/TransmitPrc.aspx", "from=" + id + "&idstyle=0&content=" + forward);
+            carol.Post("/Utility/TransmitPrc.aspx", "from=" + id + "&idstyle=0&content=" + forward + "%20");
             string panel = Panel(carol, forward);
+            // the forward's text ends in a space: read back from the database it is still whole
+            Assert.Contains(forward, carol.Get("/Computer/Subject.aspx?id=" + IdOf(carol, forward)));
             Assert.Contains(text, panel);
             Assert.Contains("ALICE", panel);
             Assert.Equal("1", alice.Get("/Utility/BlogInfo.aspx?id=" + id + "&cmd=1"));

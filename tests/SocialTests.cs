@@ -89,6 +89,16 @@ namespace ZenroTia.Tests
             Assert.Equal(fans, Count(bob, b, "Fans"));
             Assert.DoesNotContain(mark, bob.Get("/Computer/Fans.aspx"));
             Assert.DoesNotContain(mark, bob.Get("/Mobile/Fans.aspx"));
+
+            // carol, once she follows nobody: the gallery search of followed members finds nothing, and an
+            // id that is no member is not followed (still no "public documents" choice)
+            SiteClient carol = SiteClient.Member("carol");
+            foreach (Match f in Regex.Matches(carol.Get("/Computer/Focus.aspx"), @"FocusAction\(this,(\d+),'(\w+)'\)"))
+                carol.Get("/Utility/FocusErase.aspx?id=" + f.Groups[1].Value + "&checksum=" + f.Groups[2].Value);
+            Assert.DoesNotContain("公共文档", carol.Get("/Computer/Gallery.aspx"));
+            Assert.Contains("没有合适的图片、文档！", carol.Get("/Computer/Gallery.aspx?d=0&p=1"));
+            Assert.Equal("ERROR", Follow(carol, 1, true));
+            Assert.DoesNotContain("公共文档", carol.Get("/Computer/Gallery.aspx"));
         }
 
         [Fact]
@@ -136,6 +146,11 @@ namespace ZenroTia.Tests
             Assert.Contains(english + ".txt", found);
             Assert.NotEqual(blog, withFile);
             Assert.NotEqual(blog, secret);
+
+            // a quoted phrase that holds a hyphen finds its message
+            string left = "hl" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            int phrase = Write(alice, "短语 " + left + "-right", left, 0);
+            Assert.Contains("blog_panel_" + phrase + "\"", bob.Get("/Computer/Search.aspx?words=" + Uri.EscapeDataString("\"" + left + "-right\"")));
 
             Assert.Contains("全文搜索", bob.Get("/Computer/Search.aspx"));
             Assert.Contains("#x&lt;1&gt; &amp; y#", bob.Get("/Computer/Search.aspx?words=" + Uri.EscapeDataString("x<1> & y")));
