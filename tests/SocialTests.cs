@@ -92,7 +92,6 @@ namespace ZenroTia.Tests
 
             // carol, once she follows nobody: the gallery search of followed members finds nothing, and an
             // id that is no member is not followed (still no "public documents" choice)
-            SiteClient carol = SiteClient.Member("carol");
             foreach (Match f in Regex.Matches(carol.Get("/Computer/Focus.aspx"), @"FocusAction\(this,(\d+),'(\w+)'\)"))
                 carol.Get("/Utility/FocusErase.aspx?id=" + f.Groups[1].Value + "&checksum=" + f.Groups[2].Value);
             Assert.DoesNotContain("公共文档", carol.Get("/Computer/Gallery.aspx"));
