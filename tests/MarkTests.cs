@@ -58,10 +58,10 @@ namespace ZenroTia.Tests
             string list = alice.Get("/Utility/BlogList.aspx?cmd=1&page=1");
             Assert.Contains("★★★★★", list.Substring(list.IndexOf("marks_of_" + id), 200));
 
-            // a milestone of today: a message of its own, marked with the milestone's name
+            // a milestone of today: a message of its own, marked with the milestone's name (shown as typed)
             string stone = "stone" + DateTime.Now.Ticks;
-            alice.Post("/Utility/MarksPrc.aspx", "style=2001&project=0&create=" + DateTime.Now.ToString("yyyy-MM-dd") + "&stone=" + stone);
-            int milestone = IdsOf(alice.Get("/Utility/BlogList.aspx?cmd=1&page=1"), "里程碑“" + stone)[0];
+            alice.Post("/Utility/MarksPrc.aspx", "style=2001&project=0&create=" + DateTime.Now.ToString("yyyy-MM-dd") + "&stone=" + stone + Uri.EscapeDataString(" 1 < 2"));
+            int milestone = IdsOf(alice.Get("/Utility/BlogList.aspx?cmd=1&page=1"), "里程碑“" + stone + " 1 &lt; 2”")[0];
             Assert.Contains(stone, alice.Get("/Utility/MarksFind.aspx?id=" + milestone));
         }
 

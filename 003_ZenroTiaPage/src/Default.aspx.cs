@@ -76,7 +76,7 @@ namespace ZenroTia.Page
 
             if (blog.cTitle.Length > 0)
             {
-                PageTitle = "#" + blog.cTitle + "# @" + onwer.cLoginName;
+                PageTitle = "#" + Common.Html(blog.cTitle) + "# @" + onwer.cLoginName;
             }
             else
             {

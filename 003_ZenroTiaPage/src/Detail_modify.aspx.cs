@@ -124,7 +124,7 @@ namespace ZenroTia.Page
          if (record.idDepartment > 0)
             {
             DepartmentInfo department = XDepartments.Load(record.idDepartment);
-            sbLine.AppendLine("<td><a href=\"/Mobile/Department.aspx?id=" + department.id + "\">" + department.cTitle + "</a></td>");
+            sbLine.AppendLine("<td><a href=\"/Mobile/Department.aspx?id=" + department.id + "\">" + Common.Html(department.cTitle) + "</a></td>");
             }
          else
             {

@@ -46,11 +46,11 @@ namespace ZenroTia.Page
             else
             {
                 this.prj = XProjects.Load(id);
-                this.PageTitle = "项目:" + this.prj.cTitle + " @" + XConfig.Info.cCompanyName;
+                this.PageTitle = "项目:" + Common.Html(this.prj.cTitle) + " @" + XConfig.Info.cCompanyName;
                 if (XConfig.IsEnglish)
                 {
                     this.PageTitle =
-                        "PROJECT:" + this.prj.cTitle + " @" + XConfig.Info.cCompanyName;
+                        "PROJECT:" + Common.Html(this.prj.cTitle) + " @" + XConfig.Info.cCompanyName;
                 }
                 // These locals shadow the fields of the same name. Only the assignments below copy
                 // them back.

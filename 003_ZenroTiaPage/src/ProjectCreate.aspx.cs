@@ -70,10 +70,10 @@ public partial class _Computer_Include_ProjectCreate : System.Web.UI.Page
                         Blog.idProject = idProject;
                         Blog.idStyle = (int)BlogStyle.Changable;
                         if (XConfig.IsChinese) {
-                            Blog.cContent = Me.cLoginName +"创建了新项目“" + Projectinfo.cTitle + "”";
+                            Blog.cContent = Me.cLoginName +"创建了新项目“" + XString.UnHtml(Projectinfo.cTitle) + "”";
                         }
                         if (XConfig.IsEnglish) {
-                            Blog.cContent = Me.cLoginName +" create new project " + Projectinfo.cTitle + "";
+                            Blog.cContent = Me.cLoginName +" create new project " + XString.UnHtml(Projectinfo.cTitle) + "";
                         }
                         Blog.dCreate = Projectinfo.dStart;
                         Blog.cClient = Me.remoteIP;
@@ -83,7 +83,7 @@ public partial class _Computer_Include_ProjectCreate : System.Web.UI.Page
                         XAttributes.Append(new AttributeInfo(idBlog, Blog.idProject, Me.id, idClass, "start", Blog.dCreate));
 
                         BlogInfo endBlog = Blog.Clone() as BlogInfo;
-                        endBlog.cContent = "end of " + Projectinfo.cTitle + "";
+                        endBlog.cContent = "end of " + XString.UnHtml(Projectinfo.cTitle) + "";
                         endBlog.dCreate = Projectinfo.dEnd;
                         idClass = 2002;
                         XBlogs.Entity.Insert(endBlog, out idBlog);

@@ -95,7 +95,7 @@ namespace ZenroTia.Page
 					string cValue = Request["cPassword"].ToString();
 					if ( cValue.Length >= 6 && cValue.Length <= 16 )
 					{
-						theCommand.Append("CPASSWORD='" + XString.MD5(theInfo.cTitle.ToLower() + "-" + cValue) + "',");
+						theCommand.Append("CPASSWORD='" + XString.MD5(theInfo.cTitle.ToLower() + "-" + cValue.ToLower()) + "',");
 					}
 
 					if ( cValue.Length == 1 )

@@ -45,10 +45,10 @@ namespace ZenroTia.Page
             blog.idUser = browse.id;
             blog.idStyle = 2;
             blog.idProject = idproject;
-            blog.cContent = "项目“" + pinfo.cTitle + "”的里程碑“" + name + "”--" + browse.cLoginName;
+            blog.cContent = "项目“" + XString.UnHtml(pinfo.cTitle) + "”的里程碑“" + XString.UnHtml(name) + "”--" + browse.cLoginName;
             if (XConfig.IsEnglish)
             {
-                blog.cContent = "Mile-stone of " + pinfo.cTitle + " name: " + name + " create by " + browse.cLoginName;
+                blog.cContent = "Mile-stone of " + XString.UnHtml(pinfo.cTitle) + " name: " + XString.UnHtml(name) + " create by " + browse.cLoginName;
             }
             DateTime create = DateTime.Now;
             if (Request["create"] != null)

@@ -6,7 +6,7 @@ namespace ZenroTia.Entity
     /// <summary>
     /// Addresses of the desktop pages (the mobile pages replace "/Computer/" with "/Mobile/");
     /// the forms with a name give the whole link. Project titles are kept SQL-safe (' as &#39;)
-    /// and written as they are, as the pages write them; login names are encoded.
+    /// and written with Common.Html, as the pages write them; login names are encoded.
     /// </summary>
     public static class UrlHelper
     {
@@ -24,7 +24,7 @@ namespace ZenroTia.Entity
         }
         public static string ProjectUrl(int id, string title)
         {
-            return "<a href=\"" + ProjectUrl(id) + "\">" + title + "</a>";
+            return "<a href=\"" + ProjectUrl(id) + "\">" + Common.Html(title) + "</a>";
         }
         public static string BlogUrl(int id)
         {

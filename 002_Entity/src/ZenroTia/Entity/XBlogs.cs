@@ -1695,7 +1695,7 @@ namespace ZenroTia.Entity
                 
                 page.AppendLine("<tr>");
                 page.AppendLine("<td>");
-                page.AppendLine("<a href=\"" + UrlHelper.ProjectUrl(p.id) + "\" style=\"font-size:14px;\">" + p.cTitle + "</a>");
+                page.AppendLine("<a href=\"" + UrlHelper.ProjectUrl(p.id) + "\" style=\"font-size:14px;\">" + Common.Html(p.cTitle) + "</a>");
                 foreach (AttributeInfo att in all_prj_att)
                 {
                     if (att.idProject == p.id && att.dCreate < DateTime.Now.AddDays(3))

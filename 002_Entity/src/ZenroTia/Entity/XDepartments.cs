@@ -165,7 +165,7 @@ namespace ZenroTia.Entity
             builder.AppendLine("<option value=\"0\">" + Z.C("请选择上级部门") + "</option>");
             foreach (DepartmentInfo node in TreeNodes)
             {
-                builder.AppendLine("<option " + ((root == node.id) ? "selected" : "") + " value=\"" + node.id + "\">" + new string('　', node.iLevel * 2) + "├─ " + node.cTitle + "</option>");
+                builder.AppendLine("<option " + ((root == node.id) ? "selected" : "") + " value=\"" + node.id + "\">" + new string('　', node.iLevel * 2) + "├─ " + Common.Html(node.cTitle) + "</option>");
             }
             builder.AppendLine("</select>");
             return builder.ToString();
@@ -203,7 +203,7 @@ namespace ZenroTia.Entity
                 if (index > num) break;
                 builder.AppendLine("<tr>");
                 builder.AppendLine("<td class=\"ttd\">" + string.Format("{0:D2}", index) + "</td>");
-                builder.AppendLine("<td><a href=\"" + UrlHelper.DepartmentUrl(item.id) + "\">" + item.cTitle + "</a></td>");
+                builder.AppendLine("<td><a href=\"" + UrlHelper.DepartmentUrl(item.id) + "\">" + Common.Html(item.cTitle) + "</a></td>");
                 builder.AppendLine("<td>" + item.iRank + "</td>");
                 builder.AppendLine("</tr>");
                 index++;
