@@ -20,7 +20,7 @@ namespace ZenroTia.Entity
         private static readonly object ItemsLock = new object();
         public static void Append(MessageInfo msg)
         {
-            Entity.Insert(msg); lock (ItemsLock) { Items.Add(msg); }
+            if (Entity.Insert(msg)) { lock (ItemsLock) { Items.Add(msg); } }   // one the database refuses stays out of the cache
         }
         public static void Remove(int user, int code)
         {
