@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using System.Text.RegularExpressions;
 using System.Web;
 using System.Web.UI;
 using ZenroTia.Entity;
@@ -37,7 +36,7 @@ namespace ZenroTia.Page
 
             if (l1.Count > 0)
             {
-                b1.AppendLine("" + Z.C("较新") + "&nbsp;:&nbsp;<a href=\"" + UrlHelper.BlogUrl(l1[0].id) + "\">" + HttpUtility.HtmlEncode(XString.Trunc(HttpUtility.HtmlDecode(Regex.Replace(l1[0].cContent, "<[^>]*>", "")), 60)) + "</a><br>");
+                b1.AppendLine("" + Z.C("较新") + "&nbsp;:&nbsp;<a href=\"" + UrlHelper.BlogUrl(l1[0].id) + "\">" + HttpUtility.HtmlEncode(XString.Trunc(HttpUtility.HtmlDecode(XString.StripHTML(l1[0].cContent)), 60)) + "</a><br>");
             }
             else
             {
@@ -55,7 +54,7 @@ namespace ZenroTia.Page
 
             if (l2.Count > 0)
             {
-                b1.AppendLine("" + Z.C("稍旧") + "&nbsp;:&nbsp;<a href=\"" + UrlHelper.BlogUrl(l2[0].id) + "\">" + HttpUtility.HtmlEncode(XString.Trunc(HttpUtility.HtmlDecode(Regex.Replace(l2[0].cContent, "<[^>]*>", "")), 60)) + "</a>");
+                b1.AppendLine("" + Z.C("稍旧") + "&nbsp;:&nbsp;<a href=\"" + UrlHelper.BlogUrl(l2[0].id) + "\">" + HttpUtility.HtmlEncode(XString.Trunc(HttpUtility.HtmlDecode(XString.StripHTML(l2[0].cContent)), 60)) + "</a>");
             }
             else
             {
