@@ -132,7 +132,6 @@ namespace    Elvitra.Base
             {
                 ret.AppendFormat("{0:X2}", b);
             }
-            ret.ToString();
             return ret.ToString();
         }
 
@@ -157,7 +156,6 @@ namespace    Elvitra.Base
             CryptoStream cs = new CryptoStream(ms, des.CreateDecryptor(), CryptoStreamMode.Write);
             cs.Write(inputByteArray, 0, inputByteArray.Length);
             cs.FlushFinalBlock();
-            StringBuilder ret = new StringBuilder();
             return System.Text.Encoding.Default.GetString(ms.ToArray());
 
         }
@@ -211,7 +209,7 @@ namespace    Elvitra.Base
             byte[] s = ascii.GetBytes(inputData);
             for (int i = 0; i < s.Length; i++)
             {
-                if ((int)s[i] == 63)//中文就会转化为ASCII码为63的？,是中文加2，否则加1
+                if (s[i] == 63)//中文就会转化为ASCII码为63的？,是中文加2，否则加1
                     tempLen += 2;
                 else
                     tempLen += 1;
