@@ -27,7 +27,7 @@ namespace ZenroTia.Page
 
             if (browse.id != iduser)
             {
-                qstring = "WHERE ID>" + id + " AND IDSTYLE<" + 2 + " AND IDUSER=" + iduser + "";
+                qstring = "WHERE ID>" + id + " AND IDSTYLE<" + (int)BlogStyle.Project + " AND IDUSER=" + iduser + "";
             }
 
             List<BlogInfo> l1 = XBlogs.Entity.Query(1, qstring, "ORDER BY ID ASC");
@@ -47,7 +47,7 @@ namespace ZenroTia.Page
 
             if (browse.id != iduser)
             {
-                qstring = "WHERE ID<" + id + " AND IDSTYLE<" + 2 + " AND IDUSER=" + iduser + "";
+                qstring = "WHERE ID<" + id + " AND IDSTYLE<" + (int)BlogStyle.Project + " AND IDUSER=" + iduser + "";
             }
 
             List<BlogInfo> l2 = XBlogs.Entity.Query(1, qstring, "ORDER BY ID DESC");

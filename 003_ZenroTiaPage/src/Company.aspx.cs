@@ -93,7 +93,7 @@ namespace ZenroTia.Page
             dtNow = dtLeft;
             dtSunday = dtLeft.AddDays(1);
             StringBuilder sw = new StringBuilder();
-            sw.Append("WHERE IDSTYLE=" + 1 + " ");
+            sw.Append("WHERE IDSTYLE=" + (int)BlogStyle.Public + " ");
             sw.Append(" AND ");
             sw.Append("(DCREATE BETWEEN '" + dtNow.ToString(Common.F1) + "' AND '" + dtSunday.ToString(Common.F1) + "')");
             PageBuffer = XBlogs.ListForMobile(0, 0, browse.id, browse.id, cols, rows, sw.ToString(), "", "/Mobile/Company.aspx", "", "");

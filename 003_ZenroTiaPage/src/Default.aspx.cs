@@ -54,7 +54,7 @@ namespace ZenroTia.Page
                 throw new Exception("微博时间错误!<br>Error blog datetime!");
             }
 
-            if (blog.idStyle == 3 && blog.idUser != browse.id)
+            if (blog.idStyle == (int)BlogStyle.Mine && blog.idUser != browse.id)
             {
                 throw new Exception("微博权限错误!<br>Cann't access this blog!");
             }

@@ -64,11 +64,11 @@ namespace ZenroTia.Page
                 }
                 s.Append("IDUSER=" + onwer.id + " AND ");
                 s.Append("(");
-                s.Append("IDSTYLE=" + 0 + " OR " + "IDSTYLE=" + 1 + " ");
+                s.Append("IDSTYLE=" + (int)BlogStyle.Weibo + " OR " + "IDSTYLE=" + (int)BlogStyle.Public + " ");
                 if (idlist.Length > 0)
                 {
                     s.Append("OR " );
-                    s.Append("(IDSTYLE=" + 2 + " AND ");
+                    s.Append("(IDSTYLE=" + (int)BlogStyle.Project + " AND ");
                     s.Append("(IDPROJECT IN (" + idlist + "))");
                     s.Append(")");
                 }

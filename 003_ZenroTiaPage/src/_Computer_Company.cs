@@ -64,7 +64,7 @@ namespace ZenroTia.Page
          sbBlog.AppendLine("         <span id=\"echo_img_count\" style=\"font-size:8px;color:#0000FF;\">" + writer.files.Count + "</span>");
          sbBlog.AppendLine("         </div>");
          sbBlog.AppendLine("         <input type=\"hidden\" id=\"from\" name=\"from\" value=\"0\">");
-         sbBlog.AppendLine("         <input type=\"hidden\" id=\"idstyle\" name=\"idstyle\" value=\"" + 1 + "\">");
+         sbBlog.AppendLine("         <input type=\"hidden\" id=\"idstyle\" name=\"idstyle\" value=\"" + (int)BlogStyle.Public + "\">");
          sbBlog.AppendLine("<div style=\"float:left;width:300px;color:#AAAAAA;padding-top:5px;padding-left:10px;\">");
          if (XConfig.IsChinese)
          {

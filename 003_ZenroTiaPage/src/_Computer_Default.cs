@@ -87,7 +87,7 @@ namespace ZenroTia.Page
                 pagebuffer.AppendLine("         </div>");
                 pagebuffer.AppendLine("         <input type=\"hidden\" id=\"from\" name=\"from\" value=\"0\">");
                 pagebuffer.AppendLine("         <div id=\"predate\" name=\"predate\" style=\"float:left;color:#FF6701;padding-top:5px;overflow:hidden;white-space:nowrap;-o-text-overflow:ellipsis;text-overflow:ellipsis;\"></div>");
-                pagebuffer.AppendLine("         <input type=\"hidden\" id=\"idstyle\" name=\"idstyle\" value=\"" + 0 + "\">");
+                pagebuffer.AppendLine("         <input type=\"hidden\" id=\"idstyle\" name=\"idstyle\" value=\"" + (int)BlogStyle.Weibo + "\">");
 
                 // 提示语
                 pagebuffer.AppendLine("<div style=\"float:left;width:200px;color:#AAAAAA;padding-top:5px;padding-left:10px;\">");
