@@ -30,17 +30,17 @@ namespace ZenroTia.Page
                 qstring = "WHERE ID>" + id + " AND IDSTYLE<" + (int)BlogStyle.Project + " AND IDUSER=" + iduser + "";
             }
 
-            List<BlogInfo> l1 = XBlogs.Entity.Query(1, qstring, "ORDER BY ID ASC");
+            List<BlogInfo> newer = XBlogs.Entity.Query(1, qstring, "ORDER BY ID ASC");
 
-            StringBuilder b1 = new StringBuilder();
+            StringBuilder sb = new StringBuilder();
 
-            if (l1.Count > 0)
+            if (newer.Count > 0)
             {
-                b1.AppendLine("" + Z.C("较新") + "&nbsp;:&nbsp;<a href=\"" + UrlHelper.BlogUrl(l1[0].id) + "\">" + HttpUtility.HtmlEncode(XString.Trunc(HttpUtility.HtmlDecode(XString.StripHTML(l1[0].cContent)), 60)) + "</a><br>");
+                sb.AppendLine("" + Z.C("较新") + "&nbsp;:&nbsp;<a href=\"" + UrlHelper.BlogUrl(newer[0].id) + "\">" + HttpUtility.HtmlEncode(XString.Trunc(HttpUtility.HtmlDecode(XString.StripHTML(newer[0].cContent)), 60)) + "</a><br>");
             }
             else
             {
-                b1.AppendLine("" + Z.C("较新") + "&nbsp;:&nbsp;" + Z.C("没有了！") + "<br>");
+                sb.AppendLine("" + Z.C("较新") + "&nbsp;:&nbsp;" + Z.C("没有了！") + "<br>");
             }
 
             qstring = "WHERE ID<" + id + " AND IDUSER=" + iduser + "";
@@ -50,20 +50,18 @@ namespace ZenroTia.Page
                 qstring = "WHERE ID<" + id + " AND IDSTYLE<" + (int)BlogStyle.Project + " AND IDUSER=" + iduser + "";
             }
 
-            List<BlogInfo> l2 = XBlogs.Entity.Query(1, qstring, "ORDER BY ID DESC");
+            List<BlogInfo> older = XBlogs.Entity.Query(1, qstring, "ORDER BY ID DESC");
 
-            if (l2.Count > 0)
+            if (older.Count > 0)
             {
-                b1.AppendLine("" + Z.C("稍旧") + "&nbsp;:&nbsp;<a href=\"" + UrlHelper.BlogUrl(l2[0].id) + "\">" + HttpUtility.HtmlEncode(XString.Trunc(HttpUtility.HtmlDecode(XString.StripHTML(l2[0].cContent)), 60)) + "</a>");
+                sb.AppendLine("" + Z.C("稍旧") + "&nbsp;:&nbsp;<a href=\"" + UrlHelper.BlogUrl(older[0].id) + "\">" + HttpUtility.HtmlEncode(XString.Trunc(HttpUtility.HtmlDecode(XString.StripHTML(older[0].cContent)), 60)) + "</a>");
             }
             else
             {
-                b1.AppendLine("" + Z.C("稍旧") + "&nbsp;:&nbsp;" + Z.C("没有了！") + "");
+                sb.AppendLine("" + Z.C("稍旧") + "&nbsp;:&nbsp;" + Z.C("没有了！") + "");
             }
 
-            string buffer = b1.ToString();
-
-            Response.Write(buffer);
+            Response.Write(sb.ToString());
         }
     }
 }
