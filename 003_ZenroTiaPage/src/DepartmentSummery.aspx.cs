@@ -20,7 +20,7 @@ namespace ZenroTia.Page
             DepartmentInfo dept = XDepartments.Load(id);
             List<DepartmentInfo> list = new List<DepartmentInfo>();
             list.Add(dept);
-            List<DepartmentInfo> list2 = XDepartments.Parents(dept.idRoot);
+            List<DepartmentInfo> parents = XDepartments.Parents(dept.idRoot);
             List<DepartmentInfo> sons = XDepartments.Sons(dept.id);
             StringBuilder sb = new StringBuilder();
             sb.AppendLine("<span id=\"blog_first\"></span>");
@@ -29,15 +29,15 @@ namespace ZenroTia.Page
             sb.AppendLine("<div id=\"blog_d_mid\" style=\"\">");
             sb.AppendLine("<img src=\"" + dept.cAvatar + "\" style=\"margin-bottom:10px;\"><br>");
             sb.AppendLine("<b style=\"font-size:16px;\">" + Common.Html(dept.cTitle) + "</b><br>");
-            foreach (DepartmentInfo info2 in list2)
+            foreach (DepartmentInfo parent in parents)
             {
-                sb.Append("" + Z.C("上级") + "&nbsp;:&nbsp;" + Common.Html(info2.cTitle) + "<br>");
+                sb.Append("" + Z.C("上级") + "&nbsp;:&nbsp;" + Common.Html(parent.cTitle) + "<br>");
             }
             if (sons.Count > 0)
             {
-                foreach (DepartmentInfo info3 in sons)
+                foreach (DepartmentInfo son in sons)
                 {
-                    sb.Append("" + Z.C("下级") + "&nbsp;:&nbsp;" + Common.Html(info3.cTitle) + "<br>");
+                    sb.Append("" + Z.C("下级") + "&nbsp;:&nbsp;" + Common.Html(son.cTitle) + "<br>");
                 }
             }
             if (dept.cContent.Length > 1)
@@ -69,22 +69,22 @@ namespace ZenroTia.Page
             {
                 sb.AppendLine("Projects<br>");
             }
-            foreach (ProjectInfo info4 in XProjects.TreeNodes)
+            foreach (ProjectInfo project in XProjects.TreeNodes)
             {
-                if (!info4.Expired && (info4.idDepartment == id))
+                if (!project.Expired && (project.idDepartment == id))
                 {
-                    sb.Append("<div style=\"clear:both;height:50px;margin-bottom:5px;border:solid 1px #EEEEEE;-webkit-border-radius:3px;-moz-border-radius:3px;border-radius:3px;\" onclick=\"window.location='" + UrlHelper.ProjectUrl(info4.id) + "'\">");
-                    sb.Append("<div style=\"float:left;width:60px;height:50px;\"><img id=\"user_icon\" tips=\"" + info4.id + "\" src=\"" + info4.cAvatar + "\" width=\"50\" height=\"50\"></div>");
+                    sb.Append("<div style=\"clear:both;height:50px;margin-bottom:5px;border:solid 1px #EEEEEE;-webkit-border-radius:3px;-moz-border-radius:3px;border-radius:3px;\" onclick=\"window.location='" + UrlHelper.ProjectUrl(project.id) + "'\">");
+                    sb.Append("<div style=\"float:left;width:60px;height:50px;\"><img id=\"user_icon\" tips=\"" + project.id + "\" src=\"" + project.cAvatar + "\" width=\"50\" height=\"50\"></div>");
                     sb.Append("<div style=\"float:left;width:130px;padding-top:3px;overflow:hidden;white-space:nowrap;-o-text-overflow:ellipsis;text-overflow:ellipsis;\">");
-                    if (XJoiners.Find(info4.id, login.id))
+                    if (XJoiners.Find(project.id, login.id))
                     {
-                        sb.Append("<a href=\"" + UrlHelper.ProjectUrl(info4.id) + "\">" + Common.Html(info4.cTitle) + "</a>");
+                        sb.Append("<a href=\"" + UrlHelper.ProjectUrl(project.id) + "\">" + Common.Html(project.cTitle) + "</a>");
                     }
                     else
                     {
-                        sb.Append("" + Common.Html(info4.cTitle) + " (未加入)");
+                        sb.Append("" + Common.Html(project.cTitle) + " (未加入)");
                     }
-                    sb.Append("<br>" + info4.dEnd.ToString(Common.F4) + "");
+                    sb.Append("<br>" + project.dEnd.ToString(Common.F4) + "");
                     sb.Append("</div>");
                     sb.AppendLine("</div>");
                 }
@@ -93,8 +93,7 @@ namespace ZenroTia.Page
             sb.AppendLine("<div id=\"blog_d_clear\"></div>");
             sb.AppendLine("</div>");
             sb.AppendLine("<span id=\"msg_pad\"></span>");
-            string content = sb.ToString();
-            Response.Write(content);
+            Response.Write(sb.ToString());
         }
     }
 }

@@ -24,22 +24,22 @@ namespace ZenroTia.Page
             List<DocumentInfo> list = XDocuments.Entity.Query("WHERE ID=" + id, "");
             if (list.Count > 0)
             {
-                DocumentInfo info2 = list[0];
-                BlogInfo blog = XBlogs.Load(info2.idInfo);
+                DocumentInfo doc = list[0];
+                BlogInfo blog = XBlogs.Load(doc.idInfo);
                 UserInfo user = Users.Find(login.id);
                 if (XBlogs.CanRead(login.id, user.idDepartment, blog))
                 {
                     StringBuilder sb = new StringBuilder();
                     sb.AppendLine("<div style=\"clear:both;width:546px;height:200px;background-color:#FFFFFF;padding:10px;overflow:auto;margin-bottom:2px;\">");
-                    if (!info2.cThumbUrl.Contains("SOURCE_"))
+                    if (!doc.cThumbUrl.Contains("SOURCE_"))
                     {
-                        sb.AppendLine("Filename&nbsp;:&nbsp;" + Common.Html(info2.cThumbUrl) + "<br>");
-                        sb.AppendLine("Bytes&nbsp;:&nbsp;" + info2.iFilesize + " bytes<br>");
-                        sb.AppendLine("Upload at&nbsp;:&nbsp;" + info2.dCreate.ToString(Common.F1) + "<br>");
+                        sb.AppendLine("Filename&nbsp;:&nbsp;" + Common.Html(doc.cThumbUrl) + "<br>");
+                        sb.AppendLine("Bytes&nbsp;:&nbsp;" + doc.iFilesize + " bytes<br>");
+                        sb.AppendLine("Upload at&nbsp;:&nbsp;" + doc.dCreate.ToString(Common.F1) + "<br>");
                     }
-                    sb.AppendLine("" + Common.Html(info2.cContent).Replace("\n", "\n<br>") + "");
+                    sb.AppendLine("" + Common.Html(doc.cContent).Replace("\n", "\n<br>") + "");
                     sb.AppendLine("</div>");
-                    if (!info2.cThumbUrl.Contains("SOURCE_"))
+                    if (!doc.cThumbUrl.Contains("SOURCE_"))
                     {
                         if (XConfig.IsChinese)
                         {
