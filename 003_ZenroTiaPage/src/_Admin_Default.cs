@@ -50,7 +50,7 @@ namespace ZenroTia.Page
                     {
                         if (cert.id != browse.id && cert.dCreate < DateTime.Now.AddDays(-10) && cert.iBlogs >= 10)
                         {
-                            Session["ADMIN_CHECK"] = (object)members.Default.cLoginName;
+                            Session["ADMIN_CHECK"] = members.Default.cLoginName;
                         }
                     }
                 }
