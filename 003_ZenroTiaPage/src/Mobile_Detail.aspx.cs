@@ -40,7 +40,7 @@ namespace ZenroTia.Page
             }
             this.record = XMembers.Entity.Load(this.onwer.id);
             // A member with no record is sent to registration.
-            if (((this.record == null)))
+            if (this.record == null)
             {
                 base.Response.Redirect("/Mobile/Regist.aspx");
             }
@@ -168,26 +168,26 @@ namespace ZenroTia.Page
                 {
                     if (!info.Expired)
                     {
-                        string str = HttpUtility.HtmlEncode(info.cTitle);
+                        string title = HttpUtility.HtmlEncode(info.cTitle);
                         if (info.cPassword.Length > 0)
                         {
-                            str = str + " [" + Z.C("保密") + "]";
+                            title = title + " [" + Z.C("保密") + "]";
                         }
                         if (XJoiners.Find(info.id, this.browse.id))
                         {
                             builder.Append("&bull; ");
                             if (info.idDepartment > 0)
                             {
-                                DepartmentInfo info3 =
+                                DepartmentInfo department =
                                     XDepartments.Load(info.idDepartment);
                                 builder.Append("<a href=\"" +
-                                               UrlHelper.DepartmentUrl(info3.id) +
-                                               "\">" + HttpUtility.HtmlEncode(info3.cTitle) +
+                                               UrlHelper.DepartmentUrl(department.id) +
+                                               "\">" + HttpUtility.HtmlEncode(department.cTitle) +
                                                "</a> &gt; ");
                             }
                             builder.Append(
                                 "<a href=\"" + UrlHelper.ProjectUrl(info.id) + "\">" +
-                                str + "</a><br>");
+                                title + "</a><br>");
                         }
                     }
                 }
