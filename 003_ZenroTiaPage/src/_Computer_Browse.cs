@@ -64,14 +64,14 @@ namespace ZenroTia.Page
             int count = 0;
             int file_pre = 0;
 
-            string store_path = this.NavigateOfDir();
-            if (store_path.StartsWith("Invalid"))
+            string navbar = this.NavigateOfDir();
+            if (navbar.StartsWith("Invalid"))
             {
                 Response.Redirect("/Computer/");
             }
             sb.AppendLine("<div style=\"border-bottom:solid 1px #EEEEEE;padding-top:10px;padding-bottom:10px;margin-bottom:20px;\">");
             sb.AppendLine("<div style=\"float:left;margin-right:10px;\">" + "<a href=\"/Computer/Browse.aspx\">" + Z.C("易享") + "&trade;</a></div>");
-            sb.AppendLine("<div style=\"float:left;margin-right:10px;border-left:dotted 1px #EE0000;padding-left:10px;\">" + store_path + "</div>");
+            sb.AppendLine("<div style=\"float:left;margin-right:10px;border-left:dotted 1px #EE0000;padding-left:10px;\">" + navbar + "</div>");
             if (me.IsAdmin || Me.Hostname == Me.remoteIP)
             {
                 sb.AppendLine("<div id='new_path' style=\"float:left;margin-right:10px;border-left:dotted 1px #EE0000;padding-left:10px;\"><a href=\"javascript:void(0);\" onclick=\"ShowAdd();return false;\">" + Z.C("添加文件夹") + "</a></div>");
@@ -322,7 +322,7 @@ namespace ZenroTia.Page
         protected void Page_Error(object sender, EventArgs e)
         {
             Exception exc = HttpContext.Current.Server.GetLastError().GetBaseException();
-            Response.Write(Common.Error((exc.Message)));
+            Response.Write(Common.Error(exc.Message));
             HttpContext.Current.Server.ClearError();
         }
 
