@@ -71,7 +71,7 @@ namespace ZenroTia.Page
             List<DiscussInfo> infos = XDiscuss.Entity.Query("WHERE IDINFO="+idBlog, "ORDER BY ID DESC");
             if (infos.Count>0)
             {
-                int demension = 0;
+                int count = 0;
                 foreach (DiscussInfo info in infos)
                 {
                     UserInfo Publisher = Users.Find(info.idUser);
@@ -79,8 +79,8 @@ namespace ZenroTia.Page
                     sb.AppendLine("" + info.dCreate.ToString("MM-dd HH:mm") +" <a href=\"" + UrlHelper.MemberUrl(Publisher.id) + "\">"+Publisher.cLoginName+"</a> ");
                     sb.AppendLine(info.cContent + "<br>");
                     sb.AppendLine("</div>");
-                    demension++;
-                    if (demension >= 5) { break; }
+                    count++;
+                    if (count >= 5) { break; }
                 }
             }
             sb.AppendLine("</body>");

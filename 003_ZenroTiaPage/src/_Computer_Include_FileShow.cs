@@ -32,16 +32,16 @@ namespace ZenroTia.Page
                 this.PageBuffer = "not found file!";
                 return;
             }
-            List<DocumentInfo> findd = XDocuments.Entity.Query("WHERE ID=" + file, "");
-            if (findd.Count == 0)
+            List<DocumentInfo> docs = XDocuments.Entity.Query("WHERE ID=" + file, "");
+            if (docs.Count == 0)
             {
                 this.PageBuffer = "not found file!";
                 return;
             }
-            DocumentInfo info = findd[0];
+            DocumentInfo info = docs[0];
             BlogInfo blog = XBlogs.Load(info.idInfo);
-            UserInfo owner = Users.Find(user.id);
-            if (XBlogs.CanRead(user.id, owner.idDepartment, blog) == false)
+            UserInfo reader = Users.Find(user.id);
+            if (XBlogs.CanRead(user.id, reader.idDepartment, blog) == false)
             {
                 this.PageBuffer = "您没有阅读本文的权利!";
                 if (XConfig.IsEnglish)
