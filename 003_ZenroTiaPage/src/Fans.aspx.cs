@@ -128,7 +128,7 @@ namespace ZenroTia.Page
                }
             this.PageBuffer = sbTable.ToString();
             }
-         } // void get_Load
+         } // void Page_Load
 
       } // class
    } // ns
