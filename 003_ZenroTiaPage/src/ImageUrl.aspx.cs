@@ -26,23 +26,23 @@ namespace ZenroTia.Page
             if (Request.Form.Count > 0 && Request.Form["cUrl"] != null)
             {
                 string url = XString.SqlSafe(Request.Form["cUrl"].ToString());
-                string lhpUrl = url.ToLower();
-                if (!lhpUrl.StartsWith("http://"))
+                string lowerUrl = url.ToLower();
+                if (!lowerUrl.StartsWith("http://"))
                 {
                     PageResult = "ERROR";
                 }
                 else
                 {
                     string fileExt = "";
-                    if (lhpUrl.Contains(".swf")) fileExt = "swf";
+                    if (lowerUrl.Contains(".swf")) fileExt = "swf";
 
-                    if (fileExt.Length < 1) fileExt = Common.GetExtention(lhpUrl); 
+                    if (fileExt.Length < 1) fileExt = Common.GetExtention(lowerUrl); 
                     if (fileExt.Length < 1) fileExt = "html";
                     blogWriter.files.Add(new DocumentInfo(
                         blogWriter.Id, //idBlog
                         blogWriter.IdProject, //idProject
                         browse.id, //idUser
-                        lhpUrl.Length, //lFileSize
+                        lowerUrl.Length, //lFileSize
                         fileExt, //cExtention
                         url, //cFileName
                         url, //cThumbUrl
@@ -87,18 +87,18 @@ namespace ZenroTia.Page
             if (blogWriter.files.Count > 0)
             {
                 int slideNumber = 5;
-                int num = blogWriter.files.Count;
+                int count = blogWriter.files.Count;
                 sb.AppendLine("<script language=\"\">");
                 sb.AppendLine("var slide_number = " + slideNumber + ";");
-                sb.AppendLine("var slide_count = " + num + ";");
-                sb.AppendLine("var slide_index = " + (num - slideNumber) + ";");
+                sb.AppendLine("var slide_count = " + count + ";");
+                sb.AppendLine("var slide_index = " + (count - slideNumber) + ";");
                 sb.AppendLine("</script>");
 
                 int iZindex = 0;
                 foreach (DocumentInfo di in blogWriter.files)
                 {
-                    int fsc = Common.FileStyle(di.cExtention);
-                    if (fsc == 1)//图片
+                    int fileStyle = Common.FileStyle(di.cExtention);
+                    if (fileStyle == (int)DocumentStyle.Picture)//图片
                     {
                         sb.Append(FileIcons.ImageFrame_Pre(di.cImageUrl));
                     }
