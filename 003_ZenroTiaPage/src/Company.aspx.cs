@@ -37,8 +37,8 @@ namespace ZenroTia.Page
                 Response.Redirect("/Mobile/Login.aspx");
             }
 
-            int rows = 2000;
-            int cols = 1;
+            int pageSize = 2000;
+            int pageIndex = 1;
 
             StringBuilder sb = new StringBuilder();
 
@@ -96,7 +96,7 @@ namespace ZenroTia.Page
             sw.Append("WHERE IDSTYLE=" + (int)BlogStyle.Public + " ");
             sw.Append(" AND ");
             sw.Append("(DCREATE BETWEEN '" + dtNow.ToString(Common.F1) + "' AND '" + dtSunday.ToString(Common.F1) + "')");
-            PageBuffer = XBlogs.ListForMobile(0, 0, browse.id, browse.id, cols, rows, sw.ToString(), "", "/Mobile/Company.aspx", "", "");
+            PageBuffer = XBlogs.ListForMobile(0, 0, browse.id, browse.id, pageIndex, pageSize, sw.ToString(), "", "/Mobile/Company.aspx", "", "");
             if (PageBuffer.Length < 1)
             {
                 PageBuffer = "<div style=\"clear:both;height:600px;text-align:left;padding:10px;\">" + dtNow.ToString(Common.F4) + " " + Z.C("没有合适的微博信息...")+"</div>";
