@@ -22,14 +22,14 @@ namespace ZenroTia.Page
             if (Request["id"] == null) return;
             StringBuilder sb = new StringBuilder();
             List<AttributeInfo> attributes = new List<AttributeInfo>();
-            Hashtable ht2 = new Hashtable();
+            Hashtable marks = new Hashtable();
 
             int id = int.Parse(Request["id"].ToString());
             attributes = XAttributes.Query(id + "");
             foreach (AttributeInfo attr in attributes)
             {
-                if (ht2[attr.iAttType.ToString()] == null)
-                    ht2.Add(attr.iAttType.ToString(), attr.cAttValue);
+                if (marks[attr.iAttType.ToString()] == null)
+                    marks.Add(attr.iAttType.ToString(), attr.cAttValue);
             }
 
             BlogInfo blog = XBlogs.Load(id);
@@ -48,7 +48,7 @@ namespace ZenroTia.Page
             string ad = "";
             string av = "";
             //活动
-            av = "" + ht2["1007"];
+            av = "" + marks["1007"];
             sb.AppendLine("<div class=\"mk00\">");
             sb.AppendLine("<div class=\"mk0a\">" + Z.C("活动") + "&nbsp;:&nbsp;</div>");
             ad = Z.C("会议");
@@ -60,7 +60,7 @@ namespace ZenroTia.Page
             sb.AppendLine("</div>");
 
             //项目
-            av = "" + ht2["1001"];
+            av = "" + marks["1001"];
             sb.AppendLine("<div class=\"mk00\">");
             sb.AppendLine("<div class=\"mk0a\">" + Z.C("项目") + "&nbsp;:&nbsp;</div>");
             ad = Z.C("开始");
@@ -71,7 +71,7 @@ namespace ZenroTia.Page
             sb.AppendLine(Option(id, blog.idProject, av, ad, "1001"));
             sb.AppendLine("</div>");
             //状态
-            av = "" + ht2["1002"];
+            av = "" + marks["1002"];
             sb.AppendLine("<div class=\"mk00\">");
             sb.AppendLine("<div class=\"mk0a\">" + Z.C("状态") + "&nbsp;:&nbsp;</div>");
             ad = Z.C("提前");
@@ -82,7 +82,7 @@ namespace ZenroTia.Page
             sb.AppendLine(Option(id, blog.idProject, av, ad, "1002"));
             sb.AppendLine("</div>");
 
-            av = "" + ht2["1003"];
+            av = "" + marks["1003"];
             sb.AppendLine("<div class=\"mk00\">");
             sb.AppendLine("<div class=\"mk0a\">" + Z.C("重要") + "&nbsp;:&nbsp;</div>");
             ad = Z.C("五星");
@@ -94,7 +94,7 @@ namespace ZenroTia.Page
             sb.AppendLine("</div>");
 
             //问题
-            av = "" + ht2["1004"];
+            av = "" + marks["1004"];
             sb.AppendLine("<div class=\"mk00\">");
             sb.AppendLine("<div class=\"mk0a\">" + Z.C("问题") + "&nbsp;:&nbsp;</div>");
             ad = Z.C("待解决");
@@ -104,7 +104,7 @@ namespace ZenroTia.Page
             sb.AppendLine("</div>");
 
             //提问
-            av = "" + ht2["1005"];
+            av = "" + marks["1005"];
             sb.AppendLine("<div class=\"mk00\">");
             sb.AppendLine("<div class=\"mk0a\">" + Z.C("提问") + "&nbsp;:&nbsp;</div>");
             ad = Z.C("待回复");
@@ -114,7 +114,7 @@ namespace ZenroTia.Page
             sb.AppendLine("</div>");
 
             //销售
-            av = "" + ht2["1006"];
+            av = "" + marks["1006"];
             sb.AppendLine("<div class=\"mk00\">");
             sb.AppendLine("<div class=\"mk0a\">" + Z.C("销售") + "&nbsp;:&nbsp;</div>");
             ad = Z.C("售前");
@@ -146,13 +146,13 @@ namespace ZenroTia.Page
 
             sb.AppendLine("</div>");
 
-            string ax = sb.ToString();
+            string html = sb.ToString();
             if (XConfig.IsEnglish)
             {
-                ax = ax.Replace("mk00", "mk00_e").Replace("mk0a", "mk0a_e").Replace("mk1a", "mk1a_e").Replace("mk1b", "mk1b_e").Replace("mk1e", "mk1e_e");
+                html = html.Replace("mk00", "mk00_e").Replace("mk0a", "mk0a_e").Replace("mk1a", "mk1a_e").Replace("mk1b", "mk1b_e").Replace("mk1e", "mk1e_e");
             }
-            if (Me.IsMobileBrower()) { ax = ax.Replace("MarkAction(","MarkAction_Mobile("); }
-            Response.Write(ax);
+            if (Me.IsMobileBrower()) { html = html.Replace("MarkAction(","MarkAction_Mobile("); }
+            Response.Write(html);
         }
 
 
