@@ -17,17 +17,17 @@ namespace ZenroTia.Page
 
             if (!browse.IsLogin) { return; }
 
-            List<WeiXinInfo> wxs1 = XWeiXin.Entity.Query("WHERE IDLISTENER=" + browse.id + " OR IDSAYER=" + browse.id, "ORDER BY DCREATE DESC");
+            List<WeiXinInfo> talks = XWeiXin.Entity.Query("WHERE IDLISTENER=" + browse.id + " OR IDSAYER=" + browse.id, "ORDER BY DCREATE DESC");
 
-            Hashtable dt = new Hashtable();
+            Hashtable lastTalk = new Hashtable();
 
-            foreach (WeiXinInfo wx in wxs1)
+            foreach (WeiXinInfo wx in talks)
             {
                 int id = (wx.idSayer == browse.id) ? wx.idListener : wx.idSayer;
 
-                if (dt[id] == null)
+                if (lastTalk[id] == null)
                 {
-                    dt.Add(id, wx.dCreate);
+                    lastTalk.Add(id, wx.dCreate);
                 }
             }
             
@@ -37,9 +37,9 @@ namespace ZenroTia.Page
             {
                 int id = (focus.idUser == browse.id) ? focus.idInfo : focus.idUser;
 
-                if (dt[id] != null)
+                if (lastTalk[id] != null)
                 {
-                    focus.dCreate = (DateTime)dt[id];
+                    focus.dCreate = (DateTime)lastTalk[id];
                 }
             }
 
