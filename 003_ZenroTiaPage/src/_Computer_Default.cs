@@ -161,11 +161,11 @@ namespace ZenroTia.Page
                             pagebuffer.AppendLine("<div id=\"cal_bar_" + i + "\" class=\"w_cont1\" name=\"cal_b_name\">");
                             int nDayCount = 0;
                             // 每周日历
-                            foreach (BlogInfo elementb in blogs)
+                            foreach (BlogInfo blog in blogs)
                             {
-                                if (elementb.dCreate >= datWeek && elementb.dCreate < datWeek.AddDays(1))
+                                if (blog.dCreate >= datWeek && blog.dCreate < datWeek.AddDays(1))
                                 {
-                                    pagebuffer.AppendLine(elementb.dCreate.ToString("HH:mm") + " " + elementb.cContent + "<br>");
+                                    pagebuffer.AppendLine(blog.dCreate.ToString("HH:mm") + " " + blog.cContent + "<br>");
                                     nDayCount++;
                                 }
                             }
