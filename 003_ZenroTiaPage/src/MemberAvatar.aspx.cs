@@ -29,11 +29,11 @@ namespace ZenroTia.Page
                 foreach (string file in Request.Files.AllKeys)
                 {
                     HttpPostedFile file1 = Request.Files[file];
-                    string ext_name = file1.FileName.ToLower();
-                    ext_name = ext_name.Replace("\\", "/");
-                    int n = ext_name.LastIndexOf("/");
-                    if (n >= 0) { ext_name = ext_name.Substring(n + 1, ext_name.Length - n - 1); }
-                    string[] split_exts = ext_name.Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
+                    string name = file1.FileName.ToLower();
+                    name = name.Replace("\\", "/");
+                    int n = name.LastIndexOf("/");
+                    if (n >= 0) { name = name.Substring(n + 1, name.Length - n - 1); }
+                    string[] split_exts = name.Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
                     if (split_exts.Length > 1)
                     {
                         string ext = split_exts[split_exts.Length - 1];
