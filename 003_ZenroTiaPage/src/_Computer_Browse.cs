@@ -57,10 +57,10 @@ namespace ZenroTia.Page
             this.path_string = path;
             this.PathArray = path.TrimEnd('/').Split(new char[] { '/' });
             StringBuilder sb = new StringBuilder();
-            StringBuilder sstr = new StringBuilder();
-            sstr.AppendLine("current_path = \"" + XString.UrlEncrypt(path_string) + "\";");
-            sstr.AppendLine("var fileArray = new Array();");
-            sstr.AppendLine("var fileNames = new Array();");
+            StringBuilder script = new StringBuilder();
+            script.AppendLine("current_path = \"" + XString.UrlEncrypt(path_string) + "\";");
+            script.AppendLine("var fileArray = new Array();");
+            script.AppendLine("var fileNames = new Array();");
             int count = 0;
             int file_pre = 0;
 
@@ -149,21 +149,21 @@ namespace ZenroTia.Page
                                 string f_name = filelist[i].Replace("\\", "/");
                                 string img_name = FileIcon(f_name);
                                 string w_name = f_name.Substring(f_name.LastIndexOf("/") + 1);
-                                sstr.AppendLine("fileNames[" + count + "]=\"" + w_name + "|" + FileIcon(filelist[i]) + "\";");
+                                script.AppendLine("fileNames[" + count + "]=\"" + w_name + "|" + FileIcon(filelist[i]) + "\";");
                                 if (img_name == "file_img.gif")
                                 {
                                     if (ht_thumbnail[w_name] != null)
                                     {
-                                        sstr.AppendLine("fileArray[" + count + "]=\"@" + XString.UrlEncrypt(f_name) + "\";");
+                                        script.AppendLine("fileArray[" + count + "]=\"@" + XString.UrlEncrypt(f_name) + "\";");
                                     }
                                     else
                                     {
-                                        sstr.AppendLine("fileArray[" + count + "]=\"*" + XString.UrlEncrypt(f_name) + "\";");
+                                        script.AppendLine("fileArray[" + count + "]=\"*" + XString.UrlEncrypt(f_name) + "\";");
                                     }
                                 }
                                 else
                                 {
-                                    sstr.AppendLine("fileArray[" + count + "]=\"!" + XString.UrlEncrypt(f_name) + "\";");
+                                    script.AppendLine("fileArray[" + count + "]=\"!" + XString.UrlEncrypt(f_name) + "\";");
                                 }
                                 count++;
                             }
@@ -178,12 +178,12 @@ namespace ZenroTia.Page
             }
 
             sb.AppendLine("<span id=\"show_panel\"></span>");
-            sstr.AppendLine("file_count=" + count + ";");
-            sstr.AppendLine("file_pre=" + file_pre + ";");
-            sstr.AppendLine("PageShow();");
+            script.AppendLine("file_count=" + count + ";");
+            script.AppendLine("file_pre=" + file_pre + ";");
+            script.AppendLine("PageShow();");
 
             sb.AppendLine("<script language=\"javascript\">");
-            sb.AppendLine(sstr.ToString());
+            sb.AppendLine(script.ToString());
             sb.AppendLine("</script>");
             this.PageBuffer = sb.ToString();
         }
