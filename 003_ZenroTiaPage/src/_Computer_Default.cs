@@ -87,7 +87,7 @@ namespace ZenroTia.Page
                 pagebuffer.AppendLine("         </div>");
                 pagebuffer.AppendLine("         <input type=\"hidden\" id=\"from\" name=\"from\" value=\"0\">");
                 pagebuffer.AppendLine("         <div id=\"predate\" name=\"predate\" style=\"float:left;color:#FF6701;padding-top:5px;overflow:hidden;white-space:nowrap;-o-text-overflow:ellipsis;text-overflow:ellipsis;\"></div>");
-                pagebuffer.AppendLine("         <input type=\"hidden\" id=\"idstyle\" name=\"idstyle\" value=\"" + 0 + "\">");
+                pagebuffer.AppendLine("         <input type=\"hidden\" id=\"idstyle\" name=\"idstyle\" value=\"" + (int)BlogStyle.Weibo + "\">");
 
                 // 提示语
                 pagebuffer.AppendLine("<div style=\"float:left;width:200px;color:#AAAAAA;padding-top:5px;padding-left:10px;\">");
@@ -161,11 +161,11 @@ namespace ZenroTia.Page
                             pagebuffer.AppendLine("<div id=\"cal_bar_" + i + "\" class=\"w_cont1\" name=\"cal_b_name\">");
                             int nDayCount = 0;
                             // 每周日历
-                            foreach (BlogInfo elementb in blogs)
+                            foreach (BlogInfo blog in blogs)
                             {
-                                if (elementb.dCreate >= datWeek && elementb.dCreate < datWeek.AddDays(1))
+                                if (blog.dCreate >= datWeek && blog.dCreate < datWeek.AddDays(1))
                                 {
-                                    pagebuffer.AppendLine(elementb.dCreate.ToString("HH:mm") + " " + elementb.cContent + "<br>");
+                                    pagebuffer.AppendLine(blog.dCreate.ToString("HH:mm") + " " + blog.cContent + "<br>");
                                     nDayCount++;
                                 }
                             }
