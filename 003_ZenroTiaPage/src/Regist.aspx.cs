@@ -39,17 +39,17 @@ namespace ZenroTia.Page
             Validater.Clear();
             if (XConfig.IsChinese)
             {
-                Validater.Append(new ValidateInfo("cLoginName", "登录名", "2..8个汉字,实名最好！", 0, 2, 8));
-                Validater.Append(new ValidateInfo("cPassword", "密码", "长度为6-32", 0, 6, 32));
-                Validater.Append(new ValidateInfo("cPassword2", "密码确认", "同上,长度为6-32", 0, 6, 32));
-                Validater.Append(new ValidateInfo("cPasswordAdm", "注册口令", "请联系管理员获取口令", 0, 6, 32));
+                Validater.Append(new ValidateInfo("cLoginName", "登录名", "2..8个汉字,实名最好！", (int)ValidateStyle.Empty, 2, 8));
+                Validater.Append(new ValidateInfo("cPassword", "密码", "长度为6-32", (int)ValidateStyle.Empty, 6, 32));
+                Validater.Append(new ValidateInfo("cPassword2", "密码确认", "同上,长度为6-32", (int)ValidateStyle.Empty, 6, 32));
+                Validater.Append(new ValidateInfo("cPasswordAdm", "注册口令", "请联系管理员获取口令", (int)ValidateStyle.Empty, 6, 32));
             }
             if (XConfig.IsEnglish)
             {
-                Validater.Append(new ValidateInfo("cLoginName", "LoginName", "2..16 chars", 0, 2, 16));
-                Validater.Append(new ValidateInfo("cPassword", "Password", "6-32 chars", 0, 6, 32));
-                Validater.Append(new ValidateInfo("cPassword2", "PwdConfirm", "6-32 chars", 0, 6, 32));
-                Validater.Append(new ValidateInfo("cPasswordAdm", "RegistPwd", "Contact admin to get it", 0, 6, 32));
+                Validater.Append(new ValidateInfo("cLoginName", "LoginName", "2..16 chars", (int)ValidateStyle.Empty, 2, 16));
+                Validater.Append(new ValidateInfo("cPassword", "Password", "6-32 chars", (int)ValidateStyle.Empty, 6, 32));
+                Validater.Append(new ValidateInfo("cPassword2", "PwdConfirm", "6-32 chars", (int)ValidateStyle.Empty, 6, 32));
+                Validater.Append(new ValidateInfo("cPasswordAdm", "RegistPwd", "Contact admin to get it", (int)ValidateStyle.Empty, 6, 32));
             }
 
             StringBuilder sb = new StringBuilder();
