@@ -181,7 +181,7 @@ namespace ZenroTia.Page
                     id + "\">");
                 builder2.AppendLine(
                     "         <input type=\"hidden\" id=\"idstyle\" name=\"idstyle\" value=\"" +
-                    2 + "\">");
+                    (int)BlogStyle.Project + "\">");
                 builder2.AppendLine(
                     "<div style=\"float:left;width:200px;color:#AAAAAA;padding-top:5px;padding-left:10px;\">");
                 if (XConfig.IsChinese)

@@ -45,7 +45,7 @@ namespace ZenroTia.Page
             }
 
             // 这个微博只能自己看到
-            if (iBlog.idStyle == 3)
+            if (iBlog.idStyle == (int)BlogStyle.Private)
             {
                 if (iBlog.idUser != iUser.id)
                 {

@@ -45,23 +45,23 @@ namespace ZenroTia.Page
             if (XConfig.IsChinese)
             {
                 sb.AppendLine("      TO&nbsp;:&nbsp;");
-                sb.AppendLine("      <input type=\"radio\" id=\"idstyle\" name=\"idstyle\" checked value=\"" + 0 + "\" onclick=\"ShowProject(false)\">广场 ");
-                sb.AppendLine("      <input type=\"radio\" id=\"idstyle\" name=\"idstyle\" value=\"" + 1 + "\" onclick=\"ShowProject(false)\">公共 ");
-                sb.AppendLine("      <input type=\"radio\" id=\"idstyle\" name=\"idstyle\" value=\"" + 3 + "\" onclick=\"ShowProject(false)\">私人 ");
+                sb.AppendLine("      <input type=\"radio\" id=\"idstyle\" name=\"idstyle\" checked value=\"" + (int)BlogStyle.Weibo + "\" onclick=\"ShowProject(false)\">广场 ");
+                sb.AppendLine("      <input type=\"radio\" id=\"idstyle\" name=\"idstyle\" value=\"" + (int)BlogStyle.Public + "\" onclick=\"ShowProject(false)\">公共 ");
+                sb.AppendLine("      <input type=\"radio\" id=\"idstyle\" name=\"idstyle\" value=\"" + (int)BlogStyle.Private + "\" onclick=\"ShowProject(false)\">私人 ");
                 if (htmlUserProject.Length > 1)
                 {
-                    sb.AppendLine("      <input type=\"radio\" id=\"idstyle\" name=\"idstyle\" value=\"" + 2 + "\" onclick=\"ShowProject(true)\">项目相关 ");
+                    sb.AppendLine("      <input type=\"radio\" id=\"idstyle\" name=\"idstyle\" value=\"" + (int)BlogStyle.Project + "\" onclick=\"ShowProject(true)\">项目相关 ");
                 }
             }
             if (XConfig.IsEnglish)
             {
                 sb.AppendLine("      TO&nbsp;:&nbsp;");
-                sb.AppendLine("      <input type=\"radio\" id=\"idstyle\" name=\"idstyle\" checked value=\"" + 0 + "\" onclick=\"ShowProject(false)\">Plaza ");
-                sb.AppendLine("      <input type=\"radio\" id=\"idstyle\" name=\"idstyle\" value=\"" + 1 + "\" onclick=\"ShowProject(false)\">Public ");
-                sb.AppendLine("      <input type=\"radio\" id=\"idstyle\" name=\"idstyle\" value=\"" + 3 + "\" onclick=\"ShowProject(false)\">Personal ");
+                sb.AppendLine("      <input type=\"radio\" id=\"idstyle\" name=\"idstyle\" checked value=\"" + (int)BlogStyle.Weibo + "\" onclick=\"ShowProject(false)\">Plaza ");
+                sb.AppendLine("      <input type=\"radio\" id=\"idstyle\" name=\"idstyle\" value=\"" + (int)BlogStyle.Public + "\" onclick=\"ShowProject(false)\">Public ");
+                sb.AppendLine("      <input type=\"radio\" id=\"idstyle\" name=\"idstyle\" value=\"" + (int)BlogStyle.Private + "\" onclick=\"ShowProject(false)\">Personal ");
                 if (htmlUserProject.Length > 1)
                 {
-                    sb.AppendLine("      <input type=\"radio\" id=\"idstyle\" name=\"idstyle\" value=\"" + 2 + "\" onclick=\"ShowProject(true)\">Projects ");
+                    sb.AppendLine("      <input type=\"radio\" id=\"idstyle\" name=\"idstyle\" value=\"" + (int)BlogStyle.Project + "\" onclick=\"ShowProject(true)\">Projects ");
                 }
             }
             #endregion

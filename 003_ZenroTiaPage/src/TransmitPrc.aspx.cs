@@ -84,17 +84,17 @@ namespace ZenroTia.Page
                 //javascript跳转
                 Response.Write("<script language=\"javascript\">window.parent.location='");
                 bool split=false;
-                if (info.idStyle == 1)
+                if (info.idStyle == (int)BlogStyle.Public)
                 {
                     Response.Write("/Computer/Company.aspx");
                     split = true;
                 }
-                if (info.idStyle == 2 && info.idProject > 0)
+                if (info.idStyle == (int)BlogStyle.Project && info.idProject > 0)
                 {
                     Response.Write(UrlHelper.ProjectUrl(info.idProject));
                     split = true;
                 }
-                if (info.idStyle == 3)
+                if (info.idStyle == (int)BlogStyle.Private)
                 {
                     Response.Write("/Computer/Personal.aspx");
                     split = true;

@@ -51,7 +51,7 @@ namespace ZenroTia.Page
 			{
 				throw new Exception("微博时间" + blog.dCreate.ToString(Common.F1) + "错误!<br>Error blog datetime!");
 			}
-			if (blog.idStyle == 3)
+			if (blog.idStyle == (int)BlogStyle.Private)
 			{
 				if (blog.idUser != authuser.id)
 				{

@@ -83,7 +83,7 @@ namespace ZenroTia.Page
                 r.AppendLine("         <span id=\"echo_img_count\" style=\"font-size:8px;color:#0000FF;\">" + _BlogTemp.files.Count + "</span>");
                 r.AppendLine("         </div>");
                 r.AppendLine("         <input type=\"hidden\" id=\"from\" name=\"from\" value=\"0\">");
-                r.AppendLine("         <input type=\"hidden\" id=\"idstyle\" name=\"idstyle\" value=\"" + 0 + "\">");
+                r.AppendLine("         <input type=\"hidden\" id=\"idstyle\" name=\"idstyle\" value=\"" + (int)BlogStyle.Weibo + "\">");
                 r.AppendLine("<div style=\"float:left;width:200px;color:#AAAAAA;padding-top:5px;padding-left:10px;\">");
                 if (XConfig.IsChinese)
                 {
@@ -129,12 +129,12 @@ namespace ZenroTia.Page
                 }
                 _SQLText.Append("IDUSER=" + _Onwer.id + " AND ");
                 _SQLText.Append("(");
-                _SQLText.Append("IDSTYLE=" + 0 + " OR " + "IDSTYLE=" + 1 + " ");
+                _SQLText.Append("IDSTYLE=" + (int)BlogStyle.Weibo + " OR " + "IDSTYLE=" + (int)BlogStyle.Public + " ");
                 
                 if (_idProects.Length > 0)
                 {
                     _SQLText.Append("OR ");
-                    _SQLText.Append("(IDSTYLE=" + 2 + " AND ");
+                    _SQLText.Append("(IDSTYLE=" + (int)BlogStyle.Project + " AND ");
                     _SQLText.Append("(IDPROJECT IN (" + _idProects + "))");
                     _SQLText.Append(")");
                 }

@@ -77,12 +77,12 @@ namespace ZenroTia.Page
 
             StringBuilder sbWhere = new StringBuilder();
             sbWhere.Append("WHERE ");
-            sbWhere.Append("(" + "IDSTYLE=" + 1 + " ");
+            sbWhere.Append("(" + "IDSTYLE=" + (int)BlogStyle.Public + " ");
             sbWhere.Append("OR ");
             sbWhere.Append("IDUSER=" + browse.id + " ");
             sbWhere.Append("OR ");
             sbWhere.Append("(IDUSER IN (SELECT IDINFO FROM TBLATTENTION WHERE IDUSER=" +
-                            browse.id + ") AND IDSTYLE=" + 0 + ") ");
+                            browse.id + ") AND IDSTYLE=" + (int)BlogStyle.Weibo + ") ");
             string preJoinedProject = XJoiners.ProjectsOf(browse.id);
             if (preJoinedProject.Length > 0)
             {

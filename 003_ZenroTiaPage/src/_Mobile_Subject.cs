@@ -30,7 +30,7 @@ public partial class _Mobile_Subject : System.Web.UI.Page
         if (Blog.dCreate > DateTime.Now) {
             Response.Redirect("/Mobile/Default.aspx");
         }
-        if (Blog.idStyle==3 && Blog.idUser != Me.id) {
+        if (Blog.idStyle==(int)BlogStyle.Private && Blog.idUser != Me.id) {
             Response.Redirect("/Mobile/Default.aspx");
         }
         if (Blog.idProject > 0 && !XJoiners.Find(Blog.idProject,Me.id)) {

@@ -43,7 +43,7 @@ namespace ZenroTia.Page
             // 构造一个微博数据
             BlogInfo blog = new BlogInfo();
             blog.idUser = browse.id;
-            blog.idStyle = 2;
+            blog.idStyle = (int)BlogStyle.Project;
             blog.idProject = idproject;
             blog.cContent = "项目“" + XString.UnHtml(pinfo.cTitle) + "”的里程碑“" + XString.UnHtml(name) + "”--" + browse.cLoginName;
             if (XConfig.IsEnglish)
