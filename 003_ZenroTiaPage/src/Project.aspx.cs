@@ -55,7 +55,7 @@ namespace ZenroTia.Page
                 // These locals shadow the fields of the same name. Only the assignments below copy
                 // them back.
                 DateTime start_time = this.prj.dStart;
-                bool flag2 = false;
+                bool custom_step = false;
                 if (base.Request["t1"] != null)
                 {
                     // Dates from the query are stretched to cover whole days: t1 starts at
@@ -63,30 +63,30 @@ namespace ZenroTia.Page
                     // Page_Error.
                     start_time =
                         DateTime.Parse(base.Request["t1"].ToString() + " 00:00:00");
-                    flag2 = true;
+                    custom_step = true;
                 }
                 DateTime end_time = this.prj.dEnd;
                 if (base.Request["t2"] != null)
                 {
                     end_time =
                         DateTime.Parse(base.Request["t2"].ToString() + " 23:59:59");
-                    flag2 = true;
+                    custom_step = true;
                 }
                 List<ProjectInfo> dataSource = new List<ProjectInfo> { this.prj };
-                int num2 = 698;
+                int width = 698;
                 // With no t1/t2 in the query, the range is widened to whole months. Start moves
                 // back to day 1 of its month. End moves to day 1 of the following month, so 15
                 // June becomes 1 July.
-                if (!flag2)
+                if (!custom_step)
                 {
                     if (start_time.Day != 1)
                     {
-                        start_time = start_time.AddDays((double)(1 - start_time.Day));
+                        start_time = start_time.AddDays(1 - start_time.Day);
                     }
                     if (end_time.Day != 1)
                     {
                         end_time =
-                            end_time.AddDays((double)(1 - end_time.Day)).AddMonths(1);
+                            end_time.AddDays(1 - end_time.Day).AddMonths(1);
                     }
                 }
                 // The fields must hold the final range before scale is computed, because XB reads
@@ -97,17 +97,17 @@ namespace ZenroTia.Page
                 // 31-day range the scale is 0.9*698/31 ≈ 20.26 px per day. DaysOffset returns 0
                 // when the range is under a day or end is not after start: such a range counts
                 // as one day, so the scale stays finite.
-                this.scale = 0.9 * num2 / Math.Max(1, DaysOffset(start_time, end_time));
+                this.scale = 0.9 * width / Math.Max(1, DaysOffset(start_time, end_time));
                 BlogWriter writer =
                     Attachments.My(this.browse.id);
                 writer.Reset();
                 XProjects.Parents(this.prj.idRoot);
-                List<ProjectInfo> list2 = XProjects.Sons(this.prj.id);
-                List<ProjectInfo> list3 = XProjects.Childrens(this.prj.id);
+                List<ProjectInfo> sons = XProjects.Sons(this.prj.id);
+                List<ProjectInfo> childrens = XProjects.Childrens(this.prj.id);
                 StringBuilder builder = new StringBuilder();
                 // Gathers the ids of child projects the viewer has joined, as a comma-separated
                 // list for the IN clause of the blog query below.
-                foreach (ProjectInfo info in list3)
+                foreach (ProjectInfo info in childrens)
                 {
                     if (XJoiners.Find(info.id, this.browse.id))
                     {
@@ -117,8 +117,7 @@ namespace ZenroTia.Page
                 StringBuilder builder2 = new StringBuilder();
                 builder2.AppendLine(
                     "<div id=\"blog_st0\" class=\"blog_sz\" style=\"height:160px;border-top:solid 0px #FFFFFF;padding-top:10px;\">");
-                StringBuilder builder3 = builder2;
-                builder3.AppendLine(
+                builder2.AppendLine(
                     "<div style=\"float:left;\">" + Z.C("项目") +
                     "&nbsp;:&nbsp;<a href=\"/Computer/Project.aspx?id=" + id +
                     "\" style=\"font-size:14px;\">" + HttpUtility.HtmlEncode(this.prj.cTitle) +
@@ -133,11 +132,11 @@ namespace ZenroTia.Page
                     "<div style=\"clear:both;width:1px;height:0px;font-size:0px;line-height:0px;\"></div>");
                 // Direct sub-projects are listed. Joined ones get a link; the others show plain
                 // text marked as not yet joined.
-                if (list2.Count > 0)
+                if (sons.Count > 0)
                 {
                     builder2.AppendLine("<div style=\"clear:both;\">");
                     builder2.AppendLine("下级&nbsp;:&nbsp;");
-                    foreach (ProjectInfo info2 in list2)
+                    foreach (ProjectInfo info2 in sons)
                     {
                         if (XJoiners.Find(info2.id, this.browse.id))
                         {
@@ -194,10 +193,9 @@ namespace ZenroTia.Page
                 }
                 builder2.AppendLine("</div>");
                 builder2.AppendLine("      </div>");
-                StringBuilder builder4 = builder2;
                 // The random number added to the submit URL keeps each post from being served from
                 // a cache.
-                builder4.AppendLine(
+                builder2.AppendLine(
                     "      <div class=\"sbt\" style=\"float:right;margin-right:0px;\" onclick=\"MagicSubmit(this, '/Computer/Project.aspx?id=" +
                     id + "&rnd=" + XRandom.LongIndex() +
                     "')\"><img src=\"/images/right.gif\"></div>");
@@ -253,8 +251,7 @@ namespace ZenroTia.Page
                 builder2.AppendLine("<tr>");
                 builder2.AppendLine("   <td></td>");
                 builder2.AppendLine("   <td>");
-                StringBuilder builder5 = builder2;
-                builder5.AppendLine(
+                builder2.AppendLine(
                     "   <div class=\"sbt\" onclick=\"MarksSubmit(this, '/Computer/Project.aspx?id=" +
                     id + "&rnd=" + XRandom.LongIndex() +
                     "')\"><img src=\"/images/right.gif\"></div>");
@@ -265,7 +262,7 @@ namespace ZenroTia.Page
                 builder2.AppendLine("</div>");
                 builder2.AppendLine(
                     "<div id=\"slider_panel\" style=\"\">");
-                if (!flag2)
+                if (!custom_step)
                 {
                     builder2.AppendLine(
                         "<div id=\"slider_left\" style=\"\">" +
@@ -274,7 +271,7 @@ namespace ZenroTia.Page
                     // labels, minus the pixel offset of the range start.
                     builder2.AppendLine(
                         "<div id=\"slider_middle\" style=\"width:" +
-                        ((num2 - 92) - this.XB(start_time)) + "px;\">" +
+                        ((width - 92) - this.XB(start_time)) + "px;\">" +
                         Z.C("左右两个标尺可拖动！") + "</div>");
                     builder2.AppendLine(
                         "<div id=\"slider_right\" style=\"\">" +
@@ -291,7 +288,7 @@ namespace ZenroTia.Page
                         start_time.ToString(Common.F4) + "</div>");
                     builder2.AppendLine(
                         "<div id=\"slider_middle\" style=\"width:" +
-                        ((num2 - 92) - this.XB(start_time)) + "px;\">" + Z.C("点击刷新") +
+                        ((width - 92) - this.XB(start_time)) + "px;\">" + Z.C("点击刷新") +
                         "</div>");
                     builder2.AppendLine(
                         "<div id=\"slider_right\" style=\"\">" +
@@ -319,15 +316,9 @@ namespace ZenroTia.Page
                 }
                 // By default only posts created before now are listed. When t1 or t2 is given,
                 // only posts inside that date range are listed.
-                string[] strArray = new string[5];
-                strArray[0] = "WHERE IDPROJECT IN(";
-                strArray[1] = XString.UnTail(builder.ToString());
-                strArray[2] = ") AND (DCREATE<'";
-                DateTime time3 = DateTime.Now;
-                strArray[3] = time3.ToString(Common.F1);
-                strArray[4] = "')";
-                string condition = string.Concat(strArray);
-                if (flag2)
+                string condition = "WHERE IDPROJECT IN(" + XString.UnTail(builder.ToString()) +
+                                   ") AND (DCREATE<'" + DateTime.Now.ToString(Common.F1) + "')";
+                if (custom_step)
                 {
                     condition = "WHERE IDPROJECT IN(" +
                                 XString.UnTail(builder.ToString()) +
@@ -337,7 +328,7 @@ namespace ZenroTia.Page
                 int rawcount = 0;
                 this.PageBuffer = XBlogs.List(id, 0, 0, this.browse.id, page, pagesize,
                     condition, "", "/Computer/Project.aspx?id=" + id, "", "", out rawcount);
-                builder3 = new StringBuilder();
+                StringBuilder builder3 = new StringBuilder();
                 // If the first page is empty, a placeholder is shown and the writer box is opened.
                 if ((this.PageBuffer.Length < 1) && (page <= 1))
                 {
@@ -348,7 +339,7 @@ namespace ZenroTia.Page
                 }
                 builder3.AppendLine("var page_size = " + pagesize + ";");
                 builder3.AppendLine("var page_index = " + page + ";");
-                if (!flag2)
+                if (!custom_step)
                 {
                     builder3.AppendLine(
                         "SliderFix(\"left\", " + this.XB(this.prj.dStart) + ");");
@@ -398,7 +389,7 @@ namespace ZenroTia.Page
             }
             TimeSpan span = new TimeSpan(t1.Ticks);
             TimeSpan span2 = new TimeSpan(t2.Ticks);
-            return (int)span2.Subtract(span).Duration().Days;
+            return span2.Subtract(span).Duration().Days;
         }
 
         /// <summary>
