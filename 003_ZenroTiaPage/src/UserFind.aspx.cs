@@ -49,13 +49,11 @@ namespace ZenroTia.Page
                     {
                         if (XFocus.IsMyFocus(login.id, user.id))
                         {
-                            int id = user.id;
-                            sb.AppendLine("<div name=\"over_obj\" class=\"usl_out\" style=\"width:65px;\" title=\"delete\" onclick=\"FocusAction(this," + user.id + ",'" + XString.MD5(id.ToString()) + "')\">" + Z.C("取消关注") + "</div>");
+                            sb.AppendLine("<div name=\"over_obj\" class=\"usl_out\" style=\"width:65px;\" title=\"delete\" onclick=\"FocusAction(this," + user.id + ",'" + XString.MD5(user.id.ToString()) + "')\">" + Z.C("取消关注") + "</div>");
                         }
                         else
                         {
-                            int id2 = user.id;
-                            sb.AppendLine("<div name=\"over_obj\" class=\"fcs_out\" style=\"width:65px;\" title=\"create\" onclick=\"FocusAction(this," + user.id + ",'" + XString.MD5(id2.ToString()) + "')\">" + Z.C("关注") + "</div>");
+                            sb.AppendLine("<div name=\"over_obj\" class=\"fcs_out\" style=\"width:65px;\" title=\"create\" onclick=\"FocusAction(this," + user.id + ",'" + XString.MD5(user.id.ToString()) + "')\">" + Z.C("关注") + "</div>");
                         }
                         sb.AppendLine("<div name=\"over_obj\" class=\"msg_out\" style=\"width:65px;\" style=\"float:left;\" onclick=\"DropMobile(this,320,570,'/Computer/Weixin/Default.aspx?listener=" + user.id + "')\">" + Z.C("私信") + "</div>");
                     }
@@ -91,13 +89,11 @@ namespace ZenroTia.Page
                     {
                         if (XFocus.IsMyFocus(login.id, user.id))
                         {
-                            int id3 = user.id;
-                            sb.AppendLine("<div name=\"over_obj\" class=\"usl_out\" style=\"width:66px;\" title=\"delete\" onclick=\"FocusAction(this," + user.id + ",'" + XString.MD5(id3.ToString()) + "')\">" + Z.C("取消关注") + "</div>");
+                            sb.AppendLine("<div name=\"over_obj\" class=\"usl_out\" style=\"width:66px;\" title=\"delete\" onclick=\"FocusAction(this," + user.id + ",'" + XString.MD5(user.id.ToString()) + "')\">" + Z.C("取消关注") + "</div>");
                         }
                         else
                         {
-                            int id4 = user.id;
-                            sb.AppendLine("<div name=\"over_obj\" class=\"fcs_out\" style=\"width:66px;\" title=\"create\" onclick=\"FocusAction(this," + user.id + ",'" + XString.MD5(id4.ToString()) + "')\">" + Z.C("关注") + "</div>");
+                            sb.AppendLine("<div name=\"over_obj\" class=\"fcs_out\" style=\"width:66px;\" title=\"create\" onclick=\"FocusAction(this," + user.id + ",'" + XString.MD5(user.id.ToString()) + "')\">" + Z.C("关注") + "</div>");
                         }
                     }
                     sb.AppendLine("</div>");
