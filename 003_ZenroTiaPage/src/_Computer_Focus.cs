@@ -28,7 +28,7 @@ namespace ZenroTia.Page
         #region 检查验证::Page_Load(object sender, EventArgs e)
         protected void Page_Load(object sender, EventArgs e)
         {
-            int wait;
+            int idOwner;
             browse = Users.Browse;
             if (!browse.IsLogin)
             {
@@ -36,8 +36,8 @@ namespace ZenroTia.Page
             }
             if (Request["id"] != null)
             {
-                wait = int.Parse(Request["id"].ToString());
-                onwer = Users.Find(wait);
+                idOwner = int.Parse(Request["id"].ToString());
+                onwer = Users.Find(idOwner);
             }
             else
             {
