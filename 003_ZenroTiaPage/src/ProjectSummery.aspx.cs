@@ -146,8 +146,7 @@ namespace ZenroTia.Page
             }
             sb.AppendLine("</div>");
             sb.AppendLine("<span id=\"msg_pad\"></span>");
-            String echo = sb.ToString();
-            Response.Write(echo);
+            Response.Write(sb.ToString());
         }
     }
 }

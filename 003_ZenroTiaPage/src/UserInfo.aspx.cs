@@ -84,8 +84,7 @@ namespace ZenroTia.Page
             sb.AppendLine("</div>");
 
             sb.AppendLine("</div>");
-            string str = sb.ToString();
-            Response.Write(str);
+            Response.Write(sb.ToString());
         }
     }
 }

@@ -100,7 +100,7 @@ namespace ZenroTia.Page
             sb.AppendLine("</table>");
             sb.AppendLine("</div>");
             sb.AppendLine("</div>");
-            {string s = sb.ToString(); Response.Write(s); }
+            Response.Write(sb.ToString());
         }
     }
 }

@@ -54,8 +54,7 @@ namespace ZenroTia.Page
             }
             buf.AppendLine("</div>");
 
-            string tip = buf.ToString();
-            Response.Write(tip);
+            Response.Write(buf.ToString());
         }
     }
 }
