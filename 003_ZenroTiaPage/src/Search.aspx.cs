@@ -89,7 +89,7 @@ namespace ZenroTia.Page
             }
          if (XConfig.IsEnglish)
             {
-            this.PageTitle = this.PageTitle = "#Search# " + sDiskSearchWords + " @" + XConfig.Info.cCompanyName;
+            this.PageTitle = "#Search# " + sDiskSearchWords + " @" + XConfig.Info.cCompanyName;
             }
 
          //...............................................
