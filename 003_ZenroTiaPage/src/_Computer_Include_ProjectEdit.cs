@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using System.Web;
 using ZenroTia.Entity;
-using EntityProjects = ZenroTia.Entity.XProjects;
 
 namespace ZenroTia.Page
 {
