@@ -50,7 +50,7 @@ namespace ZenroTia.Page
             {
                 foreach (string key in Request.Files.AllKeys)
                 {
-                    HttpPostedFile file = Request.Files[key] as HttpPostedFile;
+                    HttpPostedFile file = Request.Files[key];
 
                     DateTime now = DateTime.Now;
                     string path_name = Common.GetFilename(file.FileName.ToLower());
