@@ -79,7 +79,6 @@ namespace ZenroTia.Page
                     page = 1;
             }
 
-             StringBuilder sb2 = new StringBuilder();
              string sWhere = "WHERE IDPROJECT IN(" + XString.UnTail(sbProjectId.ToString()) + ") AND (DCREATE<'" + DateTime.Now.ToString(Common.F1) + "')";
              PageBuffer = XBlogs.ListForMobile(project_id, 0, 0, browse.id ,
                   page, page_size, sWhere, "", "/Mobile/Project.aspx", "", "");
@@ -89,8 +88,6 @@ namespace ZenroTia.Page
                  if (XConfig.IsEnglish)
                      PageBuffer = Common.SpaceBlog("There no any blogs for this project.");
              }
-             sb2.Append(PageBuffer); 
-            PageBuffer = sb2.ToString();
 
         }
     }
