@@ -112,7 +112,7 @@ namespace ZenroTia.Page
                     break;
                 case 11:
                     iRecords = 20;
-                    sout.Append("WHERE IDSTYLE=" + (int)BlogStyle.Public + "");
+                    sout.Append("WHERE IDSTYLE=" + (int)BlogStyle.Public);
                     code = XBlogs.List(0, 0, 0, browse.id, iPages, iRecords,
                      sout.ToString(), "",
                      "/Computer/Company.aspx", "", "", out RecordIndex);
@@ -135,7 +135,7 @@ namespace ZenroTia.Page
                     break;
                 case 13:
                     iRecords = 20;
-                    sout.Append("WHERE IDSTYLE=" + (int)BlogStyle.Private + "");
+                    sout.Append("WHERE IDSTYLE=" + (int)BlogStyle.Private);
                     sout.Append(" AND ");
                     sout.Append("(IDUSER=" + browse.id + ")");
                     sout.Append(" AND ");
