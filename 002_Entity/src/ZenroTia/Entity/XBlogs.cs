@@ -692,29 +692,29 @@ namespace ZenroTia.Entity
                 return false;
             }
 
-            if (style == 0)
+            if (style == (int)BlogStyle.Weibo)
             {
                 return true;
             }
 
-            if (style == 1)
+            if (style == (int)BlogStyle.Public)
             {
                 return true;
             }
 
-            if (style == 4)
+            if (style == (int)BlogStyle.Department)
             {
                 if (depart == u_depart)
                 {
                     return true;
                 }
             }
-            if (style == 3)
+            if (style == (int)BlogStyle.Private)
             {
                 return false;
             }
 
-            if (style == 2)
+            if (style == (int)BlogStyle.Project)
             {
                 if (XJoiners.Find(prj, u_id))
                 {
@@ -738,7 +738,7 @@ namespace ZenroTia.Entity
             //
             // 虽然可以方便抓取，但是注意只读取了本月的和广场的微博！
             //
-            List<BlogInfo> items = Entity.Query("WHERE IDSTYLE<=" + 1 + " AND DCREATE>'" + DateTime.Now.AddMonths(-1).ToString(Common.F1) + "'", "ORDER BY (IDISCUSS+ITRANSMIT) DESC,DCREATE DESC");
+            List<BlogInfo> items = Entity.Query("WHERE IDSTYLE<=" + (int)BlogStyle.Public + " AND DCREATE>'" + DateTime.Now.AddMonths(-1).ToString(Common.F1) + "'", "ORDER BY (IDISCUSS+ITRANSMIT) DESC,DCREATE DESC");
 
             int order = 1;
             StringBuilder sb_0 = new StringBuilder();
@@ -998,7 +998,7 @@ namespace ZenroTia.Entity
                 {
                     continue;
                 }
-                if (b.idStyle == 3)
+                if (b.idStyle == (int)BlogStyle.Private)
                 {
                     continue;
                 }
@@ -1051,7 +1051,7 @@ namespace ZenroTia.Entity
                 {
                     case 0:                     //广场的过滤规则
                         {
-                            if (b.idStyle == 0)
+                            if (b.idStyle == (int)BlogStyle.Weibo)
                             {
                                 if (b.idUser == user || !XFocus.IsMyFocus(user, b.idUser))
                                 {
@@ -1059,11 +1059,11 @@ namespace ZenroTia.Entity
                                 }
                                 return b.id;
                             }
-                            if (b.idStyle == 1)
+                            if (b.idStyle == (int)BlogStyle.Public)
                             {
                                 break;
                             }
-                            if (b.idStyle == 4)
+                            if (b.idStyle == (int)BlogStyle.Department)
                             {
                                 if (b.idDepartment != u_this.idDepartment)
                                 {
@@ -1078,7 +1078,7 @@ namespace ZenroTia.Entity
                         }
                     case 1:
                         {
-                            if (b.idStyle != 1)
+                            if (b.idStyle != (int)BlogStyle.Public)
                             {
                                 continue;
                             }
@@ -1086,7 +1086,7 @@ namespace ZenroTia.Entity
                         }
                     case 2:
                         {
-                            if (b.idStyle != 2 || b.idProject == 0)
+                            if (b.idStyle != (int)BlogStyle.Project || b.idProject == 0)
                             {
                                 continue;
                             }
@@ -1098,7 +1098,7 @@ namespace ZenroTia.Entity
                         }
                     case 3:
                         {
-                            if (b.idStyle != 3 || b.idUser != user)
+                            if (b.idStyle != (int)BlogStyle.Private || b.idUser != user)
                             {
                                 continue;
                             }

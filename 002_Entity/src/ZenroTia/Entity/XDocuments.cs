@@ -32,8 +32,8 @@ namespace ZenroTia.Entity {
             pageCount = 0;
             //文档表
             StringBuilder sb = new StringBuilder();
-            sb.Append("WHERE (IDSTYLE=" + 1
-                + " OR IDSTYLE=" + 2 + ") AND ");
+            sb.Append("WHERE (IDSTYLE=" + (int)DocumentStyle.Picture
+                + " OR IDSTYLE=" + (int)DocumentStyle.Office + ") AND ");
             //自己的文档
 
             sb.Append("IDUSER=" + idBrowser + " ");
@@ -198,7 +198,7 @@ namespace ZenroTia.Entity {
             {
                 // Only IDSTYLE 2 rows are indexed, and only those with content longer than one
                 // character whose post is in blist.
-                if (d.idStyle == 2 && d.cContent.Length > 1 && Blogs[d.idInfo] != null)
+                if (d.idStyle == (int)DocumentStyle.Office && d.cContent.Length > 1 && Blogs[d.idInfo] != null)
                 {
                     BlogInfo info = (BlogInfo)Blogs[d.idInfo];
                     // The indexed text is the value stored in cThumbUrl followed by the content,
@@ -230,8 +230,8 @@ namespace ZenroTia.Entity {
             pageCount = 0;
             //文档表
             StringBuilder filter = new StringBuilder();
-            filter.Append("WHERE (IDSTYLE=" + 1
-                + " OR IDSTYLE=" + 2 + ") AND ");
+            filter.Append("WHERE (IDSTYLE=" + (int)DocumentStyle.Picture
+                + " OR IDSTYLE=" + (int)DocumentStyle.Office + ") AND ");
             //自己的文档
 
             filter.Append("IDUSER=" + idBrowser + " ");
@@ -448,8 +448,8 @@ namespace ZenroTia.Entity {
         {
             //文档表
             StringBuilder filter = new StringBuilder();
-            filter.Append("WHERE (IDSTYLE=" + 1
-                + " OR IDSTYLE=" + 2 + ") AND ");
+            filter.Append("WHERE (IDSTYLE=" + (int)DocumentStyle.Picture
+                + " OR IDSTYLE=" + (int)DocumentStyle.Office + ") AND ");
             // style selects the source: 0 is own items plus followed users and projects, 1 is
             // followed users only, 2 is followed projects only, and 3 is own items only.
             switch (style)
