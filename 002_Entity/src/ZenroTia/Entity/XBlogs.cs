@@ -338,7 +338,7 @@ namespace ZenroTia.Entity
             if (QueryList.Count > 0)
             {
                 sb.Remove(0, sb.Length);
-                QueryList.Sort((Comparison<ParagraphInfo>)((x, y) => Comparer<int>.Default.Compare(x.Position, y.Position)));
+                QueryList.Sort((x, y) => Comparer<int>.Default.Compare(x.Position, y.Position));
                 foreach (ParagraphInfo p in QueryList)
                 {
                     sb.Append(p.Content);
@@ -1574,7 +1574,7 @@ namespace ZenroTia.Entity
             if (QueryList.Count > 0)
             {
                 sb.Remove(0, sb.Length);
-                QueryList.Sort((Comparison<ParagraphInfo>)((x, y) => Comparer<int>.Default.Compare(x.Position, y.Position)));
+                QueryList.Sort((x, y) => Comparer<int>.Default.Compare(x.Position, y.Position));
                 foreach (ParagraphInfo p in QueryList)
                 {
                     sb.Append(p.Content);
