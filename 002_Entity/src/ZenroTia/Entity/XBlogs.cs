@@ -248,8 +248,8 @@ namespace ZenroTia.Entity
                         {
                             sb.Append("<div style=\"clear:both;height:20px;font-size:10px;color:#006699;\">" + HttpUtility.HtmlEncode(SearchWords) + Z.C("还可能于附件之中，请点击附件查看") + "...</div>");
                         }
-                        int inrevt = Common.FileStyle(doc.cExtention);
-                        switch (inrevt)
+                        int fileStyle = Common.FileStyle(doc.cExtention);
+                        switch (fileStyle)
                         {
                             case 1:
                                 {
@@ -980,7 +980,7 @@ namespace ZenroTia.Entity
         {
             UserInfo u_this = Users.Find(user);
 
-            List<BlogInfo> renturn = new List<BlogInfo>();
+            List<BlogInfo> result = new List<BlogInfo>();
 
             List<BlogInfo> all; lock (ItemsLock) { all = new List<BlogInfo>(Items); }
             foreach (BlogInfo b in all)
@@ -1018,11 +1018,11 @@ namespace ZenroTia.Entity
                     }
                 }
 
-                renturn.Add(b);
+                result.Add(b);
             }
 
-            renturn.Sort((x, y) => Comparer<int>.Default.Compare(y.id, x.id));
-            return renturn;
+            result.Sort((x, y) => Comparer<int>.Default.Compare(y.id, x.id));
+            return result;
         }
 
         public static int TopIndex(int user, int cmd)
@@ -1444,8 +1444,8 @@ namespace ZenroTia.Entity
                 {
                     if (doc.idInfo == b.id)
                     {
-                        int inrevt = Common.FileStyle(doc.cExtention);
-                        switch (inrevt)
+                        int fileStyle = Common.FileStyle(doc.cExtention);
+                        switch (fileStyle)
                         {
                             case 1:
                                 {
