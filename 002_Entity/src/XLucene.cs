@@ -200,21 +200,21 @@ public static class XLucene
                     enLen++;
                     i++;
                 }
-                string sss = en.ToString();
-                if (sss.Length >= EnglishLow)
+                string word = en.ToString();
+                if (word.Length >= EnglishLow)
                 {
-                    AddTerm(idReg, sss, pos);
+                    AddTerm(idReg, word, pos);
                     // Besides the full word, substrings of length EnglishLow up to the word length
                     // minus one are added at their offsets, which lets partial-word queries match.
                     // Example: "abcd" adds "ab","abc","bc". For a word of length EnglishLow, only
                     // the word itself is added.
-                    for (int subi = 0; subi < sss.Length - EnglishLow; subi++)
+                    for (int subi = 0; subi < word.Length - EnglishLow; subi++)
                     {
-                        for (int subj = EnglishLow; subj < sss.Length; subj++)
+                        for (int subj = EnglishLow; subj < word.Length; subj++)
                         {
-                            if (subi + subj < sss.Length)
+                            if (subi + subj < word.Length)
                             {
-                                AddTerm(idReg, sss.Substring(subi, subj), pos + subi);
+                                AddTerm(idReg, word.Substring(subi, subj), pos + subi);
                             }
                         }
                     }
@@ -313,12 +313,12 @@ public static class XLucene
         StringBuilder swords = new StringBuilder();
         string m = "+";
         int distance = 16;
-        bool yin = false;
+        bool quoted = false;
         for (int i = 0; i < words.Length; i++)
         {
             string v = words.Substring(i, 1);
             // Inside quotes a "+" or "-" is part of the phrase (a hyphenated word), not a new group.
-            if ((v == "+" || v == "-") && !yin)
+            if ((v == "+" || v == "-") && !quoted)
             {
                 m = v;
                 if (swords.Length > 0)
@@ -333,9 +333,9 @@ public static class XLucene
             }
             else if (v == "\"")
             {
-                if (yin)
+                if (quoted)
                 {
-                    yin = false;
+                    quoted = false;
                     if (swords.Length > 0)
                     {
                         AnalyzerList ai = new AnalyzerList();
@@ -347,7 +347,7 @@ public static class XLucene
                 }
                 else
                 {
-                    yin = true;
+                    quoted = true;
                     // An opening quote sets distance 0 for the rest of the query, also after the
                     // quote closes, so every later group uses tight adjacency.
                     distance = 0;
@@ -357,7 +357,7 @@ public static class XLucene
             {
                 if (v == " ")
                 {
-                    if (yin)
+                    if (quoted)
                     {
                         swords.Append(" ");
                         continue;
@@ -432,8 +432,8 @@ public static class XLucene
                 else
                 {
                     //find all item in dictory
-                    TermInfo ty = (TermInfo)hash[q];
-                    if (ty.IndexList.Count == 0)
+                    TermInfo term = (TermInfo)hash[q];
+                    if (term.IndexList.Count == 0)
                     {
                         dict.Clear();
                         iCount.Clear();
@@ -441,7 +441,7 @@ public static class XLucene
                         return list;
                     }
                     Hashtable thisIDS = new Hashtable();
-                    foreach (IndexInfo ii in ty.IndexList)
+                    foreach (IndexInfo ii in term.IndexList)
                     {
                         if (dict[ii.Index] == null)//新的文档编号
                         {
@@ -474,17 +474,17 @@ public static class XLucene
                     {
                         if (thisIDS.Count > 0)
                         {
-                            List<int> lst2 = new List<int>();
+                            List<int> absent = new List<int>();
                             foreach (int gx in dict.Keys)
                             {
                                 if (thisIDS[gx] == null)
                                 {
-                                    lst2.Add(gx);
+                                    absent.Add(gx);
                                 }
                             }
-                            if (lst2.Count > 0)
+                            if (absent.Count > 0)
                             {
-                                foreach (int igx in lst2)
+                                foreach (int igx in absent)
                                 {
                                     dict.Remove(igx);
                                     iCount.Remove(igx);
@@ -518,15 +518,15 @@ public static class XLucene
                 }
                 else
                 {
-                    TermInfo ty = (TermInfo)hash[q];
-                    if (ty.IndexList.Count == 0)
+                    TermInfo term = (TermInfo)hash[q];
+                    if (term.IndexList.Count == 0)
                     {
                         hash_notin.Clear();
                         found = false;
                         break;
                     }
                     Hashtable thisIDS = new Hashtable();
-                    foreach (IndexInfo ii in ty.IndexList)
+                    foreach (IndexInfo ii in term.IndexList)
                     {
                         // The exclusion set is started from the first token of the first excluded
                         // group, then narrowed by its later tokens. If any excluded word is
@@ -542,17 +542,17 @@ public static class XLucene
                     }
                     if (x > 0)
                     {
-                        List<int> lst2 = new List<int>();
+                        List<int> absent = new List<int>();
                         foreach (int gx in hash_notin.Keys)
                         {
                             if (thisIDS[gx] == null)
                             {
-                                lst2.Add(gx);
+                                absent.Add(gx);
                             }
                         }
-                        if (lst2.Count > 0)
+                        if (absent.Count > 0)
                         {
-                            foreach (int igx in lst2)
+                            foreach (int igx in absent)
                             {
                                 hash_notin.Remove(igx);
                             }
@@ -585,7 +585,7 @@ public static class XLucene
             ri.Index = k;
             if (searchStyle == 1 && ri.Index % 1000 != 0) { continue; }
             if (searchStyle == 2 && ri.Index % 1000 == 0) { continue; }
-            string sss = (string)dict[k];
+            string postings = (string)dict[k];
             IndexedFileInfo ifi = (IndexedFileInfo)hash_file[ri.Index];
             if (ifi == null) { continue; }
             if (user > 0)
@@ -604,7 +604,7 @@ public static class XLucene
             //距离计算
             //第一个词出现的位置越靠前 得分越高。
             int pos = -1;
-            double cal = TermEvalute(terms, sss, out pos);//词的距离加分
+            double cal = TermEvalute(terms, postings, out pos);//词的距离加分
             double allpos = 0;
             if (pos >= 0)
             {
@@ -646,7 +646,7 @@ public static class XLucene
     {
         first = -1;
         string[] lst = str.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-        int PowFit = 100000000;
+        int fewestFits = 100000000;
         foreach (AnalyzerList items in terms)
         {
             if (items.Words.StartsWith("-")) { continue; }
@@ -706,9 +706,9 @@ public static class XLucene
             }
             for (int i = 0; i < itemCount - 1; i++)
             {
-                if (powFit[i].FitCount < PowFit)
+                if (powFit[i].FitCount < fewestFits)
                 {
-                    PowFit = powFit[i].FitCount;
+                    fewestFits = powFit[i].FitCount;
                 }
             }
             if (powFit[0].First >= 0)
@@ -717,12 +717,12 @@ public static class XLucene
             }
         }
         // The score peaks at 30 for exactly three close matches and drops on either side. Zero
-        // matches, or single-token groups that leave PowFit at its start value, score 15.
-        if (PowFit == 1) { return 25; }
-        if (PowFit == 2) { return 27.5; }
-        if (PowFit == 3) { return 30; }
-        if (PowFit == 4) { return 27.5; }
-        if (PowFit == 5) { return 25; }
+        // matches, or single-token groups that leave fewestFits at its start value, score 15.
+        if (fewestFits == 1) { return 25; }
+        if (fewestFits == 2) { return 27.5; }
+        if (fewestFits == 3) { return 30; }
+        if (fewestFits == 4) { return 27.5; }
+        if (fewestFits == 5) { return 25; }
         return 15;
     }
 }
