@@ -247,7 +247,7 @@ namespace ZenroTia.Entity
             }
 
             StringBuilder sSql = new StringBuilder();
-            int cmdIid = Checksum.Value(item.idUser + ":" + item.cTitle.ToLower());
+            int checksum = Checksum.Value(item.idUser + ":" + item.cTitle.ToLower());
             //
             sSql.Append("INSERT INTO " + Database + " ");
             sSql.Append("(IGRADE,IDDEPARTMENT,IDROOT,ILEVEL,IDUSER,CTITLE,CCONTENT,ICHECKSUM,CAVATAR,CPASSWORD,IRANK,DSTART,DEND,DCREATE) ");
@@ -259,7 +259,7 @@ namespace ZenroTia.Entity
             sSql.Append("" + item.idUser.ToString() + ",");
             sSql.Append("'" + item.cTitle.ToString() + "',");
             sSql.Append("'" + item.cContent.ToString() + "',");
-            sSql.Append("" + cmdIid + ",");
+            sSql.Append("" + checksum + ",");
             sSql.Append("'" + item.cAvatar.ToString() + "',");
 
             if (item.cPassword.Length > 0)
@@ -358,10 +358,10 @@ namespace ZenroTia.Entity
                     mp.dEnd = DateTime.Parse(DataReader["dEnd"].ToString());
                     mp.dCreate = DateTime.Parse(DataReader["dCreate"].ToString());
 
-                    int realIid = int.Parse(DataReader["iChecksum"].ToString());
-                    int testIid = Checksum.Value(mp.idUser + ":" + mp.cTitle.ToLower());
+                    int storedChecksum = int.Parse(DataReader["iChecksum"].ToString());
+                    int checksum = Checksum.Value(mp.idUser + ":" + mp.cTitle.ToLower());
 
-                    if (realIid == testIid)
+                    if (storedChecksum == checksum)
                     {
                         mList.Add(mp);
                     }
