@@ -218,16 +218,16 @@ namespace ZenroTia.Entity
             {
                 return new List<BlogInfo>();
             }
-            int num = pageSize;
+            int rows = pageSize;
             pageCount = ids.Count;
             if (pageIndex < 1) pageIndex = 1;
             if (pageIndex * pageSize > pageCount)
             {
                 pageIndex = (pageCount - pageCount % pageSize) / pageSize + 1;
-                num = pageCount - (pageIndex - 1) * pageSize;
+                rows = pageCount - (pageIndex - 1) * pageSize;
             }
 
-            List<Int32> ids_part = ids.GetRange((pageIndex - 1) * pageSize, num);
+            List<Int32> ids_part = ids.GetRange((pageIndex - 1) * pageSize, rows);
             StringBuilder builder = new StringBuilder();
             foreach (Int32 id in ids_part)
             {
@@ -301,13 +301,13 @@ namespace ZenroTia.Entity
         }
         public int Count(string sql)
         {
-            int num = 0;
+            int count = 0;
             try
             {
                 FbDataReader dr = FirebirdHelper.ExecuteReader("SELECT COUNT(*) FROM " + Database + " " + sql);
                 if (dr.Read())
                 {
-                    num = int.Parse("0" + dr[0].ToString());
+                    count = int.Parse("0" + dr[0].ToString());
                 }
                 dr.Close();
             }
@@ -315,7 +315,7 @@ namespace ZenroTia.Entity
             {
                 throw new WeiboException("Entity.Blogs,Count", ex);
             }
-            return num;
+            return count;
         }
     }
 }
