@@ -303,13 +303,13 @@ public static class Common
     #endregion
 
     #region BadContent
-    public static bool BadContent(string login)
+    public static bool BadContent(string content)
     {
         string words = "法轮,他妈,混蛋,鸡巴,操你,大法,性交,阴道,阳具,性生活,性福,李宏志,你妈,fuck";
 
         foreach (string word in words.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
         {
-            if (login.ToLower().Contains(word))
+            if (content.ToLower().Contains(word))
             {
                 return true;
             }
