@@ -646,112 +646,112 @@ namespace ZenroTia.Entity
                 content = System.Text.RegularExpressions.Regex.Replace(content, "___+", "__");
             }
 
-            StringBuilder gSql = new StringBuilder();
+            StringBuilder html = new StringBuilder();
 
-            string[] pSql = content.Split('\n');
+            string[] lines = content.Split('\n');
 
-            int kg = 0; // 0=none;1=text line;2=one choose;3=multi choose;
-            int tpl = 1;
-            int vk = 0;
+            int kind = 0; // 0=none;1=text line;2=one choose;3=multi choose;
+            int field = 1;
+            int options = 0;
 
-            for (int i = 0; i < pSql.Length; i++)
+            for (int i = 0; i < lines.Length; i++)
             {
-                string mtx = pSql[i];
+                string line = lines[i];
 
-                mtx = mtx.Replace("\r", "").Trim();
-                mtx = mtx.Trim();
+                line = line.Replace("\r", "").Trim();
+                line = line.Trim();
 
-                if (mtx.Length < 1)
+                if (line.Length < 1)
                 {
-                    gSql.AppendLine("<br>");
+                    html.AppendLine("<br>");
                     continue;
                 }
 
                 if (i > 0)
                 {
-                    gSql.AppendLine("<br><br>");
+                    html.AppendLine("<br><br>");
                 }
 
-                if (IsFormatedWeibo(mtx))
+                if (IsFormatedWeibo(line))
                 {
-                    int tpLen = mtx.Length;
-                    for (int k = 0; k < tpLen; k++)
+                    int length = line.Length;
+                    for (int k = 0; k < length; k++)
                     {
-                        if (k < (tpLen - 1))
+                        if (k < (length - 1))
                         {
-                            string fzx = mtx.Substring(k, 2);
-                            if (fzx == "__")
+                            string pair = line.Substring(k, 2);
+                            if (pair == "__")
                             {
-                                gSql.AppendLine("<input type=\"text\" id=\"cContent"+tpl+"\" name=\"cContent"+tpl+"\" size=\"8\" value=\"\" class=\"formatted_input\">");
-                                tpl++;
+                                html.AppendLine("<input type=\"text\" id=\"cContent"+field+"\" name=\"cContent"+field+"\" size=\"8\" value=\"\" class=\"formatted_input\">");
+                                field++;
 
                                 k++;
-                                kg = 1;
+                                kind = 1;
                                 continue;
                             }
-                            else if (fzx == "()")
+                            else if (pair == "()")
                             {
-                                String fdx = "";
-                                for (int k1 = k + 2; k1 < tpLen; k1++)
+                                String option = "";
+                                for (int k1 = k + 2; k1 < length; k1++)
                                 {
-                                    if (mtx.Substring(k1, 1) == " " || mtx.Substring(k1, 1) == "(")
+                                    if (line.Substring(k1, 1) == " " || line.Substring(k1, 1) == "(")
                                     {
                                         break;
                                     }
-                                    fdx += mtx.Substring(k1, 1);
+                                    option += line.Substring(k1, 1);
                                 }
-                                if (fdx.Length > 0)
+                                if (option.Length > 0)
                                 {
-                                    gSql.AppendLine("<input type=\"radio\" id=\"cContent" + tpl + "_radio\" name=\"cContent" + tpl + "_radio\" value=\"" + WebUtility.HtmlEncode(fdx) + "\">" + WebUtility.HtmlEncode(fdx) + " ");
-                                    vk++;
+                                    html.AppendLine("<input type=\"radio\" id=\"cContent" + field + "_radio\" name=\"cContent" + field + "_radio\" value=\"" + WebUtility.HtmlEncode(option) + "\">" + WebUtility.HtmlEncode(option) + " ");
+                                    options++;
                                 }
 
-                                k = k + fdx.Length + 1;
-                                kg = 2;
+                                k = k + option.Length + 1;
+                                kind = 2;
                                 continue;
                             }
-                            else if (fzx == "[]")
+                            else if (pair == "[]")
                             {
-                                String fdx = "";
-                                for (int k1 = k + 2; k1 < tpLen; k1++)
+                                String option = "";
+                                for (int k1 = k + 2; k1 < length; k1++)
                                 {
-                                    if (mtx.Substring(k1, 1) == " " || mtx.Substring(k1, 1) == "[")
+                                    if (line.Substring(k1, 1) == " " || line.Substring(k1, 1) == "[")
                                     {
                                         break;
                                     }
-                                    fdx += mtx.Substring(k1, 1);
+                                    option += line.Substring(k1, 1);
                                 }
-                                if (fdx.Length > 0)
+                                if (option.Length > 0)
                                 {
-                                    gSql.AppendLine("<input type=\"checkbox\" id=\"cContent" + tpl + "_checkbox\" name=\"cContent" + tpl + "_checkbox\" value=\"" + WebUtility.HtmlEncode(fdx) + "\">" + WebUtility.HtmlEncode(fdx) + " ");
-                                    vk++;
+                                    html.AppendLine("<input type=\"checkbox\" id=\"cContent" + field + "_checkbox\" name=\"cContent" + field + "_checkbox\" value=\"" + WebUtility.HtmlEncode(option) + "\">" + WebUtility.HtmlEncode(option) + " ");
+                                    options++;
                                 }
 
-                                k = k + fdx.Length + 1;
-                                kg = 3;
+                                k = k + option.Length + 1;
+                                kind = 3;
                                 continue;
                             }
                         }
 
-                        gSql.Append(WebUtility.HtmlEncode(mtx.Substring(k, 1)));
+                        html.Append(WebUtility.HtmlEncode(line.Substring(k, 1)));
                     }
 
-                    if (kg > 1)
+                    if (kind > 1)
                     {
-                        tpl++;
+                        field++;
                     }
                 }
                 else
                 {
-                    gSql.AppendLine(WebUtility.HtmlEncode(mtx) + "<br>");
-                    kg = 0;
+                    html.AppendLine(WebUtility.HtmlEncode(line) + "<br>");
+                    kind = 0;
                 }
             }
 
-            gSql.AppendLine("<input type=\"hidden\" id=\"k_count\" name=\"k_count\" value=\"" + (tpl-1) + "\">");
-            gSql.AppendLine("<input type=\"hidden\" id=\"cContent\" name=\"cContent\" value=\"\">");
+            html.AppendLine("<input type=\"hidden\" id=\"k_count\" name=\"k_count\" value=\"" + (field-1) + "\">");
+            html.AppendLine("<input type=\"hidden\" id=\"cContent\" name=\"cContent\" value=\"\">");
 
-            return gSql.ToString();
+            return html.ToString();
         }
     }
 }
