@@ -403,34 +403,34 @@ namespace ZenroTia.Entity
         // 按组织读出会员列表
         public static string MemberOf(int depart)
         {
-            StringBuilder gSql = new StringBuilder();
+            StringBuilder html = new StringBuilder();
             List<UserInfo> all; lock (ItemsLock) { all = new List<UserInfo>(Items); }
             foreach (UserInfo mv in all)
             {
                 if (mv.idDepartment == depart)
                 {
-                    gSql.AppendLine("<div style=\"clear:both;height:50px;margin-bottom:5px;border:solid 1px #EEEEEE;-webkit-border-radius:3px;-moz-border-radius:3px;border-radius:3px;\">");
+                    html.AppendLine("<div style=\"clear:both;height:50px;margin-bottom:5px;border:solid 1px #EEEEEE;-webkit-border-radius:3px;-moz-border-radius:3px;border-radius:3px;\">");
                     // 头像
-                    gSql.AppendLine("<div style=\"float:left;width:60px;height:50px;\">");
-                    gSql.AppendLine("<img id=\"user_icon\" tips=\"" + mv.id + "\" src=\"" + WebUtility.HtmlEncode(mv.cAvatar) + "\" width=\"50\" height=\"50\" onerror=\"ShowDefaultImage(this);\">");
-                    gSql.AppendLine("</div>");
+                    html.AppendLine("<div style=\"float:left;width:60px;height:50px;\">");
+                    html.AppendLine("<img id=\"user_icon\" tips=\"" + mv.id + "\" src=\"" + WebUtility.HtmlEncode(mv.cAvatar) + "\" width=\"50\" height=\"50\" onerror=\"ShowDefaultImage(this);\">");
+                    html.AppendLine("</div>");
                     // 其他
-                    gSql.Append("<div style=\"float:left;width:130px;padding-top:3px;overflow:hidden;white-space:nowrap;-o-text-overflow:ellipsis;text-overflow:ellipsis;\">");
+                    html.Append("<div style=\"float:left;width:130px;padding-top:3px;overflow:hidden;white-space:nowrap;-o-text-overflow:ellipsis;text-overflow:ellipsis;\">");
                     if (mv.idDepartment > 0)
                     {
-                        gSql.AppendLine("<a href=\"/Computer/Department.aspx?id=" + mv.idDepartment + "\">" + WebUtility.HtmlEncode(mv.cDepartment) + "</a> ");
+                        html.AppendLine("<a href=\"/Computer/Department.aspx?id=" + mv.idDepartment + "\">" + WebUtility.HtmlEncode(mv.cDepartment) + "</a> ");
                     }
-                    gSql.Append(UrlHelper.MemberUrl(mv.id, mv.cLoginName) + " ");
-                    gSql.AppendLine("<div>");
-                    gSql.AppendLine("<div class=\"rank\">" + RankOf(mv.id) + "</div>");
-                    gSql.AppendLine("<div class=\"rank_score\">" + mv.iRank + "</div>");
-                    gSql.AppendLine("</div>");
-                    gSql.AppendLine("</div>");
-                    gSql.AppendLine("</div>");
+                    html.Append(UrlHelper.MemberUrl(mv.id, mv.cLoginName) + " ");
+                    html.AppendLine("<div>");
+                    html.AppendLine("<div class=\"rank\">" + RankOf(mv.id) + "</div>");
+                    html.AppendLine("<div class=\"rank_score\">" + mv.iRank + "</div>");
+                    html.AppendLine("</div>");
+                    html.AppendLine("</div>");
+                    html.AppendLine("</div>");
                 }
             }
 
-            return gSql.ToString();
+            return html.ToString();
         }
 
         public static int CountOfMember(int depart)
@@ -450,16 +450,16 @@ namespace ZenroTia.Entity
         // 组织领导人列表
         public static string Leaders()
         {
-            StringBuilder gSql = new StringBuilder();
+            StringBuilder ids = new StringBuilder();
             List<UserInfo> all; lock (ItemsLock) { all = new List<UserInfo>(Items); }
             foreach (UserInfo mv in all)
             {
                 if (mv.IsCompanyLeader)
                 {
-                    gSql.Append(mv.id + ",");
+                    ids.Append(mv.id + ",");
                 }
             }
-            return XString.UnTail(gSql.ToString());
+            return XString.UnTail(ids.ToString());
         }
 
         public static int Count
@@ -473,9 +473,9 @@ namespace ZenroTia.Entity
         // 邀请 或 移除
         public static string List(int browse,int prj)
         {
-            StringBuilder gSql = new StringBuilder();
+            StringBuilder html = new StringBuilder();
 
-            StringBuilder mSql = new StringBuilder();
+            StringBuilder joined = new StringBuilder();
             int ci = 0;
 
             List<UserInfo> all; lock (ItemsLock) { all = new List<UserInfo>(Items); }
@@ -485,28 +485,28 @@ namespace ZenroTia.Entity
                 {
                     if (XJoiners.Find(prj, mv.id))
                     {
-                        mSql.Append("<div class=\"usl_out\" onclick=\"KickoutHe(this,"+prj+"," + mv.id + ")\">");
-                        mSql.Append(WebUtility.HtmlEncode(mv.cLoginName) + "");
-                        mSql.AppendLine("</div>");
+                        joined.Append("<div class=\"usl_out\" onclick=\"KickoutHe(this,"+prj+"," + mv.id + ")\">");
+                        joined.Append(WebUtility.HtmlEncode(mv.cLoginName) + "");
+                        joined.AppendLine("</div>");
 
                         ci++;
                     }
                     else
                     {
-                        gSql.Append("<div class=\"sel_out\" onclick=\"InviteHe(this," + prj + "," + mv.id + ")\">");
-                        gSql.Append(WebUtility.HtmlEncode(mv.cLoginName) + "");
-                        gSql.AppendLine("</div>");
+                        html.Append("<div class=\"sel_out\" onclick=\"InviteHe(this," + prj + "," + mv.id + ")\">");
+                        html.Append(WebUtility.HtmlEncode(mv.cLoginName) + "");
+                        html.AppendLine("</div>");
                     }
                 }
             }
 
             if (ci > 0)
             {
-                gSql.Append("<div style=\"clear:both;height:20px;padding-top:10px;\">" + Z.C("点击踢出下面的成员") + "&nbsp;:&nbsp;</div>");
-                gSql.Append(mSql.ToString());
+                html.Append("<div style=\"clear:both;height:20px;padding-top:10px;\">" + Z.C("点击踢出下面的成员") + "&nbsp;:&nbsp;</div>");
+                html.Append(joined.ToString());
             }
 
-            return gSql.ToString();
+            return html.ToString();
         }
 
         // 组织内成员的积分总和
@@ -545,22 +545,22 @@ namespace ZenroTia.Entity
             
             List<MemberInfo> mItems = XMembers.Entity.Query("","ORDER BY IRANK DESC");
 
-            StringBuilder gSql = new StringBuilder();
-            gSql.AppendLine("<style>");
-            gSql.AppendLine(".list_table td { padding:5px; }");
-            gSql.AppendLine(".list_table .ttd { width:40px;text-align:center; }");
-            gSql.AppendLine(".list_table .ttr { background-color:#F0F0FF;font-weight:bold; }");
-            gSql.AppendLine("</style>");
-            gSql.AppendLine("<table class=\"list_table\" width=\"100%\" border=\"1\" bordercolor=\"#CCCCCC\" style=\"border-collapse:collapse;\">");
-            gSql.AppendLine("<tr class=\"ttr\"><td>序号</td><td>会员</td><td>积分</td></tr>");
+            StringBuilder html = new StringBuilder();
+            html.AppendLine("<style>");
+            html.AppendLine(".list_table td { padding:5px; }");
+            html.AppendLine(".list_table .ttd { width:40px;text-align:center; }");
+            html.AppendLine(".list_table .ttr { background-color:#F0F0FF;font-weight:bold; }");
+            html.AppendLine("</style>");
+            html.AppendLine("<table class=\"list_table\" width=\"100%\" border=\"1\" bordercolor=\"#CCCCCC\" style=\"border-collapse:collapse;\">");
+            html.AppendLine("<tr class=\"ttr\"><td>序号</td><td>会员</td><td>积分</td></tr>");
             
             foreach (MemberInfo mv in mItems )
             {
-                gSql.AppendLine("<tr>");
-                gSql.AppendLine("<td class=\"ttd\">"+ (String.Format("{0:D2}", ig)) +"</td>");
-                gSql.AppendLine("<td><a href=\""+UrlHelper.MemberUrl(mv.id)+"\">"+WebUtility.HtmlEncode(mv.cLoginName)+"</a></td>");
-                gSql.AppendLine("<td>"+mv.iRank+"</td>");
-                gSql.AppendLine("</tr>");
+                html.AppendLine("<tr>");
+                html.AppendLine("<td class=\"ttd\">"+ (String.Format("{0:D2}", ig)) +"</td>");
+                html.AppendLine("<td><a href=\""+UrlHelper.MemberUrl(mv.id)+"\">"+WebUtility.HtmlEncode(mv.cLoginName)+"</a></td>");
+                html.AppendLine("<td>"+mv.iRank+"</td>");
+                html.AppendLine("</tr>");
 
                 ig++;
 
@@ -570,10 +570,10 @@ namespace ZenroTia.Entity
                 }
             }
 
-            gSql.AppendLine("<tr class=\"ttr\"><td>序号</td><td>会员</td><td>积分</td></tr>");
-            gSql.AppendLine("</table>");
+            html.AppendLine("<tr class=\"ttr\"><td>序号</td><td>会员</td><td>积分</td></tr>");
+            html.AppendLine("</table>");
 
-            return gSql.ToString();
+            return html.ToString();
         }
 
         // NewComer
@@ -583,22 +583,22 @@ namespace ZenroTia.Entity
 
             List<MemberInfo> mItems = XMembers.Entity.Query("", "ORDER BY DCREATE DESC");
 
-            StringBuilder gSql = new StringBuilder();
-            gSql.AppendLine("<style>");
-            gSql.AppendLine(".list_table td { padding:5px; }");
-            gSql.AppendLine(".list_table .ttd { width:40px;text-align:center; }");
-            gSql.AppendLine(".list_table .ttr { background-color:#F0F0FF;font-weight:bold; }");
-            gSql.AppendLine("</style>");
-            gSql.AppendLine("<table class=\"list_table\" width=\"100%\" border=\"1\" bordercolor=\"#CCCCCC\" style=\"border-collapse:collapse;\">");
-            gSql.AppendLine("<tr class=\"ttr\"><td>序号</td><td>会员</td><td>积分</td></tr>");
+            StringBuilder html = new StringBuilder();
+            html.AppendLine("<style>");
+            html.AppendLine(".list_table td { padding:5px; }");
+            html.AppendLine(".list_table .ttd { width:40px;text-align:center; }");
+            html.AppendLine(".list_table .ttr { background-color:#F0F0FF;font-weight:bold; }");
+            html.AppendLine("</style>");
+            html.AppendLine("<table class=\"list_table\" width=\"100%\" border=\"1\" bordercolor=\"#CCCCCC\" style=\"border-collapse:collapse;\">");
+            html.AppendLine("<tr class=\"ttr\"><td>序号</td><td>会员</td><td>积分</td></tr>");
 
             foreach (MemberInfo mv in mItems)
             {
-                gSql.AppendLine("<tr>");
-                gSql.AppendLine("<td class=\"ttd\">" + (String.Format("{0:D2}", ig)) + "</td>");
-                gSql.AppendLine("<td><div style=\"float:left;width:120px;\"><a href=\"" + UrlHelper.MemberUrl(mv.id) + "\">" + WebUtility.HtmlEncode(mv.cLoginName) + "</a></div> " + Common.DateFormating(mv.dCreate) + "加入</td>");
-                gSql.AppendLine("<td>" + mv.iRank + "</td>");
-                gSql.AppendLine("</tr>");
+                html.AppendLine("<tr>");
+                html.AppendLine("<td class=\"ttd\">" + (String.Format("{0:D2}", ig)) + "</td>");
+                html.AppendLine("<td><div style=\"float:left;width:120px;\"><a href=\"" + UrlHelper.MemberUrl(mv.id) + "\">" + WebUtility.HtmlEncode(mv.cLoginName) + "</a></div> " + Common.DateFormating(mv.dCreate) + "加入</td>");
+                html.AppendLine("<td>" + mv.iRank + "</td>");
+                html.AppendLine("</tr>");
 
                 ig++;
 
@@ -608,10 +608,10 @@ namespace ZenroTia.Entity
                 }
             }
 
-            gSql.AppendLine("<tr class=\"ttr\"><td>序号</td><td>会员</td><td>积分</td></tr>");
-            gSql.AppendLine("</table>");
+            html.AppendLine("<tr class=\"ttr\"><td>序号</td><td>会员</td><td>积分</td></tr>");
+            html.AppendLine("</table>");
 
-            return gSql.ToString();
+            return html.ToString();
         }
     }
 
