@@ -80,11 +80,11 @@ namespace ZenroTia.Entity
             {
                 if (value)
                 {
-                    idStyle = idStyle |= 0x80;
+                    idStyle |= 0x80;
                 }
                 else
                 {
-                    idStyle = idStyle &= 0x7F;
+                    idStyle &= 0x7F;
                 }
             }
             get
@@ -106,11 +106,11 @@ namespace ZenroTia.Entity
             {
                 if (value)
                 {
-                    idStyle = idStyle |= 0x08;
+                    idStyle |= 0x08;
                 }
                 else
                 {
-                    idStyle = idStyle &= 0xF7;
+                    idStyle &= 0xF7;
                 }
             }
             get
@@ -129,11 +129,11 @@ namespace ZenroTia.Entity
             {
                 if (value)
                 {
-                    idStyle = idStyle |= 0x04;
+                    idStyle |= 0x04;
                 }
                 else
                 {
-                    idStyle = idStyle &= 0xFB;
+                    idStyle &= 0xFB;
                 }
             }
             get
@@ -152,11 +152,11 @@ namespace ZenroTia.Entity
             {
                 if (value)
                 {
-                    idStyle = idStyle |= 0x02;
+                    idStyle |= 0x02;
                 }
                 else
                 {
-                    idStyle = idStyle &= 0xFD;
+                    idStyle &= 0xFD;
                 }
             }
             get
