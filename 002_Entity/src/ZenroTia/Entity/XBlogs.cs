@@ -427,58 +427,58 @@ namespace ZenroTia.Entity
                     sb.Append("　　");
                 }
 
-                StringBuilder por = new StringBuilder();
-                StringBuilder cc = new StringBuilder();
+                StringBuilder tag = new StringBuilder();
+                StringBuilder plain = new StringBuilder();
 
                 Boolean tag_html = false;
                 int len_html = 0;
-                string by = "";
-                string ax = "";
+                string ch = "";
+                string next = "";
 
                 for (int i = 0; i < p.Length; i++)
                 {
-                    by = p.Substring(i, 1);
+                    ch = p.Substring(i, 1);
 
 
-                    if (by == "#")                              //话题标签
+                    if (ch == "#")                              //话题标签
                     {
                         //先读取CC
-                        if (cc.Length > 0)
+                        if (plain.Length > 0)
                         {
-                            sb.Append(ReplaceX(cc.ToString(), focus, searchinx));
-                            cc.Remove(0, cc.Length);
+                            sb.Append(ReplaceX(plain.ToString(), focus, searchinx));
+                            plain.Remove(0, plain.Length);
                         }
 
-                        por.Remove(0, por.Length);
-                        por.Append(by);
+                        tag.Remove(0, tag.Length);
+                        tag.Append(ch);
 
-                        ax = "";
+                        next = "";
                         i++;
                         Boolean exists = false;
-                        while (i < p.Length && por.Length < 32)
+                        while (i < p.Length && tag.Length < 32)
                         {
-                            ax = p.Substring(i, 1);
-                            if (ax == "#")
+                            next = p.Substring(i, 1);
+                            if (next == "#")
                             {
-                                por.Append(ax);
+                                tag.Append(next);
                                 break; //# 之后的 | 结束
                             }
-                            if (ax == " ")
+                            if (next == " ")
                             {
-                                por.Append(" ");//为符号安排左右空格
+                                tag.Append(" ");//为符号安排左右空格
                                 break;
                             }
-                            if (ax == "@")
+                            if (next == "@")
                             {
                                 exists = true;
                                 break;
                             }
 
-                            por.Append(ax);
+                            tag.Append(next);
                             i++;
                         }
 
-                        string hashtag = por.ToString();
+                        string hashtag = tag.ToString();
                         if (hashtag.Length > 1)
                         {
                             if (hashtag.EndsWith("#") && hashtag.Length > 2 && hashtag.Length < 32)
@@ -510,43 +510,43 @@ namespace ZenroTia.Entity
                         continue;                               //进入到了下一个字符@ or '正常字符'
                     }
 
-                    if (by == "@")
+                    if (ch == "@")
                     {
                         //先读取CC
-                        if (cc.Length > 0)
+                        if (plain.Length > 0)
                         {
-                            sb.Append(ReplaceX(cc.ToString(), focus, searchinx));
-                            cc.Remove(0, cc.Length);
+                            sb.Append(ReplaceX(plain.ToString(), focus, searchinx));
+                            plain.Remove(0, plain.Length);
                         }
 
-                        por.Remove(0, por.Length);
-                        por.Append(by);
+                        tag.Remove(0, tag.Length);
+                        tag.Append(ch);
 
-                        ax = "";
+                        next = "";
                         i++;
                         Boolean exists = false;
-                        while (i < p.Length && por.Length < 32)
+                        while (i < p.Length && tag.Length < 32)
                         {
-                            ax = p.Substring(i, 1);
-                            if (ax == "#")
+                            next = p.Substring(i, 1);
+                            if (next == "#")
                             {
                                 exists = true;
                                 break; //End
                             }
-                            if (ax == "@")
+                            if (next == "@")
                             {
                                 exists = true;
                                 break;
                             }
-                            if (ax == " ")
+                            if (next == " ")
                             {
                                 exists = true;
                                 break;
                             }
-                            if (por.Length > 1)                   //解析用户名
+                            if (tag.Length > 1)                   //解析用户名
                             {
                                 int idu = 0;
-                                UserInfo uu = Users.FindByName(por.ToString().Substring(1));
+                                UserInfo uu = Users.FindByName(tag.ToString().Substring(1));
                                 idu = uu.id;
 
                                 if (idu>0)                         //这个用户名存在的话
@@ -557,18 +557,18 @@ namespace ZenroTia.Entity
 
 
                             }
-                            por.Append(ax);
+                            tag.Append(next);
                             i++;
                         }
 
-                        if (por.Length > 1)
+                        if (tag.Length > 1)
                         {
                             int user_id = 0;
-                            UserInfo uu2 = Users.FindByName(por.ToString().Substring(1));
+                            UserInfo uu2 = Users.FindByName(tag.ToString().Substring(1));
                             user_id = uu2.id;
                             if (user_id > 0)
                             {
-                                sb.Append(" <a id=\"user_icon\" tips=\"" + user_id + "\" href=\"" + UrlHelper.MemberUrl(user_id) + "\">" + por.ToString() + "</a> ");
+                                sb.Append(" <a id=\"user_icon\" tips=\"" + user_id + "\" href=\"" + UrlHelper.MemberUrl(user_id) + "\">" + tag.ToString() + "</a> ");
 
                                     if (create_subject)
                                     {
@@ -586,7 +586,7 @@ namespace ZenroTia.Entity
                             }
                             else
                             {
-                                string ss = por.ToString();
+                                string ss = tag.ToString();
                                 if (ss.Length >= 2)
                                 {
                                     sb.Append(ReplaceX(ss, focus, searchinx) + " ");
@@ -605,15 +605,15 @@ namespace ZenroTia.Entity
                     }
 
 
-                    cc.Append(by);      //抓取主要的微博的内容……
+                    plain.Append(ch);      //抓取主要的微博的内容……
 
-                    if (by == "<")
+                    if (ch == "<")
                     {
                         tag_html = true;
                     }
                     else
                     {
-                        if (by == ">")
+                        if (ch == ">")
                         {
                             tag_html = false;
                         }
@@ -623,15 +623,15 @@ namespace ZenroTia.Entity
                             lenx++;
                         }
 
-                        if (length_limit && (sb.Length + cc.Length - len_html) >= 256)
+                        if (length_limit && (sb.Length + plain.Length - len_html) >= 256)
                         {
                             break;
                         }
                     }
                 } //一个段落的结束
-                if (cc.Length > 0)
+                if (plain.Length > 0)
                 {
-                    sb.Append(ReplaceX(cc.ToString(), focus, searchinx));
+                    sb.Append(ReplaceX(plain.ToString(), focus, searchinx));
                 }
                 if (mess.Length > 3)
                 {
