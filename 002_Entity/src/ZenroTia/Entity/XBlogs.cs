@@ -117,9 +117,6 @@ namespace ZenroTia.Entity
 
             StringBuilder sb = new StringBuilder();
 
-            DateTime today = DateTime.Now;
-            DateTime tomorrow = today.AddDays(1);
-
             UserInfo u_this = Users.Find(idBrowser);
 
             List<ParagraphInfo> QueryList = new List<ParagraphInfo>();
@@ -329,7 +326,6 @@ namespace ZenroTia.Entity
                 //
                 // 递增游标
                 //
-                DateTime time = b.dCreate;
                 cursor++;
             }
 
@@ -1239,9 +1235,6 @@ namespace ZenroTia.Entity
 
             StringBuilder sb = new StringBuilder();
 
-            DateTime today = DateTime.Now;
-            DateTime tomorrow = today.AddDays(1);
-
             UserInfo u_this = Users.Find(idBrowser);
 
             int newWorks = 0;
@@ -1564,7 +1557,6 @@ namespace ZenroTia.Entity
                 //
                 // 递增游标
                 //
-                DateTime time = b.dCreate;
                 cursor++;
             }
             max_index = newWorks;
