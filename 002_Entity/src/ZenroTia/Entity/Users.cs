@@ -350,8 +350,7 @@ namespace ZenroTia.Entity
                 if (hash_name[loginname.ToLower()] != null)
                 {
                     int i = (int)hash_name[loginname.ToLower()];
-                    UserInfo item = Items[i];
-                    return item;
+                    return Items[i];
                 }
             }
             return new UserInfo();
@@ -359,8 +358,7 @@ namespace ZenroTia.Entity
 
         public static String NameOf(int id)
         {
-            UserInfo mp = Find(id);
-            return mp.cLoginName;
+            return Find(id).cLoginName;
         }
 
         public static List<UserInfo> Search(string words)
