@@ -382,7 +382,7 @@ namespace ZenroTia.Entity
 
         public static int RankOf(int id)
         {
-            int ra = 1;
+            int rank = 1;
             UserInfo mp = Find(id);
             List<UserInfo> all; lock (ItemsLock) { all = new List<UserInfo>(Items); }
             foreach (UserInfo mv in all)
@@ -391,11 +391,11 @@ namespace ZenroTia.Entity
                 {
                     if (mv.iRank > mp.iRank)
                     {
-                        ra++;
+                        rank++;
                     }
                 }
             }
-            return ra;
+            return rank;
         }
 
         // 按组织读出会员列表
@@ -539,7 +539,7 @@ namespace ZenroTia.Entity
 
         public static string TopList(int num)
         {
-            int ig = 1;
+            int index = 1;
             
             List<MemberInfo> mItems = XMembers.Entity.Query("","ORDER BY IRANK DESC");
 
@@ -555,14 +555,14 @@ namespace ZenroTia.Entity
             foreach (MemberInfo mv in mItems )
             {
                 html.AppendLine("<tr>");
-                html.AppendLine("<td class=\"ttd\">"+ (String.Format("{0:D2}", ig)) +"</td>");
+                html.AppendLine("<td class=\"ttd\">"+ (String.Format("{0:D2}", index)) +"</td>");
                 html.AppendLine("<td><a href=\""+UrlHelper.MemberUrl(mv.id)+"\">"+WebUtility.HtmlEncode(mv.cLoginName)+"</a></td>");
                 html.AppendLine("<td>"+mv.iRank+"</td>");
                 html.AppendLine("</tr>");
 
-                ig++;
+                index++;
 
-                if (ig > num)
+                if (index > num)
                 {
                     break;
                 }
@@ -577,7 +577,7 @@ namespace ZenroTia.Entity
         // NewComer
         public static string NewComer(int num)
         {
-            int ig = 1;
+            int index = 1;
 
             List<MemberInfo> mItems = XMembers.Entity.Query("", "ORDER BY DCREATE DESC");
 
@@ -593,14 +593,14 @@ namespace ZenroTia.Entity
             foreach (MemberInfo mv in mItems)
             {
                 html.AppendLine("<tr>");
-                html.AppendLine("<td class=\"ttd\">" + (String.Format("{0:D2}", ig)) + "</td>");
+                html.AppendLine("<td class=\"ttd\">" + (String.Format("{0:D2}", index)) + "</td>");
                 html.AppendLine("<td><div style=\"float:left;width:120px;\"><a href=\"" + UrlHelper.MemberUrl(mv.id) + "\">" + WebUtility.HtmlEncode(mv.cLoginName) + "</a></div> " + Common.DateFormating(mv.dCreate) + "加入</td>");
                 html.AppendLine("<td>" + mv.iRank + "</td>");
                 html.AppendLine("</tr>");
 
-                ig++;
+                index++;
 
-                if (ig > num)
+                if (index > num)
                 {
                     break;
                 }
