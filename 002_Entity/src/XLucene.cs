@@ -145,7 +145,7 @@ public static class XLucene
         int n = 0;
         if (url.Length > 0)
         {
-            n = ZenroTia.Entity.XDocuments.Entity.CheckCode(user,id, url.ToLower());
+            n = XDocuments.Entity.CheckCode(user,id, url.ToLower());
         }
         // Builds the index key from id: subtracts 200000000, pads to seven digits, then appends
         // "000". Example: id 200000123 gives "0000123000", which is 123000. Search reverses this
@@ -578,7 +578,7 @@ public static class XLucene
             list.Clear();
             return list;
         }
-        ZenroTia.Entity.UserInfo me = ZenroTia.Entity.Users.Find(user);
+        UserInfo me = Users.Find(user);
         foreach (int k in dict.Keys)
         {
             ResultInfo ri = new ResultInfo();
@@ -590,7 +590,7 @@ public static class XLucene
             if (ifi == null) { continue; }
             if (user > 0)
             {
-                if (!ZenroTia.Entity.XBlogs.CanRead(user, me.idDepartment, ifi.Style, ifi.User, ifi.Project, ifi.Department, ifi.Create))
+                if (!XBlogs.CanRead(user, me.idDepartment, ifi.Style, ifi.User, ifi.Project, ifi.Department, ifi.Create))
                 {
                     continue;
                 }

@@ -31,23 +31,23 @@ namespace ZenroTia.Entity
         /// </summary>
         public string SchaduleName(int idx)
         {
-            if (idx == (int)ZenroTia.Entity.ScheduleInterval.单次)
+            if (idx == (int)ScheduleInterval.单次)
             {
                 return "单次";
             }
-            else  if (idx == (int)ZenroTia.Entity.ScheduleInterval.日)
+            else  if (idx == (int)ScheduleInterval.日)
             {
                 return "1次/每天(共7天)";
             }
-            else if (idx == (int)ZenroTia.Entity.ScheduleInterval.周)
+            else if (idx == (int)ScheduleInterval.周)
             {
                 return "1次/每周(共4周)";
             }
-            else if (idx == (int)ZenroTia.Entity.ScheduleInterval.月)
+            else if (idx == (int)ScheduleInterval.月)
             {
                 return "1次/每月(共6月)";
             }
-            else if (idx == (int)ZenroTia.Entity.ScheduleInterval.年)
+            else if (idx == (int)ScheduleInterval.年)
             {
                 return "1次/每年(共5年)";
             }
