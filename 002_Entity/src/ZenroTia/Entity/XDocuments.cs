@@ -114,7 +114,7 @@ namespace ZenroTia.Entity {
                     }
                 }
                 //显示文档信息
-                StringBuilder sorts = new StringBuilder();
+                StringBuilder html = new StringBuilder();
                 {
                     int index = 0;
                     // Only the items of page pageIndex (pageSize to a page, counted in the sorted
@@ -128,23 +128,23 @@ namespace ZenroTia.Entity {
                         {
                             if (v.Style == 0)
                             {
-                                sorts.AppendLine("<div id=\"imgList\" title=\"" + HttpUtility.HtmlEncode(v.Avatar) + "\">");
-                                sorts.AppendLine("<img src=\"/images/ajax-loader.gif\"><br>");
-                                sorts.AppendLine("</div>");
+                                html.AppendLine("<div id=\"imgList\" title=\"" + HttpUtility.HtmlEncode(v.Avatar) + "\">");
+                                html.AppendLine("<img src=\"/images/ajax-loader.gif\"><br>");
+                                html.AppendLine("</div>");
                             }
                             else
                             {
-                                sorts.AppendLine("<div id=\"docList\" style=\"\" title=\"" + HttpUtility.HtmlEncode(v.Avatar) + "\">");
-                                sorts.AppendLine("<div id=\"docContain\">");
-                                sorts.Append(FileIcons.Find(v.idDocument, v.Avatar, v.Title));
+                                html.AppendLine("<div id=\"docList\" style=\"\" title=\"" + HttpUtility.HtmlEncode(v.Avatar) + "\">");
+                                html.AppendLine("<div id=\"docContain\">");
+                                html.Append(FileIcons.Find(v.idDocument, v.Avatar, v.Title));
                                 // Content is cut to 256 characters before encoding, so the encoded
                                 // text can be longer than 256.
-                                sorts.AppendLine("" + HttpUtility.HtmlEncode(XString.Trunc(v.Content, 256)) + "<br><a href=\"/Mobile/Include/FileShow.aspx?id=" + v.idDocument + "\">查看文档</a>");
-                                sorts.AppendLine("</div>");
-                                sorts.AppendLine("<div id=\"docClear\"></div>");
-                                sorts.AppendLine("</div>");
+                                html.AppendLine("" + HttpUtility.HtmlEncode(XString.Trunc(v.Content, 256)) + "<br><a href=\"/Mobile/Include/FileShow.aspx?id=" + v.idDocument + "\">查看文档</a>");
+                                html.AppendLine("</div>");
+                                html.AppendLine("<div id=\"docClear\"></div>");
+                                html.AppendLine("</div>");
                             }
-                            sorts.AppendLine("<div id=\"docShadow\"></div>");
+                            html.AppendLine("<div id=\"docShadow\"></div>");
                         }
                         index++;
                     }
@@ -166,11 +166,11 @@ namespace ZenroTia.Entity {
                         }
                         if (pagers.Length > 0)
                         {
-                            sorts.AppendLine(pagers);
+                            html.AppendLine(pagers);
                         }
-                        sorts.AppendLine("<div id=\"blog_d_clear\"></div>");
+                        html.AppendLine("<div id=\"blog_d_clear\"></div>");
                         //最终返回
-                        return sorts.ToString();
+                        return html.ToString();
                     }
                 }
             }
@@ -395,12 +395,12 @@ namespace ZenroTia.Entity {
                                     }
                                     column++;
                                 }
-                                StringBuilder sortby = new StringBuilder();
+                                StringBuilder html = new StringBuilder();
                                 // The first column is 321px wide and the other two 310px, so the
                                 // first column is floated left and the last one right.
-                                sortby.AppendLine("<div style=\"float:left;width:321px;\">" + sb1.ToString() + "</div>");
-                                sortby.AppendLine("<div style=\"float:left;width:310px;\">" + sb2.ToString() + "</div>");
-                                sortby.AppendLine("<div style=\"float:right;width:310px;\">" + sb3.ToString() + "</div>");
+                                html.AppendLine("<div style=\"float:left;width:321px;\">" + sb1.ToString() + "</div>");
+                                html.AppendLine("<div style=\"float:left;width:310px;\">" + sb2.ToString() + "</div>");
+                                html.AppendLine("<div style=\"float:right;width:310px;\">" + sb3.ToString() + "</div>");
                                 //翻页
                                 {
                                     string pagers = "";
@@ -422,14 +422,14 @@ namespace ZenroTia.Entity {
                                         }
                                         if (pagers.Length > 0)
                                         {
-                                            sortby.AppendLine("<div id=\"docShadow\" style=\"clear:both;width:952px;\"></div>");
-                                            sortby.AppendLine("<div style=\"clear:both;width:947px;height:30px;text-align:right;padding-left:0px;padding-right:5px;\">");
-                                            sortby.AppendLine(pagers);
-                                            sortby.AppendLine("</div>");
+                                            html.AppendLine("<div id=\"docShadow\" style=\"clear:both;width:952px;\"></div>");
+                                            html.AppendLine("<div style=\"clear:both;width:947px;height:30px;text-align:right;padding-left:0px;padding-right:5px;\">");
+                                            html.AppendLine(pagers);
+                                            html.AppendLine("</div>");
                                         }
-                                        sortby.AppendLine("<div id=\"blog_d_clear\"></div>");
+                                        html.AppendLine("<div id=\"blog_d_clear\"></div>");
                                         //最终返回
-                                        return sortby.ToString();
+                                        return html.ToString();
                                     }
                                 }
                             }
@@ -659,12 +659,12 @@ namespace ZenroTia.Entity {
                                     index++;
                                 }
                             }
-                            StringBuilder sortby = new StringBuilder();
-                            sortby.AppendLine("<div style=\"float:left;width:321px;\">" + sb1.ToString() + "</div>");
-                            sortby.AppendLine("<div style=\"float:left;width:310px;\">" + sb2.ToString() + "</div>");
-                            sortby.AppendLine("<div style=\"float:right;width:310px;\">" + sb3.ToString() + "</div>");
-                            sortby.AppendLine("<div id=\"blog_d_clear\"></div>");
-                            return sortby.ToString();
+                            StringBuilder html = new StringBuilder();
+                            html.AppendLine("<div style=\"float:left;width:321px;\">" + sb1.ToString() + "</div>");
+                            html.AppendLine("<div style=\"float:left;width:310px;\">" + sb2.ToString() + "</div>");
+                            html.AppendLine("<div style=\"float:right;width:310px;\">" + sb3.ToString() + "</div>");
+                            html.AppendLine("<div id=\"blog_d_clear\"></div>");
+                            return html.ToString();
                         }
                     }
                 }
