@@ -80,11 +80,11 @@ namespace ZenroTia.Entity
             {
                 if (value)
                 {
-                    idStyle = idStyle |= 0x80;
+                    idStyle |= 0x80;
                 }
                 else
                 {
-                    idStyle = idStyle &= 0x7F;
+                    idStyle &= 0x7F;
                 }
             }
             get
@@ -106,11 +106,11 @@ namespace ZenroTia.Entity
             {
                 if (value)
                 {
-                    idStyle = idStyle |= 0x08;
+                    idStyle |= 0x08;
                 }
                 else
                 {
-                    idStyle = idStyle &= 0xF7;
+                    idStyle &= 0xF7;
                 }
             }
             get
@@ -129,11 +129,11 @@ namespace ZenroTia.Entity
             {
                 if (value)
                 {
-                    idStyle = idStyle |= 0x04;
+                    idStyle |= 0x04;
                 }
                 else
                 {
-                    idStyle = idStyle &= 0xFB;
+                    idStyle &= 0xFB;
                 }
             }
             get
@@ -152,11 +152,11 @@ namespace ZenroTia.Entity
             {
                 if (value)
                 {
-                    idStyle = idStyle |= 0x02;
+                    idStyle |= 0x02;
                 }
                 else
                 {
-                    idStyle = idStyle &= 0xFD;
+                    idStyle &= 0xFD;
                 }
             }
             get
@@ -350,8 +350,7 @@ namespace ZenroTia.Entity
                 if (hash_name[loginname.ToLower()] != null)
                 {
                     int i = (int)hash_name[loginname.ToLower()];
-                    UserInfo item = Items[i];
-                    return item;
+                    return Items[i];
                 }
             }
             return new UserInfo();
@@ -359,8 +358,7 @@ namespace ZenroTia.Entity
 
         public static String NameOf(int id)
         {
-            UserInfo mp = Find(id);
-            return mp.cLoginName;
+            return Find(id).cLoginName;
         }
 
         public static List<UserInfo> Search(string words)
@@ -384,7 +382,7 @@ namespace ZenroTia.Entity
 
         public static int RankOf(int id)
         {
-            int ra = 1;
+            int rank = 1;
             UserInfo mp = Find(id);
             List<UserInfo> all; lock (ItemsLock) { all = new List<UserInfo>(Items); }
             foreach (UserInfo mv in all)
@@ -393,44 +391,44 @@ namespace ZenroTia.Entity
                 {
                     if (mv.iRank > mp.iRank)
                     {
-                        ra++;
+                        rank++;
                     }
                 }
             }
-            return ra;
+            return rank;
         }
 
         // 按组织读出会员列表
         public static string MemberOf(int depart)
         {
-            StringBuilder gSql = new StringBuilder();
+            StringBuilder html = new StringBuilder();
             List<UserInfo> all; lock (ItemsLock) { all = new List<UserInfo>(Items); }
             foreach (UserInfo mv in all)
             {
                 if (mv.idDepartment == depart)
                 {
-                    gSql.AppendLine("<div style=\"clear:both;height:50px;margin-bottom:5px;border:solid 1px #EEEEEE;-webkit-border-radius:3px;-moz-border-radius:3px;border-radius:3px;\">");
+                    html.AppendLine("<div style=\"clear:both;height:50px;margin-bottom:5px;border:solid 1px #EEEEEE;-webkit-border-radius:3px;-moz-border-radius:3px;border-radius:3px;\">");
                     // 头像
-                    gSql.AppendLine("<div style=\"float:left;width:60px;height:50px;\">");
-                    gSql.AppendLine("<img id=\"user_icon\" tips=\"" + mv.id + "\" src=\"" + WebUtility.HtmlEncode(mv.cAvatar) + "\" width=\"50\" height=\"50\" onerror=\"ShowDefaultImage(this);\">");
-                    gSql.AppendLine("</div>");
+                    html.AppendLine("<div style=\"float:left;width:60px;height:50px;\">");
+                    html.AppendLine("<img id=\"user_icon\" tips=\"" + mv.id + "\" src=\"" + WebUtility.HtmlEncode(mv.cAvatar) + "\" width=\"50\" height=\"50\" onerror=\"ShowDefaultImage(this);\">");
+                    html.AppendLine("</div>");
                     // 其他
-                    gSql.Append("<div style=\"float:left;width:130px;padding-top:3px;overflow:hidden;white-space:nowrap;-o-text-overflow:ellipsis;text-overflow:ellipsis;\">");
+                    html.Append("<div style=\"float:left;width:130px;padding-top:3px;overflow:hidden;white-space:nowrap;-o-text-overflow:ellipsis;text-overflow:ellipsis;\">");
                     if (mv.idDepartment > 0)
                     {
-                        gSql.AppendLine("<a href=\"/Computer/Department.aspx?id=" + mv.idDepartment + "\">" + WebUtility.HtmlEncode(mv.cDepartment) + "</a> ");
+                        html.AppendLine("<a href=\"/Computer/Department.aspx?id=" + mv.idDepartment + "\">" + WebUtility.HtmlEncode(mv.cDepartment) + "</a> ");
                     }
-                    gSql.Append(UrlHelper.MemberUrl(mv.id, mv.cLoginName) + " ");
-                    gSql.AppendLine("<div>");
-                    gSql.AppendLine("<div class=\"rank\">" + RankOf(mv.id) + "</div>");
-                    gSql.AppendLine("<div class=\"rank_score\">" + mv.iRank + "</div>");
-                    gSql.AppendLine("</div>");
-                    gSql.AppendLine("</div>");
-                    gSql.AppendLine("</div>");
+                    html.Append(UrlHelper.MemberUrl(mv.id, mv.cLoginName) + " ");
+                    html.AppendLine("<div>");
+                    html.AppendLine("<div class=\"rank\">" + RankOf(mv.id) + "</div>");
+                    html.AppendLine("<div class=\"rank_score\">" + mv.iRank + "</div>");
+                    html.AppendLine("</div>");
+                    html.AppendLine("</div>");
+                    html.AppendLine("</div>");
                 }
             }
 
-            return gSql.ToString();
+            return html.ToString();
         }
 
         public static int CountOfMember(int depart)
@@ -450,16 +448,16 @@ namespace ZenroTia.Entity
         // 组织领导人列表
         public static string Leaders()
         {
-            StringBuilder gSql = new StringBuilder();
+            StringBuilder ids = new StringBuilder();
             List<UserInfo> all; lock (ItemsLock) { all = new List<UserInfo>(Items); }
             foreach (UserInfo mv in all)
             {
                 if (mv.IsCompanyLeader)
                 {
-                    gSql.Append(mv.id + ",");
+                    ids.Append(mv.id + ",");
                 }
             }
-            return XString.UnTail(gSql.ToString());
+            return XString.UnTail(ids.ToString());
         }
 
         public static int Count
@@ -473,9 +471,9 @@ namespace ZenroTia.Entity
         // 邀请 或 移除
         public static string List(int browse,int prj)
         {
-            StringBuilder gSql = new StringBuilder();
+            StringBuilder html = new StringBuilder();
 
-            StringBuilder mSql = new StringBuilder();
+            StringBuilder joined = new StringBuilder();
             int ci = 0;
 
             List<UserInfo> all; lock (ItemsLock) { all = new List<UserInfo>(Items); }
@@ -485,28 +483,28 @@ namespace ZenroTia.Entity
                 {
                     if (XJoiners.Find(prj, mv.id))
                     {
-                        mSql.Append("<div class=\"usl_out\" onclick=\"KickoutHe(this,"+prj+"," + mv.id + ")\">");
-                        mSql.Append(WebUtility.HtmlEncode(mv.cLoginName) + "");
-                        mSql.AppendLine("</div>");
+                        joined.Append("<div class=\"usl_out\" onclick=\"KickoutHe(this,"+prj+"," + mv.id + ")\">");
+                        joined.Append(WebUtility.HtmlEncode(mv.cLoginName) + "");
+                        joined.AppendLine("</div>");
 
                         ci++;
                     }
                     else
                     {
-                        gSql.Append("<div class=\"sel_out\" onclick=\"InviteHe(this," + prj + "," + mv.id + ")\">");
-                        gSql.Append(WebUtility.HtmlEncode(mv.cLoginName) + "");
-                        gSql.AppendLine("</div>");
+                        html.Append("<div class=\"sel_out\" onclick=\"InviteHe(this," + prj + "," + mv.id + ")\">");
+                        html.Append(WebUtility.HtmlEncode(mv.cLoginName) + "");
+                        html.AppendLine("</div>");
                     }
                 }
             }
 
             if (ci > 0)
             {
-                gSql.Append("<div style=\"clear:both;height:20px;padding-top:10px;\">" + Z.C("点击踢出下面的成员") + "&nbsp;:&nbsp;</div>");
-                gSql.Append(mSql.ToString());
+                html.Append("<div style=\"clear:both;height:20px;padding-top:10px;\">" + Z.C("点击踢出下面的成员") + "&nbsp;:&nbsp;</div>");
+                html.Append(joined.ToString());
             }
 
-            return gSql.ToString();
+            return html.ToString();
         }
 
         // 组织内成员的积分总和
@@ -541,77 +539,77 @@ namespace ZenroTia.Entity
 
         public static string TopList(int num)
         {
-            int ig = 1;
+            int index = 1;
             
             List<MemberInfo> mItems = XMembers.Entity.Query("","ORDER BY IRANK DESC");
 
-            StringBuilder gSql = new StringBuilder();
-            gSql.AppendLine("<style>");
-            gSql.AppendLine(".list_table td { padding:5px; }");
-            gSql.AppendLine(".list_table .ttd { width:40px;text-align:center; }");
-            gSql.AppendLine(".list_table .ttr { background-color:#F0F0FF;font-weight:bold; }");
-            gSql.AppendLine("</style>");
-            gSql.AppendLine("<table class=\"list_table\" width=\"100%\" border=\"1\" bordercolor=\"#CCCCCC\" style=\"border-collapse:collapse;\">");
-            gSql.AppendLine("<tr class=\"ttr\"><td>序号</td><td>会员</td><td>积分</td></tr>");
+            StringBuilder html = new StringBuilder();
+            html.AppendLine("<style>");
+            html.AppendLine(".list_table td { padding:5px; }");
+            html.AppendLine(".list_table .ttd { width:40px;text-align:center; }");
+            html.AppendLine(".list_table .ttr { background-color:#F0F0FF;font-weight:bold; }");
+            html.AppendLine("</style>");
+            html.AppendLine("<table class=\"list_table\" width=\"100%\" border=\"1\" bordercolor=\"#CCCCCC\" style=\"border-collapse:collapse;\">");
+            html.AppendLine("<tr class=\"ttr\"><td>序号</td><td>会员</td><td>积分</td></tr>");
             
             foreach (MemberInfo mv in mItems )
             {
-                gSql.AppendLine("<tr>");
-                gSql.AppendLine("<td class=\"ttd\">"+ (String.Format("{0:D2}", ig)) +"</td>");
-                gSql.AppendLine("<td><a href=\""+UrlHelper.MemberUrl(mv.id)+"\">"+WebUtility.HtmlEncode(mv.cLoginName)+"</a></td>");
-                gSql.AppendLine("<td>"+mv.iRank+"</td>");
-                gSql.AppendLine("</tr>");
+                html.AppendLine("<tr>");
+                html.AppendLine("<td class=\"ttd\">"+ (String.Format("{0:D2}", index)) +"</td>");
+                html.AppendLine("<td><a href=\""+UrlHelper.MemberUrl(mv.id)+"\">"+WebUtility.HtmlEncode(mv.cLoginName)+"</a></td>");
+                html.AppendLine("<td>"+mv.iRank+"</td>");
+                html.AppendLine("</tr>");
 
-                ig++;
+                index++;
 
-                if (ig > num)
+                if (index > num)
                 {
                     break;
                 }
             }
 
-            gSql.AppendLine("<tr class=\"ttr\"><td>序号</td><td>会员</td><td>积分</td></tr>");
-            gSql.AppendLine("</table>");
+            html.AppendLine("<tr class=\"ttr\"><td>序号</td><td>会员</td><td>积分</td></tr>");
+            html.AppendLine("</table>");
 
-            return gSql.ToString();
+            return html.ToString();
         }
 
         // NewComer
         public static string NewComer(int num)
         {
-            int ig = 1;
+            int index = 1;
 
             List<MemberInfo> mItems = XMembers.Entity.Query("", "ORDER BY DCREATE DESC");
 
-            StringBuilder gSql = new StringBuilder();
-            gSql.AppendLine("<style>");
-            gSql.AppendLine(".list_table td { padding:5px; }");
-            gSql.AppendLine(".list_table .ttd { width:40px;text-align:center; }");
-            gSql.AppendLine(".list_table .ttr { background-color:#F0F0FF;font-weight:bold; }");
-            gSql.AppendLine("</style>");
-            gSql.AppendLine("<table class=\"list_table\" width=\"100%\" border=\"1\" bordercolor=\"#CCCCCC\" style=\"border-collapse:collapse;\">");
-            gSql.AppendLine("<tr class=\"ttr\"><td>序号</td><td>会员</td><td>积分</td></tr>");
+            StringBuilder html = new StringBuilder();
+            html.AppendLine("<style>");
+            html.AppendLine(".list_table td { padding:5px; }");
+            html.AppendLine(".list_table .ttd { width:40px;text-align:center; }");
+            html.AppendLine(".list_table .ttr { background-color:#F0F0FF;font-weight:bold; }");
+            html.AppendLine("</style>");
+            html.AppendLine("<table class=\"list_table\" width=\"100%\" border=\"1\" bordercolor=\"#CCCCCC\" style=\"border-collapse:collapse;\">");
+            html.AppendLine("<tr class=\"ttr\"><td>序号</td><td>会员</td><td>积分</td></tr>");
 
             foreach (MemberInfo mv in mItems)
             {
-                gSql.AppendLine("<tr>");
-                gSql.AppendLine("<td class=\"ttd\">" + (String.Format("{0:D2}", ig)) + "</td>");
-                gSql.AppendLine("<td><div style=\"float:left;width:120px;\"><a href=\"" + UrlHelper.MemberUrl(mv.id) + "\">" + WebUtility.HtmlEncode(mv.cLoginName) + "</a></div> " + Common.DateFormating(mv.dCreate) + "加入</td>");
-                gSql.AppendLine("<td>" + mv.iRank + "</td>");
-                gSql.AppendLine("</tr>");
+                html.AppendLine("<tr>");
+                html.AppendLine("<td class=\"ttd\">" + (String.Format("{0:D2}", index)) + "</td>");
+                html.AppendLine("<td><div style=\"float:left;width:120px;\"><a href=\"" + UrlHelper.MemberUrl(mv.id) + "\">" + WebUtility.HtmlEncode(mv.cLoginName) + "</a></div> " + Common.DateFormating(mv.dCreate) + "加入</td>");
+                html.AppendLine("<td>" + mv.iRank + "</td>");
+                html.AppendLine("</tr>");
 
-                ig++;
+                index++;
 
-                if (ig > num)
+                if (index > num)
                 {
                     break;
                 }
             }
 
-            gSql.AppendLine("<tr class=\"ttr\"><td>序号</td><td>会员</td><td>积分</td></tr>");
-            gSql.AppendLine("</table>");
+            html.AppendLine("<tr class=\"ttr\"><td>序号</td><td>会员</td><td>积分</td></tr>");
+            html.AppendLine("</table>");
 
-            return gSql.ToString();
+            return html.ToString();
         }
     }
 
@@ -646,112 +644,112 @@ namespace ZenroTia.Entity
                 content = System.Text.RegularExpressions.Regex.Replace(content, "___+", "__");
             }
 
-            StringBuilder gSql = new StringBuilder();
+            StringBuilder html = new StringBuilder();
 
-            string[] pSql = content.Split('\n');
+            string[] lines = content.Split('\n');
 
-            int kg = 0; // 0=none;1=text line;2=one choose;3=multi choose;
-            int tpl = 1;
-            int vk = 0;
+            int kind = 0; // 0=none;1=text line;2=one choose;3=multi choose;
+            int field = 1;
+            int options = 0;
 
-            for (int i = 0; i < pSql.Length; i++)
+            for (int i = 0; i < lines.Length; i++)
             {
-                string mtx = pSql[i];
+                string line = lines[i];
 
-                mtx = mtx.Replace("\r", "").Trim();
-                mtx = mtx.Trim();
+                line = line.Replace("\r", "").Trim();
+                line = line.Trim();
 
-                if (mtx.Length < 1)
+                if (line.Length < 1)
                 {
-                    gSql.AppendLine("<br>");
+                    html.AppendLine("<br>");
                     continue;
                 }
 
                 if (i > 0)
                 {
-                    gSql.AppendLine("<br><br>");
+                    html.AppendLine("<br><br>");
                 }
 
-                if (IsFormatedWeibo(mtx))
+                if (IsFormatedWeibo(line))
                 {
-                    int tpLen = mtx.Length;
-                    for (int k = 0; k < tpLen; k++)
+                    int length = line.Length;
+                    for (int k = 0; k < length; k++)
                     {
-                        if (k < (tpLen - 1))
+                        if (k < (length - 1))
                         {
-                            string fzx = mtx.Substring(k, 2);
-                            if (fzx == "__")
+                            string pair = line.Substring(k, 2);
+                            if (pair == "__")
                             {
-                                gSql.AppendLine("<input type=\"text\" id=\"cContent"+tpl+"\" name=\"cContent"+tpl+"\" size=\"8\" value=\"\" class=\"formatted_input\">");
-                                tpl++;
+                                html.AppendLine("<input type=\"text\" id=\"cContent"+field+"\" name=\"cContent"+field+"\" size=\"8\" value=\"\" class=\"formatted_input\">");
+                                field++;
 
                                 k++;
-                                kg = 1;
+                                kind = 1;
                                 continue;
                             }
-                            else if (fzx == "()")
+                            else if (pair == "()")
                             {
-                                String fdx = "";
-                                for (int k1 = k + 2; k1 < tpLen; k1++)
+                                String option = "";
+                                for (int k1 = k + 2; k1 < length; k1++)
                                 {
-                                    if (mtx.Substring(k1, 1) == " " || mtx.Substring(k1, 1) == "(")
+                                    if (line.Substring(k1, 1) == " " || line.Substring(k1, 1) == "(")
                                     {
                                         break;
                                     }
-                                    fdx += mtx.Substring(k1, 1);
+                                    option += line.Substring(k1, 1);
                                 }
-                                if (fdx.Length > 0)
+                                if (option.Length > 0)
                                 {
-                                    gSql.AppendLine("<input type=\"radio\" id=\"cContent" + tpl + "_radio\" name=\"cContent" + tpl + "_radio\" value=\"" + WebUtility.HtmlEncode(fdx) + "\">" + WebUtility.HtmlEncode(fdx) + " ");
-                                    vk++;
+                                    html.AppendLine("<input type=\"radio\" id=\"cContent" + field + "_radio\" name=\"cContent" + field + "_radio\" value=\"" + WebUtility.HtmlEncode(option) + "\">" + WebUtility.HtmlEncode(option) + " ");
+                                    options++;
                                 }
 
-                                k = k + fdx.Length + 1;
-                                kg = 2;
+                                k = k + option.Length + 1;
+                                kind = 2;
                                 continue;
                             }
-                            else if (fzx == "[]")
+                            else if (pair == "[]")
                             {
-                                String fdx = "";
-                                for (int k1 = k + 2; k1 < tpLen; k1++)
+                                String option = "";
+                                for (int k1 = k + 2; k1 < length; k1++)
                                 {
-                                    if (mtx.Substring(k1, 1) == " " || mtx.Substring(k1, 1) == "[")
+                                    if (line.Substring(k1, 1) == " " || line.Substring(k1, 1) == "[")
                                     {
                                         break;
                                     }
-                                    fdx += mtx.Substring(k1, 1);
+                                    option += line.Substring(k1, 1);
                                 }
-                                if (fdx.Length > 0)
+                                if (option.Length > 0)
                                 {
-                                    gSql.AppendLine("<input type=\"checkbox\" id=\"cContent" + tpl + "_checkbox\" name=\"cContent" + tpl + "_checkbox\" value=\"" + WebUtility.HtmlEncode(fdx) + "\">" + WebUtility.HtmlEncode(fdx) + " ");
-                                    vk++;
+                                    html.AppendLine("<input type=\"checkbox\" id=\"cContent" + field + "_checkbox\" name=\"cContent" + field + "_checkbox\" value=\"" + WebUtility.HtmlEncode(option) + "\">" + WebUtility.HtmlEncode(option) + " ");
+                                    options++;
                                 }
 
-                                k = k + fdx.Length + 1;
-                                kg = 3;
+                                k = k + option.Length + 1;
+                                kind = 3;
                                 continue;
                             }
                         }
 
-                        gSql.Append(WebUtility.HtmlEncode(mtx.Substring(k, 1)));
+                        html.Append(WebUtility.HtmlEncode(line.Substring(k, 1)));
                     }
 
-                    if (kg > 1)
+                    if (kind > 1)
                     {
-                        tpl++;
+                        field++;
                     }
                 }
                 else
                 {
-                    gSql.AppendLine(WebUtility.HtmlEncode(mtx) + "<br>");
-                    kg = 0;
+                    html.AppendLine(WebUtility.HtmlEncode(line) + "<br>");
+                    kind = 0;
                 }
             }
 
-            gSql.AppendLine("<input type=\"hidden\" id=\"k_count\" name=\"k_count\" value=\"" + (tpl-1) + "\">");
-            gSql.AppendLine("<input type=\"hidden\" id=\"cContent\" name=\"cContent\" value=\"\">");
+            html.AppendLine("<input type=\"hidden\" id=\"k_count\" name=\"k_count\" value=\"" + (field-1) + "\">");
+            html.AppendLine("<input type=\"hidden\" id=\"cContent\" name=\"cContent\" value=\"\">");
 
-            return gSql.ToString();
+            return html.ToString();
         }
     }
 }

@@ -117,9 +117,6 @@ namespace ZenroTia.Entity
 
             StringBuilder sb = new StringBuilder();
 
-            DateTime today = DateTime.Now;
-            DateTime tomorrow = today.AddDays(1);
-
             UserInfo u_this = Users.Find(idBrowser);
 
             List<ParagraphInfo> QueryList = new List<ParagraphInfo>();
@@ -248,8 +245,8 @@ namespace ZenroTia.Entity
                         {
                             sb.Append("<div style=\"clear:both;height:20px;font-size:10px;color:#006699;\">" + HttpUtility.HtmlEncode(SearchWords) + Z.C("还可能于附件之中，请点击附件查看") + "...</div>");
                         }
-                        int inrevt = Common.FileStyle(doc.cExtention);
-                        switch (inrevt)
+                        int fileStyle = Common.FileStyle(doc.cExtention);
+                        switch (fileStyle)
                         {
                             case 1:
                                 {
@@ -329,7 +326,6 @@ namespace ZenroTia.Entity
                 //
                 // 递增游标
                 //
-                DateTime time = b.dCreate;
                 cursor++;
             }
 
@@ -338,7 +334,7 @@ namespace ZenroTia.Entity
             if (QueryList.Count > 0)
             {
                 sb.Remove(0, sb.Length);
-                QueryList.Sort((Comparison<ParagraphInfo>)((x, y) => Comparer<int>.Default.Compare(x.Position, y.Position)));
+                QueryList.Sort((x, y) => Comparer<int>.Default.Compare(x.Position, y.Position));
                 foreach (ParagraphInfo p in QueryList)
                 {
                     sb.Append(p.Content);
@@ -427,58 +423,58 @@ namespace ZenroTia.Entity
                     sb.Append("　　");
                 }
 
-                StringBuilder por = new StringBuilder();
-                StringBuilder cc = new StringBuilder();
+                StringBuilder tag = new StringBuilder();
+                StringBuilder plain = new StringBuilder();
 
                 Boolean tag_html = false;
                 int len_html = 0;
-                string by = "";
-                string ax = "";
+                string ch = "";
+                string next = "";
 
                 for (int i = 0; i < p.Length; i++)
                 {
-                    by = p.Substring(i, 1);
+                    ch = p.Substring(i, 1);
 
 
-                    if (by == "#")                              //话题标签
+                    if (ch == "#")                              //话题标签
                     {
                         //先读取CC
-                        if (cc.Length > 0)
+                        if (plain.Length > 0)
                         {
-                            sb.Append(ReplaceX(cc.ToString(), focus, searchinx));
-                            cc.Remove(0, cc.Length);
+                            sb.Append(ReplaceX(plain.ToString(), focus, searchinx));
+                            plain.Remove(0, plain.Length);
                         }
 
-                        por.Remove(0, por.Length);
-                        por.Append(by);
+                        tag.Remove(0, tag.Length);
+                        tag.Append(ch);
 
-                        ax = "";
+                        next = "";
                         i++;
                         Boolean exists = false;
-                        while (i < p.Length && por.Length < 32)
+                        while (i < p.Length && tag.Length < 32)
                         {
-                            ax = p.Substring(i, 1);
-                            if (ax == "#")
+                            next = p.Substring(i, 1);
+                            if (next == "#")
                             {
-                                por.Append(ax);
+                                tag.Append(next);
                                 break; //# 之后的 | 结束
                             }
-                            if (ax == " ")
+                            if (next == " ")
                             {
-                                por.Append(" ");//为符号安排左右空格
+                                tag.Append(" ");//为符号安排左右空格
                                 break;
                             }
-                            if (ax == "@")
+                            if (next == "@")
                             {
                                 exists = true;
                                 break;
                             }
 
-                            por.Append(ax);
+                            tag.Append(next);
                             i++;
                         }
 
-                        string hashtag = por.ToString();
+                        string hashtag = tag.ToString();
                         if (hashtag.Length > 1)
                         {
                             if (hashtag.EndsWith("#") && hashtag.Length > 2 && hashtag.Length < 32)
@@ -510,43 +506,43 @@ namespace ZenroTia.Entity
                         continue;                               //进入到了下一个字符@ or '正常字符'
                     }
 
-                    if (by == "@")
+                    if (ch == "@")
                     {
                         //先读取CC
-                        if (cc.Length > 0)
+                        if (plain.Length > 0)
                         {
-                            sb.Append(ReplaceX(cc.ToString(), focus, searchinx));
-                            cc.Remove(0, cc.Length);
+                            sb.Append(ReplaceX(plain.ToString(), focus, searchinx));
+                            plain.Remove(0, plain.Length);
                         }
 
-                        por.Remove(0, por.Length);
-                        por.Append(by);
+                        tag.Remove(0, tag.Length);
+                        tag.Append(ch);
 
-                        ax = "";
+                        next = "";
                         i++;
                         Boolean exists = false;
-                        while (i < p.Length && por.Length < 32)
+                        while (i < p.Length && tag.Length < 32)
                         {
-                            ax = p.Substring(i, 1);
-                            if (ax == "#")
+                            next = p.Substring(i, 1);
+                            if (next == "#")
                             {
                                 exists = true;
                                 break; //End
                             }
-                            if (ax == "@")
+                            if (next == "@")
                             {
                                 exists = true;
                                 break;
                             }
-                            if (ax == " ")
+                            if (next == " ")
                             {
                                 exists = true;
                                 break;
                             }
-                            if (por.Length > 1)                   //解析用户名
+                            if (tag.Length > 1)                   //解析用户名
                             {
                                 int idu = 0;
-                                UserInfo uu = Users.FindByName(por.ToString().Substring(1));
+                                UserInfo uu = Users.FindByName(tag.ToString().Substring(1));
                                 idu = uu.id;
 
                                 if (idu>0)                         //这个用户名存在的话
@@ -557,18 +553,18 @@ namespace ZenroTia.Entity
 
 
                             }
-                            por.Append(ax);
+                            tag.Append(next);
                             i++;
                         }
 
-                        if (por.Length > 1)
+                        if (tag.Length > 1)
                         {
                             int user_id = 0;
-                            UserInfo uu2 = Users.FindByName(por.ToString().Substring(1));
+                            UserInfo uu2 = Users.FindByName(tag.ToString().Substring(1));
                             user_id = uu2.id;
                             if (user_id > 0)
                             {
-                                sb.Append(" <a id=\"user_icon\" tips=\"" + user_id + "\" href=\"" + UrlHelper.MemberUrl(user_id) + "\">" + por.ToString() + "</a> ");
+                                sb.Append(" <a id=\"user_icon\" tips=\"" + user_id + "\" href=\"" + UrlHelper.MemberUrl(user_id) + "\">" + tag.ToString() + "</a> ");
 
                                     if (create_subject)
                                     {
@@ -586,7 +582,7 @@ namespace ZenroTia.Entity
                             }
                             else
                             {
-                                string ss = por.ToString();
+                                string ss = tag.ToString();
                                 if (ss.Length >= 2)
                                 {
                                     sb.Append(ReplaceX(ss, focus, searchinx) + " ");
@@ -605,15 +601,15 @@ namespace ZenroTia.Entity
                     }
 
 
-                    cc.Append(by);      //抓取主要的微博的内容……
+                    plain.Append(ch);      //抓取主要的微博的内容……
 
-                    if (by == "<")
+                    if (ch == "<")
                     {
                         tag_html = true;
                     }
                     else
                     {
-                        if (by == ">")
+                        if (ch == ">")
                         {
                             tag_html = false;
                         }
@@ -623,15 +619,15 @@ namespace ZenroTia.Entity
                             lenx++;
                         }
 
-                        if (length_limit && (sb.Length + cc.Length - len_html) >= 256)
+                        if (length_limit && (sb.Length + plain.Length - len_html) >= 256)
                         {
                             break;
                         }
                     }
                 } //一个段落的结束
-                if (cc.Length > 0)
+                if (plain.Length > 0)
                 {
-                    sb.Append(ReplaceX(cc.ToString(), focus, searchinx));
+                    sb.Append(ReplaceX(plain.ToString(), focus, searchinx));
                 }
                 if (mess.Length > 3)
                 {
@@ -692,29 +688,29 @@ namespace ZenroTia.Entity
                 return false;
             }
 
-            if (style == 0)
+            if (style == (int)BlogStyle.Weibo)
             {
                 return true;
             }
 
-            if (style == 1)
+            if (style == (int)BlogStyle.Public)
             {
                 return true;
             }
 
-            if (style == 4)
+            if (style == (int)BlogStyle.Department)
             {
                 if (depart == u_depart)
                 {
                     return true;
                 }
             }
-            if (style == 3)
+            if (style == (int)BlogStyle.Private)
             {
                 return false;
             }
 
-            if (style == 2)
+            if (style == (int)BlogStyle.Project)
             {
                 if (XJoiners.Find(prj, u_id))
                 {
@@ -738,7 +734,7 @@ namespace ZenroTia.Entity
             //
             // 虽然可以方便抓取，但是注意只读取了本月的和广场的微博！
             //
-            List<BlogInfo> items = Entity.Query("WHERE IDSTYLE<=" + 1 + " AND DCREATE>'" + DateTime.Now.AddMonths(-1).ToString(Common.F1) + "'", "ORDER BY (IDISCUSS+ITRANSMIT) DESC,DCREATE DESC");
+            List<BlogInfo> items = Entity.Query("WHERE IDSTYLE<=" + (int)BlogStyle.Public + " AND DCREATE>'" + DateTime.Now.AddMonths(-1).ToString(Common.F1) + "'", "ORDER BY (IDISCUSS+ITRANSMIT) DESC,DCREATE DESC");
 
             int order = 1;
             StringBuilder sb_0 = new StringBuilder();
@@ -980,7 +976,7 @@ namespace ZenroTia.Entity
         {
             UserInfo u_this = Users.Find(user);
 
-            List<BlogInfo> renturn = new List<BlogInfo>();
+            List<BlogInfo> result = new List<BlogInfo>();
 
             List<BlogInfo> all; lock (ItemsLock) { all = new List<BlogInfo>(Items); }
             foreach (BlogInfo b in all)
@@ -998,7 +994,7 @@ namespace ZenroTia.Entity
                 {
                     continue;
                 }
-                if (b.idStyle == 3)
+                if (b.idStyle == (int)BlogStyle.Private)
                 {
                     continue;
                 }
@@ -1018,11 +1014,11 @@ namespace ZenroTia.Entity
                     }
                 }
 
-                renturn.Add(b);
+                result.Add(b);
             }
 
-            renturn.Sort((x, y) => Comparer<int>.Default.Compare(y.id, x.id));
-            return renturn;
+            result.Sort((x, y) => Comparer<int>.Default.Compare(y.id, x.id));
+            return result;
         }
 
         public static int TopIndex(int user, int cmd)
@@ -1051,7 +1047,7 @@ namespace ZenroTia.Entity
                 {
                     case 0:                     //广场的过滤规则
                         {
-                            if (b.idStyle == 0)
+                            if (b.idStyle == (int)BlogStyle.Weibo)
                             {
                                 if (b.idUser == user || !XFocus.IsMyFocus(user, b.idUser))
                                 {
@@ -1059,11 +1055,11 @@ namespace ZenroTia.Entity
                                 }
                                 return b.id;
                             }
-                            if (b.idStyle == 1)
+                            if (b.idStyle == (int)BlogStyle.Public)
                             {
                                 break;
                             }
-                            if (b.idStyle == 4)
+                            if (b.idStyle == (int)BlogStyle.Department)
                             {
                                 if (b.idDepartment != u_this.idDepartment)
                                 {
@@ -1078,7 +1074,7 @@ namespace ZenroTia.Entity
                         }
                     case 1:
                         {
-                            if (b.idStyle != 1)
+                            if (b.idStyle != (int)BlogStyle.Public)
                             {
                                 continue;
                             }
@@ -1086,7 +1082,7 @@ namespace ZenroTia.Entity
                         }
                     case 2:
                         {
-                            if (b.idStyle != 2 || b.idProject == 0)
+                            if (b.idStyle != (int)BlogStyle.Project || b.idProject == 0)
                             {
                                 continue;
                             }
@@ -1098,7 +1094,7 @@ namespace ZenroTia.Entity
                         }
                     case 3:
                         {
-                            if (b.idStyle != 3 || b.idUser != user)
+                            if (b.idStyle != (int)BlogStyle.Private || b.idUser != user)
                             {
                                 continue;
                             }
@@ -1238,9 +1234,6 @@ namespace ZenroTia.Entity
             int cursor = 1;
 
             StringBuilder sb = new StringBuilder();
-
-            DateTime today = DateTime.Now;
-            DateTime tomorrow = today.AddDays(1);
 
             UserInfo u_this = Users.Find(idBrowser);
 
@@ -1444,8 +1437,8 @@ namespace ZenroTia.Entity
                 {
                     if (doc.idInfo == b.id)
                     {
-                        int inrevt = Common.FileStyle(doc.cExtention);
-                        switch (inrevt)
+                        int fileStyle = Common.FileStyle(doc.cExtention);
+                        switch (fileStyle)
                         {
                             case 1:
                                 {
@@ -1564,7 +1557,6 @@ namespace ZenroTia.Entity
                 //
                 // 递增游标
                 //
-                DateTime time = b.dCreate;
                 cursor++;
             }
             max_index = newWorks;
@@ -1574,7 +1566,7 @@ namespace ZenroTia.Entity
             if (QueryList.Count > 0)
             {
                 sb.Remove(0, sb.Length);
-                QueryList.Sort((Comparison<ParagraphInfo>)((x, y) => Comparer<int>.Default.Compare(x.Position, y.Position)));
+                QueryList.Sort((x, y) => Comparer<int>.Default.Compare(x.Position, y.Position));
                 foreach (ParagraphInfo p in QueryList)
                 {
                     sb.Append(p.Content);
