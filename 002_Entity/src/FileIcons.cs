@@ -12,7 +12,7 @@ public static class FileIcons
     /// Maps a lower-case file extension to a vertical sprite offset; stays empty until Initialize
     /// runs, and every lookup falls back to the "sys" entry.
     /// </summary>
-    private static Hashtable hn = new Hashtable();
+    private static Hashtable iconOffsets = new Hashtable();
 
     private static string Attr(string s)
     {
@@ -151,14 +151,14 @@ public static class FileIcons
     {
         // Unknown extensions, and also a null extension, fall back to the "sys" icon; Initialize
         // must have run or the cast below throws on a null.
-        if (null == hn[fext])
+        if (null == iconOffsets[fext])
         {
             fext = "sys";
         }
 
         // The +15 shifts into the sprite cell, e.g. "doc" 200 gives -215px and "sys" 900 gives
         // -915px.
-        int icx = (int)hn[fext] + 15;
+        int icx = (int)iconOffsets[fext] + 15;
 
         StringBuilder h = new StringBuilder();
 
@@ -187,12 +187,12 @@ public static class FileIcons
 
     public static string OfficeFrame_Pre(int id, string fext, string fsource)
     {
-        if (null == hn[fext])
+        if (null == iconOffsets[fext])
         {
             fext = "sys";
         }
 
-        int icx = (int)hn[fext] + 15;
+        int icx = (int)iconOffsets[fext] + 15;
 
         StringBuilder h = new StringBuilder();
 
@@ -228,12 +228,12 @@ public static class FileIcons
         {
             fext = fname.Substring(fdot + 1).ToLower();
         }
-        if (null == hn[fext])
+        if (null == iconOffsets[fext])
         {
             fext = "sys";
         }
 
-        int icx = (int)hn[fext] + 15;
+        int icx = (int)iconOffsets[fext] + 15;
 
         StringBuilder h = new StringBuilder();
         h.Append("<div class=\"file_container\" onclick=\"FileShow(this," + id + ")\">");
@@ -251,38 +251,38 @@ public static class FileIcons
     /// </summary>
     public static void Initialize()
     {
-        hn.Add("txt", 0);
-        hn.Add("sys", 900);
-        hn.Add("zip", 100);
-        hn.Add("rar", 100);
-        hn.Add("7z", 100);
-        hn.Add("doc", 200);
-        hn.Add("docx", 200);
-        hn.Add("docm", 200);
-        hn.Add("xls", 300);
-        hn.Add("xlsx", 300);
-        hn.Add("xlsm", 300);
-        hn.Add("ppt", 400);
-        hn.Add("pptx", 400);
-        hn.Add("pptm", 400);
-        hn.Add("pdf", 500);
-        hn.Add("html", 600);
-        hn.Add("htm", 600);
-        hn.Add("shtml", 600);
-        hn.Add("aspx", 600);
-        hn.Add("wav", 700);
-        hn.Add("mp3", 700);
-        hn.Add("ra", 700);
-        hn.Add("wma", 700);
-        hn.Add("mid", 700);
-        hn.Add("avi", 700);
-        hn.Add("mpeg", 700);
-        hn.Add("mp4", 700);
-        hn.Add("mpg", 700);
-        hn.Add("mov", 700);
-        hn.Add("rm", 700);
-        hn.Add("rmvb", 700);
-        hn.Add("swf", 700);
-        hn.Add("flv", 700);
+        iconOffsets.Add("txt", 0);
+        iconOffsets.Add("sys", 900);
+        iconOffsets.Add("zip", 100);
+        iconOffsets.Add("rar", 100);
+        iconOffsets.Add("7z", 100);
+        iconOffsets.Add("doc", 200);
+        iconOffsets.Add("docx", 200);
+        iconOffsets.Add("docm", 200);
+        iconOffsets.Add("xls", 300);
+        iconOffsets.Add("xlsx", 300);
+        iconOffsets.Add("xlsm", 300);
+        iconOffsets.Add("ppt", 400);
+        iconOffsets.Add("pptx", 400);
+        iconOffsets.Add("pptm", 400);
+        iconOffsets.Add("pdf", 500);
+        iconOffsets.Add("html", 600);
+        iconOffsets.Add("htm", 600);
+        iconOffsets.Add("shtml", 600);
+        iconOffsets.Add("aspx", 600);
+        iconOffsets.Add("wav", 700);
+        iconOffsets.Add("mp3", 700);
+        iconOffsets.Add("ra", 700);
+        iconOffsets.Add("wma", 700);
+        iconOffsets.Add("mid", 700);
+        iconOffsets.Add("avi", 700);
+        iconOffsets.Add("mpeg", 700);
+        iconOffsets.Add("mp4", 700);
+        iconOffsets.Add("mpg", 700);
+        iconOffsets.Add("mov", 700);
+        iconOffsets.Add("rm", 700);
+        iconOffsets.Add("rmvb", 700);
+        iconOffsets.Add("swf", 700);
+        iconOffsets.Add("flv", 700);
     }
 }
